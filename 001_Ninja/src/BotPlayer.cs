@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Ninja;
 
 /// <summary>
 /// Test bot that drives the hero's gun. It aims at the lowest reachable enemy, sometimes misses on

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Ninja;
 
 /// <summary>
 /// Static events, so handlers outlive any one view instance and must be removed by the subscriber.

@@ -1,5 +1,6 @@
 using UnityEngine.Networking;
 using UnityEngine;
+using Ninja.NetMessages;
 
 public class NetController : MonoBehaviourEx
 {

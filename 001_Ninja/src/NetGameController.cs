@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.Networking;
 using Prime31;
+using Ninja;
+using Ninja.NetMessages;
 
 /// <summary>
 /// Bridges the local game and the rival board: local events go out as net messages, and incoming

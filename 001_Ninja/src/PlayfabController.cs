@@ -1,4 +1,4 @@
-using Ninja.Game;
+using static Ninja.Game;
 using PlayFab;
 using PlayFab.ClientModels;
 using System;

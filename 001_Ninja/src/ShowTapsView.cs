@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Ninja;
 
 /// <summary>
 /// An overlay of tap hints. It closes on the first shot or when the game ends.
