@@ -13,7 +13,8 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		Scroll,
 		BonusSlot,
 		Dragging,
-		DraggingOriginal
+		DraggingOriginal,
+		Fuse
 	}
 
 	[SerializeField]

@@ -18,6 +18,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
 
         public ZoomProfile Profile;
         public bool IsFullScreen;
+        public Vector2 ContentArea, PositionOfContentArea;
     }
 
     public CameraZoomer()

@@ -10,7 +10,8 @@ public class Jump : EnemyComponent
     {
         Never,
         JumpB,
-        JumpC
+        JumpC,
+        Static = Never
     }
     
     public static readonly float jumpScale = 1.5f;

@@ -142,6 +142,7 @@ public class ProductShopModel : DataNode
     public enum ProductTypes
     {
         None,
+        RealMoney = None,
         Coins,
 		Crystals,
     }

@@ -11,6 +11,7 @@ namespace Ninja.NetMessages
         public EnemyTypes EnemyType;
         public EnemyComponents[] Components;
         public float BombHP;
+        public Vector2 LocalPos;
  
         public RunNewEnemyNetMsg()
         {
