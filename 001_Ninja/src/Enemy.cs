@@ -241,7 +241,7 @@ public abstract class Enemy : PoolMonoBehaviourEx
         }
     }
     
-    public virtual void Kill(Weapon weapon)
+    public virtual void Kill(Weapon weapon = null)
     {
         if (weapon != null)
         {

@@ -20,7 +20,7 @@ public class EnemyGold : EnemyComponent
         Game gameController = SceneLayerHelper.GameController(effect.gameObject.SceneLayer());
 
         // Coins and score only count in single-player.
-        if (gameController.netMode == NetModeType.Single)
+        if (gameController.netMode == NetMode.Standalone)
         {
             (gameController.ScoreCalculate as FullNinjaScoresCalculate).GoldCollected++;
             FlightCoin flightCoin = ElementsFactory.Instance.poolManagerGUI.PopOrCreate<FlightCoin>(coinTemplate);

@@ -14,7 +14,7 @@ public class FireballShell : Shell {
     public GameObject explosion;
     public SkeletonAnimation skeleton;
 
-    public override void Shoot(float speed, float damage, Vector3 target, System.Action<Shell> onPushCallBack, bool slowMode = false)
+    public override void Shoot(float speed, float damage, Vector3 target, System.Action<Shell> onPushCallBack = null, bool slowMode = false)
     {
         base.Shoot(speed, damage, target, onPushCallBack, slowMode);
         skeleton.AnimationState.SetAnimation(0, "fly", true);

@@ -224,7 +224,7 @@ public class FrogBoss : BossEnemy
     private RegularEnemy GenerateEnemy()
     {
         // Minion heads toward the opposite side from where the boss surfaced.
-        Direction randDirection = skeleton.transform.localPosition.x > 0 ? Direction.LEFT : Direction.RIGHT;
+        Direction randDirection = skeleton.transform.localPosition.x > 0 ? Direction.Left : Direction.Right;
         RegularEnemy enemy = SceneLayerHelper.GameController(SceneLayer).enemyGenerator.GenerateEnemy(randDirection, 0, EnemyTypes.None, null);
 
         if (enemy != null)

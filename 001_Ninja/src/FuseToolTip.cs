@@ -38,7 +38,7 @@ public class FuseToolTip : MonoBehaviourEx
         tooltipArea.GetComponent<UIEventListener>().onDragOut += OnDragOut;
     }
 
-	public void Show(SkinBonusSlotItem item, BonusInventoryItem fuseItem, bool temporaly = false)
+	public void Show(SkinBonusSlotItem item, BonusInventoryItem fuseItem = null, bool temporaly = false)
 	{
 		// Any open tooltip is closed first, so only one slot is focused at a time.
 		if (IsActive)

@@ -33,7 +33,7 @@ public class InventoryModel : DataNode
 			Count = count;
 		}
 
-		public Item(ItemModel model, int count)
+		public Item(ItemModel model, int count = 1)
 		{
 			ItemName = model.GetFullPath();
 			Model = model;

@@ -14,7 +14,7 @@ public class MainMenuStarter : IWindowStarter
     {
     }
 
-    public MainMenuStarter(Ninja.Game gameController, ScoreCalculate scoreCalculate)
+    public MainMenuStarter(Ninja.Game gameController, ScoreCalculate scoreCalculate = null)
     {
         this.gameController = gameController;
         this.scoreCalculate = scoreCalculate;

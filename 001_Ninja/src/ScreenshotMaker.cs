@@ -13,6 +13,8 @@ public class ScreenshotMaker : MonoBehaviourEx
 
     public Camera screenshotCamera;
 
+    public Vector2 textureSize = new Vector2(512f, 512f);
+
     /// <summary>
     /// Only tablets and PC get screenshots; on other platforms Awake leaves the camera and texture
     /// unchanged.

@@ -11,7 +11,7 @@ public static class TutorialArrow {
     public enum Shape { None, Hole, Rect };
 
     static TutorialArrowWindow currentWindow = null;
-    public static TutorialArrowWindow ShowObject(GameObject go, TypeOfDirection direction, string messageId, int messageMaxWidth, bool useArrow, bool nonBlocking, bool useDarkHole,
+    public static TutorialArrowWindow ShowObject(GameObject go, TypeOfDirection direction, string messageId, int messageMaxWidth, bool useArrow = true, bool nonBlocking = true, bool useDarkHole = false,
                                                  float holeSizeCoeff = 1.6f, float tweenTime = 0.5f, float tweenDistanceInPix = 50)
     {
         HideObject();
