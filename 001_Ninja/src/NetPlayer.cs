@@ -1,7 +1,7 @@
 using UnityEngine.Networking;
 
 
-public class NetPlayer : NetworkBehaviour
+public partial class NetPlayer : NetworkBehaviour
 {
     [SyncVar(hook = "OnSetPlayerInfo")] public NetPlayerInfo PlayerInfo;
 
