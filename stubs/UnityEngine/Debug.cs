@@ -25,7 +25,7 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
+        public static void LogException(Exception exception) { Write(exception.ToString(), exception.StackTrace ?? "", LogType.Exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 }
