@@ -26,10 +26,17 @@ public class PlayersManager
         OptionsData.Instance = new OptionsData();
         if (File.Exists(SaveFile))
         {
-            JObject save = JObject.Parse(File.ReadAllText(SaveFile));
-            state.LoadState(save);
-            if (save["Options"] is JObject)
-                DataJson.Serializer.Populate(save["Options"].CreateReader(), OptionsData.Instance);
+            try
+            {
+                JObject save = JObject.Parse(File.ReadAllText(SaveFile));
+                state.LoadState(save);
+                if (save["Options"] is JObject)
+                    DataJson.Serializer.Populate(save["Options"].CreateReader(), OptionsData.Instance);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("The save " + SaveFile + " cannot be read, the player starts anew: " + e.Message);
+            }
         }
         if (saver == null)
         {
