@@ -198,11 +198,11 @@ namespace UnityEngine
     // Calls Unity messages by name, private ones too, like the engine does.
     internal static class Messages
     {
-        static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static MethodInfo Find(Type type, string name, int argc)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + argc;
+            var key = (type, name, argc);
             MethodInfo found;
             if (cache.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(Object) && found == null; t = t.BaseType)
