@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types: Mathf, Vector2/3/4, Quaternion, Color/Color32, Rect, Bounds, Random, ColorUtility.
+// Stand-in for Unity's math types: Mathf, Vector2/3/4, Quaternion, Color/Color32, Rect, Bounds, Random.
 using System;
 using System.Globalization;
 
@@ -301,40 +301,6 @@ namespace UnityEngine
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
-    }
-
-    public static class ColorUtility
-    {
-        // "#RGB", "#RRGGBB", "#RRGGBBAA" or a few colour names.
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            switch (htmlString.ToLowerInvariant())
-            {
-                case "red": color = Color.red; return true;
-                case "green": color = Color.green; return true;
-                case "blue": color = Color.blue; return true;
-                case "white": color = Color.white; return true;
-                case "black": color = Color.black; return true;
-                case "yellow": color = Color.yellow; return true;
-                case "grey": case "gray": color = Color.gray; return true;
-            }
-            if (htmlString[0] != '#') return false;
-            string h = htmlString.Substring(1);
-            if (h.Length == 3 || h.Length == 4)
-            {
-                string e = "";
-                foreach (char ch in h) e += new string(ch, 2);
-                h = e;
-            }
-            if (h.Length != 6 && h.Length != 8) return false;
-            uint v;
-            if (!uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) return false;
-            if (h.Length == 6) v = (v << 8) | 0xFF;
-            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
-            return true;
-        }
     }
 
     public struct Rect

@@ -89,4 +89,10 @@ namespace UnityEngine
             return found.ToArray();
         }
     }
+
+    // A data asset (no scene object): Spine's SkeletonDataAsset derives from it.
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
+    }
 }
