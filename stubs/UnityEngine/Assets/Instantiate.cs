@@ -54,7 +54,8 @@ namespace UnityEngine
                 t.position = from.position;
                 t.rotation = from.rotation;
             }
-            copy.Launch();
+            if (parent == null || !parent.gameObject.template)
+                copy.Launch();
             return map[original];
         }
 

@@ -11,6 +11,10 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
 
+        // This step's world shape: centre, half size (a circle's is its radius) and body.
+        Vector2 c, h;
+        Rigidbody2D body;
+
         static Collider2D()
         {
             EngineHost.PhysicsStep += Step;
@@ -27,50 +31,55 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 h = HalfSize();
-                return new Bounds(Center(), new Vector3(h.x * 2f, h.y * 2f, 0f));
+                Vector2 half = HalfSize(Scale());
+                return new Bounds(transform.TransformPoint(offset), new Vector3(half.x * 2f, half.y * 2f, 0f));
             }
         }
 
-        internal Vector2 Center() { return transform.TransformPoint(offset); }
-
-        internal Vector2 Scale()
+        Vector2 Scale()
         {
             Vector3 s = transform.lossyScale;
             return new Vector2(Mathf.Abs(s.x), Mathf.Abs(s.y));
         }
 
-        internal abstract Vector2 HalfSize();
+        internal abstract Vector2 HalfSize(Vector2 scale);
 
-        internal virtual bool Overlaps(Collider2D o)
+        static bool Overlap(Collider2D a, Collider2D b)
         {
-            Vector2 a = Center(), b = o.Center(), ha = HalfSize(), hb = o.HalfSize();
-            return Mathf.Abs(a.x - b.x) < ha.x + hb.x && Mathf.Abs(a.y - b.y) < ha.y + hb.y;
+            bool ca = a is CircleCollider2D, cb = b is CircleCollider2D;
+            if (ca && cb)
+                return (a.c - b.c).magnitude < a.h.x + b.h.x;
+            if (ca || cb)
+            {
+                Collider2D circle = ca ? a : b, box = ca ? b : a;
+                Vector2 near = new Vector2(Mathf.Clamp(circle.c.x, box.c.x - box.h.x, box.c.x + box.h.x), Mathf.Clamp(circle.c.y, box.c.y - box.h.y, box.c.y + box.h.y));
+                return (circle.c - near).magnitude < circle.h.x;
+            }
+            return Mathf.Abs(a.c.x - b.c.x) < a.h.x + b.h.x && Mathf.Abs(a.c.y - b.c.y) < a.h.y + b.h.y;
         }
 
-        bool HasAwakeBody()
-        {
-            Rigidbody2D rb = GetComponentInParent<Rigidbody2D>();
-            return rb != null && rb.awake;
-        }
-
-        // One physics step: new overlaps of live pairs (either a trigger, or one with a Rigidbody2D) message both sides.
+        // One physics step: new overlaps of live pairs (either a trigger, or one with an awake Rigidbody2D) message both sides.
         static void Step()
         {
-            all.RemoveAll(c => c == null);
-            var live = all.FindAll(c => c.isActiveAndEnabled);
+            all.RemoveAll(x => x == null);
+            var live = all.FindAll(x => x.isActiveAndEnabled);
+            foreach (Collider2D x in live)
+            {
+                x.c = x.transform.TransformPoint(x.offset);
+                x.h = x.HalfSize(x.Scale());
+                x.body = x.GetComponentInParent<Rigidbody2D>();
+            }
             var now = new HashSet<long>();
             var enter = new List<Collider2D>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider2D a = live[i], b = live[j];
-                    if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger || a.HasAwakeBody() || b.HasAwakeBody()))
+                    bool moving = (a.body != null && a.body.awake) || (b.body != null && b.body.awake);
+                    if (a.gameObject == b.gameObject || (a.body != null && a.body == b.body) || !(a.isTrigger || b.isTrigger || moving) || !Overlap(a, b))
                         continue;
-                    bool hit = a is CircleCollider2D ? a.Overlaps(b) : b.Overlaps(a);
-                    if (!hit)
-                        continue;
-                    long key = (long)System.Math.Min(a.GetInstanceID(), b.GetInstanceID()) << 32 | (uint)System.Math.Max(a.GetInstanceID(), b.GetInstanceID());
+                    int ia = a.GetInstanceID(), ib = b.GetInstanceID();
+                    long key = (long)System.Math.Min(ia, ib) << 32 | (uint)System.Math.Max(ia, ib);
                     now.Add(key);
                     if (!touching.Contains(key))
                     {
@@ -101,36 +110,17 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        internal override Vector2 HalfSize()
-        {
-            Vector2 s = Scale();
-            return new Vector2(size.x * s.x / 2f, size.y * s.y / 2f);
-        }
+        internal override Vector2 HalfSize(Vector2 scale) { return new Vector2(size.x * scale.x / 2f, size.y * scale.y / 2f); }
     }
 
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
 
-        internal float WorldRadius()
+        internal override Vector2 HalfSize(Vector2 scale)
         {
-            Vector2 s = Scale();
-            return radius * Mathf.Max(s.x, s.y);
-        }
-
-        internal override Vector2 HalfSize() { return new Vector2(WorldRadius(), WorldRadius()); }
-
-        internal override bool Overlaps(Collider2D o)
-        {
-            Vector2 c = Center();
-            float r = WorldRadius();
-            var circle = o as CircleCollider2D;
-            if (circle != null)
-                return (c - circle.Center()).magnitude < r + circle.WorldRadius();
-            // Circle against a box: the box's nearest point to the centre.
-            Vector2 b = o.Center(), h = o.HalfSize();
-            Vector2 near = new Vector2(Mathf.Clamp(c.x, b.x - h.x, b.x + h.x), Mathf.Clamp(c.y, b.y - h.y, b.y + h.y));
-            return (c - near).magnitude < r;
+            float r = radius * Mathf.Max(scale.x, scale.y);
+            return new Vector2(r, r);
         }
     }
 
