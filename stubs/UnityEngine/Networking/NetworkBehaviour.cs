@@ -15,10 +15,9 @@ namespace UnityEngine.Networking
 
     public class NetworkIdentity : MonoBehaviour
     {
-        public NetworkInstanceId netId;
     }
 
-    public struct NetworkInstanceId : IEquatable<NetworkInstanceId>
+    public struct NetworkInstanceId
     {
         public readonly uint Value;
 
@@ -26,11 +25,6 @@ namespace UnityEngine.Networking
         {
             Value = value;
         }
-
-        public bool Equals(NetworkInstanceId other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is NetworkInstanceId && Equals((NetworkInstanceId)obj); }
-        public override int GetHashCode() { return (int)Value; }
-        public override string ToString() { return Value.ToString(); }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
