@@ -230,7 +230,6 @@ public class UIScrollView : MonoBehaviour
     public enum Movement { Horizontal, Vertical, Unrestricted }
 
     public Movement movement = Movement.Horizontal;
-    public OnDragNotification onDragStarted;
     public OnDragNotification onDragFinished;
 
     bool mPressed, mDragStarted;
@@ -299,11 +298,7 @@ public class UIScrollView : MonoBehaviour
     public void Drag()
     {
         if (!mPressed) return;
-        if (!mDragStarted)
-        {
-            mDragStarted = true;
-            if (onDragStarted != null) onDragStarted();
-        }
+        mDragStarted = true;
         Vector3 offset = UICamera.lastWorldPosition - mLastPos;
         mLastPos = UICamera.lastWorldPosition;
         if (!canMoveHorizontally) offset.x = 0f;

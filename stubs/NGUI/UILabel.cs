@@ -72,7 +72,7 @@ public class UILabel : UIWidget
         foreach (string para in text.Split('\n'))
         {
             int chars = para.Length;
-            int perLine = maxWidth > 0f && glyph > 0f ? Mathf.Max(1, Mathf.FloorToInt(maxWidth / glyph)) : int.MaxValue;
+            int perLine = maxWidth > 0f && glyph > 0f ? Mathf.Max(1, Mathf.FloorToInt(maxWidth / glyph)) : Mathf.Max(chars, 1);
             int count = chars == 0 ? 1 : (chars + perLine - 1) / perLine;
             lines += count;
             widest = Mathf.Max(widest, Mathf.Min(chars, perLine) * glyph);

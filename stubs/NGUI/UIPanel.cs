@@ -1,6 +1,5 @@
 // Stand-in for NGUI's UIPanel and UIRoot (no rendering): the panel keeps depth, alpha and its clip region
 // (moved by clipOffset); the root scales the UI so the screen is activeHeight virtual pixels high.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIDrawCall
@@ -38,8 +37,6 @@ public class UIPanel : UIRect
         get { return mClipping; }
         set { mClipping = value; }
     }
-
-    public bool hasClipping { get { return mClipping == UIDrawCall.Clipping.SoftClip || mClipping == UIDrawCall.Clipping.TextureMask; } }
 
     // Clip rectangle in the panel's space: center x, y and size z (width), w (height), before clipOffset.
     public Vector4 baseClipRegion
@@ -79,8 +76,6 @@ public class UIPanel : UIRect
             return new Vector4(c.x, c.y, size.x * scale, size.y * scale);
         }
     }
-
-    public float width { get { return GetViewSize().x; } }
 
     public float height { get { return GetViewSize().y; } }
 
@@ -139,8 +134,6 @@ public class UIRoot : MonoBehaviour
 {
     public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles }
 
-    public static List<UIRoot> list = new List<UIRoot>();
-
     public Scaling scalingStyle = Scaling.Constrained;
     public int manualWidth = 1280;
     public int manualHeight = 720;
@@ -164,13 +157,7 @@ public class UIRoot : MonoBehaviour
         }
     }
 
-    public float pixelSizeAdjustment { get { return activeHeight / (float)Mathf.Max(Screen.height, 1); } }
-
     protected virtual void Awake() { UpdateScale(); }
-
-    protected virtual void OnEnable() { list.Add(this); }
-
-    protected virtual void OnDisable() { list.Remove(this); }
 
     protected virtual void Start() { UpdateScale(); }
 

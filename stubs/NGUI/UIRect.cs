@@ -40,10 +40,6 @@ public abstract class UIRect : MonoBehaviour
         get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; }
     }
 
-    public bool isAnchoredHorizontally { get { return leftAnchor.target != null || rightAnchor.target != null; } }
-
-    public bool isAnchoredVertically { get { return bottomAnchor.target != null || topAnchor.target != null; } }
-
     public UIRoot root { get { return NGUITools.FindInParents<UIRoot>(gameObject); } }
 
     public virtual Vector3[] GetSides(Transform relativeTo)
