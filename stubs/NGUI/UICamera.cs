@@ -17,7 +17,7 @@ public class UICamera : MonoBehaviour
     }
 
     public static List<UICamera> list = new List<UICamera>();
-    static int existing;
+    static readonly List<UICamera> all = new List<UICamera>();
 
     public static MouseOrTouch currentTouch;
     public static GameObject hoveredObject;
@@ -41,15 +41,40 @@ public class UICamera : MonoBehaviour
     }
 
     // Input goes nowhere when the scene has UI cameras and all of them are disabled.
-    public static bool acceptsInput { get { return !ignoreAllEvents && (existing == 0 || list.Count > 0); } }
+    public static bool acceptsInput
+    {
+        get
+        {
+            all.RemoveAll(c => c == null);
+            return !ignoreAllEvents && (all.Count == 0 || list.Count > 0);
+        }
+    }
 
-    void Awake() { ++existing; }
-
-    void OnDestroy() { --existing; }
+    void Awake() { all.Add(this); }
 
     void OnEnable() { list.Add(this); }
 
     void OnDisable() { list.Remove(this); }
+
+    // EngineHost.Reset starts a new world: NGUI's static state goes with the old one.
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void HookReset()
+    {
+        EngineHost.OnReset += () =>
+        {
+            list.Clear();
+            all.Clear();
+            currentTouch = null;
+            hoveredObject = null;
+            ignoreAllEvents = false;
+            lastWorldPosition = Vector3.zero;
+            UIDragDropItem.draggedItems.Clear();
+            UIDragDropRoot.root = null;
+            UIButton.current = null;
+            UIEventTrigger.current = null;
+            UIProgressBar.current = null;
+        };
+    }
 
     public static void Notify(GameObject go, string funcName, object obj)
     {
