@@ -175,6 +175,8 @@ public static class LeanTween
     static LeanTweenRunner runner;
     static int lastId;
 
+    static LeanTween() { EngineHost.OnReset += () => { tweens.Clear(); runner = null; }; } // tweens go with the world
+
     internal static void Step()
     {
         var now = tweens.ToArray();
@@ -190,9 +192,8 @@ public static class LeanTween
 
     static LTDescr Add(GameObject go, float time, Func<Func<float, float>> init)
     {
-        if (ReferenceEquals(runner, null) || runner == null)
+        if (runner == null)
         {
-            if (!ReferenceEquals(runner, null)) tweens.Clear(); // the world was reset: its tweens went with it
             var host = new GameObject("~LeanTween");
             UnityEngine.Object.DontDestroyOnLoad(host);
             runner = host.AddComponent<LeanTweenRunner>();

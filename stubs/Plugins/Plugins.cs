@@ -22,6 +22,8 @@ namespace DevToDev
     {
         public static readonly List<KeyValuePair<string, CustomEventParams>> Sent = new List<KeyValuePair<string, CustomEventParams>>();
 
+        static Analytics() { EngineHost.OnReset += Sent.Clear; }
+
         public static void CustomEvent(string eventName) { CustomEvent(eventName, null); }
 
         public static void CustomEvent(string eventName, CustomEventParams eventParams)
