@@ -170,19 +170,27 @@ public class RegularEnemy : Enemy
     public override void StartRun()
     {
         base.StartRun();
-        if (!started)
+        StartComponents();
+    }
+
+    /// <summary>The add-ons start (their timers) once, when the zombie first runs.</summary>
+    void StartComponents()
+    {
+        if (started)
         {
-            started = true;
-            foreach (EnemyComponent component in new List<EnemyComponent>(Components.Values))
-            {
-                component.StartRun();
-            }
+            return;
+        }
+        started = true;
+        foreach (EnemyComponent component in new List<EnemyComponent>(Components.Values))
+        {
+            component.StartRun();
         }
     }
 
     /// <summary>A frozen zombie (one with Ice) keeps still until UnFreeze and the next StartRun.</summary>
     public override void Run()
     {
+        StartComponents();
         Jump jump = Jump;
         if (jump != null)
         {
