@@ -29,6 +29,7 @@ public class ProductsManager
     }
 
     readonly Dictionary<string, ProductIdentity> products = new Dictionary<string, ProductIdentity>();
+    readonly List<ProductIdentity> bought = new List<ProductIdentity>();
     ProductInfo storeInfo;
     int approved;
 
@@ -47,13 +48,27 @@ public class ProductsManager
     {
         string status = product.info == null ? StatusFailed : approved > 0 ? StatusCompleted : StatusCancelled;
         if (status == StatusCompleted)
+        {
             approved--;
+            bought.Add(product);
+        }
         string transaction = status == StatusCompleted ? Guid.NewGuid().ToString("N") : string.Empty;
         ServiceCallbacks.Later(() =>
         {
             if (OnTransactionComplete != null)
                 OnTransactionComplete(status, transaction, product, false);
         });
+    }
+
+    // The store replays the purchases paid for so far, each as restored, on a later frame.
+    public void RestorePurchases()
+    {
+        foreach (var product in bought.ToArray())
+            ServiceCallbacks.Later(() =>
+            {
+                if (OnTransactionComplete != null)
+                    OnTransactionComplete(StatusCompleted, string.Empty, product, true);
+            });
     }
 
     // Test hooks: a store answers with prices, and the next purchase is paid for.
