@@ -302,8 +302,9 @@ public class RegularEnemy : Enemy
     }
 
     /// <summary>
-    /// Pushed down the tower by EnemyPushOutDistance; below the shield point it falls off: a lost
-    /// enemy for the game (FailEnemy) and a "Fall" for the quests.
+    /// Pushed down the tower by EnemyPushOutDistance. A shot pushing it (the shield turned it
+    /// away) is a failed shot for the game (FailEnemy); a bonus push is not. Below the shield
+    /// point it falls off the tower: a "Fall" for the quests.
     /// </summary>
     public override void PushOut(Weapon shell)
     {
@@ -323,6 +324,10 @@ public class RegularEnemy : Enemy
         LeanTween.moveLocalY(gameObject, transform.localPosition.y - settings.EnemyPushOutDistance, settings.EnemyPushOutTime)
                  .setEase(LeanTweenType.easeInOutQuad)
                  .setOnComplete(PushOutEnded);
+        if (shell is Shell && !(shell is ThunderboltBonus))
+        {
+            GameController.FailEnemy(this);
+        }
         base.PushOut(shell);
     }
 
@@ -333,16 +338,14 @@ public class RegularEnemy : Enemy
             Run();
             return;
         }
-        Ninja.Game game = GameController;
         if (OnPushOutFromTower != null)
         {
             OnPushOutFromTower(this);
         }
-        if (!game.NetScene)
+        if (!GameController.NetScene)
         {
             QuestController.Instance.Notify("Fall", this);
         }
-        game.FailEnemy(this);
         Push();
     }
 
