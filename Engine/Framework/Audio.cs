@@ -136,6 +136,16 @@ public class SoundObject : MonoBehaviour
     }
 }
 
+public static partial class InstancesManager
+{
+    static AudioManager audioManager;
+
+    public static AudioManager AudioManager
+    {
+        get { return audioManager ?? (audioManager = new AudioManager()); }
+    }
+}
+
 public static class AudioGroups
 {
     public const string Sounds = "Sounds";

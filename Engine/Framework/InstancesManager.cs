@@ -2,17 +2,11 @@
 public static partial class InstancesManager
 {
     static SceneLayersManager sceneLayersManager;
-    static AudioManager audioManager;
     static LocalizationManager localizationManager;
 
     public static SceneLayersManager SceneLayersManager
     {
         get { return sceneLayersManager ?? (sceneLayersManager = new SceneLayersManager()); }
-    }
-
-    public static AudioManager AudioManager
-    {
-        get { return audioManager ?? (audioManager = new AudioManager()); }
     }
 
     public static LocalizationManager LocalizationManager
