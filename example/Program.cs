@@ -1,8 +1,17 @@
-// The start: plays the engine player's part (written by issue [Q]).
+// The start: plays the engine player's part. Commands come from standard input, one a line (see GameHost);
+// the optional argument is the data folder (else NINJA_DATA_PATH, else ./PlayerData).
+using System;
+
 public static class Program
 {
     public static int Main(string[] args)
     {
+        var host = new GameHost(Console.Out);
+        host.Boot(args.Length > 0 ? args[0] : null);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            host.Run(line);
+        host.Quit();
         return 0;
     }
 }
