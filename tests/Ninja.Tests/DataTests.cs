@@ -67,4 +67,25 @@ public class DataTests
         players.Save();
         Assert.Equal(saved, File.ReadAllText(PlayersManager.SaveFile));
     }
+
+    [Fact]
+    public void SharedProgressMergeKeepsTheBetterValues()
+    {
+        FreshPlayer();
+        PlayerInfoModel info = PlayerController.Instance.PlayerInfo;
+        info.MaxScore = 120;
+        info.TutorialCompleted = true;
+        new SyncProgressAlgorithm(null).Run();
+        info.MaxScore = 90;
+        info.EloScore = 1600;
+        info.TutorialCompleted = false;
+        bool saved = false;
+        SyncProgressAlgorithm sync = new SyncProgressAlgorithm(ok => saved = ok);
+        sync.Run();
+        SharedProgress shared = Serialization.DeSerializeBSONFromData<SharedProgress>(File.ReadAllText(sync.SharedFile));
+        Assert.True(saved);
+        Assert.Equal(new[] { 120, 1600 }, new[] { info.MaxScore, info.EloScore });
+        Assert.Equal(new[] { 120, 1600 }, new[] { shared.TopScores, shared.TopNetScores });
+        Assert.True(info.TutorialCompleted && shared.TutorialCompleted);
+    }
 }
