@@ -23,9 +23,8 @@ public class GameHost
     /// <summary>A new world with the first scene in it, saving under dataPath (when given).</summary>
     public void Boot(string dataPath = null)
     {
-        // The player loads the game's scripts before the scene, so that its components can be found by name.
-        Assembly.Load(new AssemblyName("Ninja"));
         EngineHost.Reset();
+        ForgetLastWorld();
         if (dataPath != null)
             EngineHost.PersistentDataPath = dataPath;
         GameObject scene = Resources.Load<GameObject>(FirstScene);
@@ -33,6 +32,24 @@ public class GameHost
             throw new FileNotFoundException("No first scene at Resources/" + FirstScene + ".json");
         GameObject main = UnityEngine.Object.Instantiate(scene);
         main.name = scene.name;
+    }
+
+    // A new world in the same process (the tests) starts as a new process would: the data tree unread and no
+    // listeners on the game's static events (they all belonged to the objects of the last world).
+    static void ForgetLastWorld()
+    {
+        CurrentGameState.Reset();
+        foreach (Type t in typeof(CoreEngine).Assembly.GetTypes())
+        {
+            if (t.ContainsGenericParameters)
+                continue;
+            foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                FieldInfo f = t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                    f.SetValue(null, null);
+            }
+        }
     }
 
     /// <summary>Runs one command line; unknown commands and missing objects are reported on the output.</summary>
