@@ -58,15 +58,9 @@ public static partial class InstancesManager
         get { return inputManager ?? (inputManager = new InputManager()); }
     }
 
-    /// <summary>
-    /// A new start: the managers that need no save are made anew (so nothing of an earlier world is kept)
-    /// and the engine events lose their old subscribers.
-    /// </summary>
+    /// <summary>A new start: the managers that need no save are made anew.</summary>
     public static void BaseInit()
     {
-        OnUpdate = null;
-        OnPause = null;
-        OnStartQuit = null;
         WindowsManager = new WindowsManager();
         playersManager = new PlayersManager();
         levelsManager = new LevelsManager();
