@@ -108,14 +108,18 @@ public static class Extensions
 
     static readonly Dictionary<tk2dSpriteCollectionData, UIAtlas> atlases = new Dictionary<tk2dSpriteCollectionData, UIAtlas>();
 
-    /// <summary>The NGUI atlas that shows the sprites of a tk2d collection (one per collection).</summary>
+    /// <summary>The NGUI atlas that shows the sprites of a tk2d collection (one per collection): the UIAtlas the
+    /// collection's prefab carries (its sprites' sizes), else a blank one.</summary>
     public static UIAtlas UIAtlas(this tk2dSpriteCollectionData collection)
     {
         if (collection == null)
             return null;
         UIAtlas atlas;
         if (!atlases.TryGetValue(collection, out atlas) || atlas == null)
-            atlases[collection] = atlas = new GameObject(collection.name).AddComponent<UIAtlas>();
+        {
+            atlas = collection.GetComponent<UIAtlas>();
+            atlases[collection] = atlas = atlas != null ? atlas : new GameObject(collection.name).AddComponent<UIAtlas>();
+        }
         return atlas;
     }
 
