@@ -1,6 +1,7 @@
 // Stand-in for the Unity player loop: the scene roots, the frame order, message dispatch by reflection.
 // Hooks for the other stand-ins in this assembly (internal):
-//   EngineHost.PhysicsStep    called once per fixed step, before the FixedUpdate messages (2D triggers).
+//   EngineHost.PhysicsStep    called once per frame while game time runs, after the FixedUpdate messages (2D triggers,
+//                             each frame as DESIGN.md says, so unscaled movers do not pass through each other in slow motion).
 //   EngineHost.OnReset        raised by Reset(), so other stand-ins can clear their static state.
 //   EngineHost.Post(action)   runs the action at the start of the next frame (messages from "native" code).
 //   GameObject.CreateTemplate(name), GameObject.AddComponentSilently(type), GameObject.components,
@@ -71,10 +72,10 @@ namespace UnityEngine
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-6f)
             {
                 Time.BeginFixed();
-                if (PhysicsStep != null) Guard(PhysicsStep);
                 ForEachLive("FixedUpdate");
                 Time.EndFixed();
             }
+            if (PhysicsStep != null && Time.deltaTime > 0f) Guard(PhysicsStep);
             CallStarts();
             ForEachLive("Update");
             StepCoroutines(false);
