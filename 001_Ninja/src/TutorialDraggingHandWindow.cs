@@ -99,8 +99,9 @@ public class TutorialDraggingHandWindow : ViewController
         this.HandSpineWidget.AnimationState.SetAnimation(0, "normal", false);
         if (this.Options.Repeatable)
         {
-            // Waits PauseTime seconds and then starts the next tap-and-move cycle.
-            LeanTween.delayedCall(this.Options.PauseTime, new Action(this.StartMoving));
+            // Waits PauseTime seconds and then starts the next tap-and-move cycle. The wait is tied to the hand,
+            // so DeInit's cancel stops it with the window.
+            LeanTween.delayedCall(this.HandSpineWidget.gameObject, this.Options.PauseTime, new Action(this.StartMoving));
         }
     }
     public override void OnBackButton()

@@ -257,16 +257,17 @@ public class ViewController : MonoBehaviourEx
             r.ResetAndUpdateAnchors();
     }
 
-    /// <summary>Turns off the window's enabled colliders (no taps while it animates).</summary>
+    /// <summary>Turns off the enabled colliders of the window's active objects (no taps while it animates); inactive
+    /// templates keep theirs, so copies made from them during the animation can be touched.</summary>
     protected virtual void DisableColliders()
     {
-        foreach (Collider c in GetComponentsInChildren<Collider>(true))
+        foreach (Collider c in GetComponentsInChildren<Collider>())
             if (c.enabled)
             {
                 c.enabled = false;
                 disabledColliders3D.Add(c);
             }
-        foreach (Collider2D c in GetComponentsInChildren<Collider2D>(true))
+        foreach (Collider2D c in GetComponentsInChildren<Collider2D>())
             if (c.enabled)
             {
                 c.enabled = false;
