@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pools of instances per prefab. Pooled objects wait deactivated under this object; popped ones
-/// are reactivated. At most maxInstanceCount objects wait in all the pools together; more are
+/// Pools of instances per prefab. Pooled objects wait deactivated under this object; the longest
+/// waiting is popped first and reactivated. At most maxInstanceCount objects wait in all the pools together; more are
 /// destroyed when pushed.
 /// </summary>
 public class PoolManagerEx : MonoBehaviour
@@ -40,8 +40,8 @@ public class PoolManagerEx : MonoBehaviour
         T item;
         if (pool.Count > 0)
         {
-            item = (T)pool[pool.Count - 1];
-            pool.RemoveAt(pool.Count - 1);
+            item = (T)pool[0];
+            pool.RemoveAt(0);
             item.inPool = false;
             item.gameObject.SetActive(true);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the platform game service (sign-in, leaderboards): signs in a local player on a later frame and keeps the best reported scores.
+// Stand-in for the platform game service (sign-in, leaderboards): signs in a local player a second later and keeps the best reported scores.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,7 +30,7 @@ public class AchievementsManager
             IsConnected = true;
             if (OnConnected != null)
                 OnConnected(true);
-        });
+        }, 1f);
     }
 
     public string GetUserID()

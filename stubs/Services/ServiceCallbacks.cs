@@ -11,6 +11,20 @@ internal class ServiceCallbacks : MonoBehaviour
     // Runs the reply in the Update of a frame after this one; a fresh world gets a fresh runner.
     public static void Later(Action reply)
     {
+        Later(reply, 0f);
+    }
+
+    // The same, once the given seconds of unscaled time have passed too (a slower service).
+    public static void Later(Action reply, float seconds)
+    {
+        float due = Time.unscaledTime + seconds;
+        if (seconds > 0f)
+        {
+            Action wait = null;
+            wait = () => { if (Time.unscaledTime >= due) reply(); else Later(wait); };
+            Later(wait);
+            return;
+        }
         if (runner == null)
         {
             var go = new GameObject("__ServiceCallbacks__");
