@@ -34,11 +34,14 @@ public class GameHost
         main.name = scene.name;
     }
 
-    // A new world in the same process (the tests) starts as a new process would: the data tree unread and no
-    // listeners on the game's static events (they all belonged to the objects of the last world).
+    // A new world in the same process (the tests) starts as a new process would: the data tree unread, no
+    // listeners on the game's static events (they all belonged to the objects of the last world), and no lazy
+    // singleton holding the last world's data (the daily quests, the rate-me counters).
     static void ForgetLastWorld()
     {
         CurrentGameState.Reset();
+        foreach (Type t in new[] { typeof(QuestController), typeof(RateMeController) })
+            t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         foreach (Type t in typeof(CoreEngine).Assembly.GetTypes())
         {
             if (t.ContainsGenericParameters)

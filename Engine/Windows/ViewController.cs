@@ -23,7 +23,8 @@ public interface ICoverScreenWindow
 /// A window, made by WindowsManager.CreateWindow: Init (after the starter's SetupModels), Show (open sound,
 /// OnShowWindow, ShowAnimation, then OnShown raises OnWindowWasShown), and Close, which first closes the
 /// windows opened with this one as their parent, then CloseSingle: close sound, HideAnimation, then OnHidden
-/// raises OnHideWindow, DeInit(false) and OnWindowClosed, and destroys the window (OnWindowDestroyed).
+/// raises OnHideWindow, DeInit(false) and OnWindowClosed, and destroys the window (OnWindowDestroyed) once no
+/// window opened from it is open.
 /// Colliders are off while the window animates. Animations use unscaled time unless ignoreTimeScale is off.
 /// </summary>
 public class ViewController : MonoBehaviourEx
@@ -187,7 +188,11 @@ public class ViewController : MonoBehaviourEx
         if (OnWindowClosed != null)
             OnWindowClosed(this);
         Forget();
-        Destroy(gameObject);
+        // A window that windows opened from it are still open in stays, hidden, until the last of them goes.
+        if (children.Count == 0)
+            Destroy(gameObject);
+        else
+            gameObject.SetActive(false);
     }
 
     /// <summary>Removes the window at once, without its closing (its children are closed).</summary>
@@ -213,8 +218,11 @@ public class ViewController : MonoBehaviourEx
 
     void Forget()
     {
+        ViewController parent = Parent;
         if (manager != null)
             manager.Forget(this);
+        if (parent != null && parent.hidden && parent.children.Count == 0)
+            Destroy(parent.gameObject);
     }
 
     public virtual void OnBackButton()

@@ -81,6 +81,7 @@ namespace UnityEngine
             StepCoroutines(false);
             RunInvokes();
             ForEachLive("LateUpdate");
+            Render();
             StepCoroutines(true);
             RunDestroys();
             Input.EndFrame();
@@ -142,6 +143,14 @@ namespace UnityEngine
                 if (!b.started) b.CallStart();
                 if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, message);
             }
+        }
+
+        // Nothing is drawn; each enabled camera on an active object "renders", so the scripts beside it get OnPostRender.
+        static void Render()
+        {
+            foreach (Camera c in Camera.allCameras)
+                foreach (MonoBehaviour b in c.GetComponents<MonoBehaviour>())
+                    if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "OnPostRender");
         }
 
         static void StepCoroutines(bool endOfFrame)
