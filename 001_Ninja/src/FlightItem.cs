@@ -66,7 +66,8 @@ public class FlightItem : MonoBehaviourEx
         if (ShopItem != null)
             PlayerController.Instance.ApplyShopItem(ShopItem);
         else if (InvItem != null)
-            PlayerController.Instance.ApplyShopItem(InvItem.Model);
+            for (int i = 0; i < InvItem.Count; i++)
+                PlayerController.Instance.ApplyShopItem(InvItem.Model);
     }
 
     void OnDisable()
