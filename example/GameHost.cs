@@ -137,7 +137,7 @@ public class GameHost
         EngineHost.RunFrame(1f / FramesPerSecond);
     }
 
-    /// <summary>Each active label, in scene order, as: PATH = "text".</summary>
+    /// <summary>Each active label, in scene order, as: PATH = "text" (PATH as Find takes it).</summary>
     public List<string> Show()
     {
         var lines = new List<string>();
@@ -156,7 +156,7 @@ public class GameHost
         for (int i = 0; i < t.childCount; i++)
         {
             Transform c = t.GetChild(i);
-            Show(c, path + "/" + c.name, lines);
+            Show(c, path + "/" + Step(c), lines);
         }
     }
 
@@ -166,9 +166,38 @@ public class GameHost
         EngineHost.Quit();
     }
 
+    // A path step is the object's name; a later sibling of the same name is "name#2", "name#3"... (the copies
+    // of a template).
+    static string Step(Transform c)
+    {
+        int n = 1;
+        for (int i = 0; c.parent != null && c.parent.GetChild(i) != c; i++)
+            if (c.parent.GetChild(i).name == c.name)
+                n++;
+        return n == 1 ? c.name : c.name + "#" + n;
+    }
+
     GameObject Find(string path)
     {
-        GameObject go = EngineHost.Find(path);
+        string[] steps = path.Split('/');
+        GameObject go = null;
+        foreach (GameObject root in EngineHost.Roots)
+        {
+            Transform t = root.name == steps[0] ? root.transform : null;
+            for (int i = 1; i < steps.Length && t != null; i++)
+            {
+                Transform next = null;
+                for (int j = 0; j < t.childCount && next == null; j++)
+                    if (Step(t.GetChild(j)) == steps[i])
+                        next = t.GetChild(j);
+                t = next;
+            }
+            if (t != null)
+            {
+                go = t.gameObject;
+                break;
+            }
+        }
         if (go == null)
             output.WriteLine("no object " + path);
         return go;
