@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// The progress jobs run from the start: daily missions, achievements, sharing, settings, the cloud save merge.
+public class ProgressJobsTests
+{
+    const string Menu = "Level/UIRoot/MainMenuWindow/";
+    const string Taps = "Level/UIRoot/GameInterfaceWindow/Taps/";
+    const string NewTop = "Level/UIRoot/NewTopValueWindow";
+
+    static PlayerInfoModel Player { get { return PlayerController.Instance.PlayerInfo; } }
+
+    // Boots a save with the tutorial done (plus the given nodes and generic data) into the main menu.
+    static GameHost Boot(JObject nodes = null, JObject generic = null, Action<string> beforeBoot = null)
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ninja-progress-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        EngineHost.PersistentDataPath = data;
+        nodes = nodes ?? new JObject();
+        JObject info = (JObject)(nodes[PlayerController.PlayerInfoPath] ?? (nodes[PlayerController.PlayerInfoPath] = new JObject()));
+        info["TutorialCompleted"] = true;
+        var save = new JObject { ["Nodes"] = nodes };
+        if (generic != null)
+            save["Generic"] = new JObject { ["data"] = generic };
+        File.WriteAllText(PlayersManager.SaveFile, save.ToString());
+        if (beforeBoot != null)
+            beforeBoot(data);
+        var host = new GameHost(TextWriter.Null);
+        host.Boot(data);
+        host.Wait(5);
+        return host;
+    }
+
+    static string Text(string path)
+    {
+        return EngineHost.Find(path).GetComponent<UILabel>().text;
+    }
+
+    // Shoots once, lets the zombies end the round, and taps the results away back to the main menu.
+    static void LoseARound(GameHost host)
+    {
+        host.Tap(Menu + "StartNewGameButton");
+        host.Wait(1);
+        host.Tap(Taps + "Left");
+        for (int i = 0; i < 60 && EngineHost.Find(NewTop) == null; i++)
+            host.Wait(1);
+        for (int i = 0; i < 5 && EngineHost.Find(NewTop) != null; i++)
+        {
+            host.Tap(NewTop);
+            host.Wait(1);
+        }
+        host.Wait(1);
+    }
+
+    [Fact]
+    public void DailyMissionsCountTheRoundPayWhenTappedAndANewOneComesAfterTheInterval()
+    {
+        var nodes = new JObject { ["Quests.Shoot50"] = new JObject { ["currentNumber"] = 49 }, ["Quests.Fail3"] = new JObject { ["currentNumber"] = 2 } };
+        var day = new JObject { ["$type"] = "CurrentDayQuestData", ["CurrentQuestIDs"] = new JArray("Shoot50", "Fail3"), ["DateStarted"] = DateTime.Now.AddHours(-7) };
+        GameHost host = Boot(nodes, new JObject { ["CurrentDayQuestData"] = day });
+        Assert.Equal("3", Text(Menu + "DailyMissions/MainMenu/Num"));
+
+        LoseARound(host);
+        QuestModel shoot = QuestController.Instance.CurrentQuests[0];
+        Assert.Equal("Shoot50", shoot.Name);
+        Assert.True(shoot.IsDone());
+        Assert.True(QuestController.Instance.CurrentQuests[1].IsDone());
+
+        host.Tap(Menu + "DailyMissions/MainMenu");
+        host.Wait(2);
+        Assert.Equal("+10", Text(Menu + "DailyMissions/Missions/Table/LineTemplate(Clone)/Reward"));
+        int gold = Player.Gold;
+        Assert.True(host.Tap(Menu + "DailyMissions/Missions/Table/LineTemplate(Clone)"));
+        host.Wait(3);
+        Assert.InRange(Player.Gold - gold, 10, 20);
+        Assert.DoesNotContain(shoot, QuestController.Instance.CurrentQuests);
+        Assert.Equal("2", Text(Menu + "DailyMissions/MainMenu/Num"));
+        Assert.Equal("Next challenge in 6h", Text(Menu + "DailyMissions/Missions/Time"));
+    }
+}
