@@ -79,7 +79,16 @@ public class TutorialTarget03_StartGame : TutorialTarget {
 
         QuestController.Instance.Notify("Complete1Game", this);
 
-        gameController.MainMenuView.OnWindowWasShown += OnMainMenuShown;
+        gameController.OnShowMainMenuWindow += OnMainMenuOpened;
+    }
+
+    /// <summary>
+    /// The menu after the game is a new window, so its mission roll is the one to open.
+    /// </summary>
+    void OnMainMenuOpened(MainMenuView mainMenuView) {
+        gameController.OnShowMainMenuWindow -= OnMainMenuOpened;
+        dailyMissions = mainMenuView.dailyMissions;
+        mainMenuView.OnWindowWasShown += OnMainMenuShown;
     }
 
     /// <summary>
@@ -140,6 +149,7 @@ public class TutorialTarget03_StartGame : TutorialTarget {
     public override void Finish(TutorialStageModel stage, bool cheatUsed = false) {
         gameController.OnStart -= OnGameStart;
         gameController.OnGameEnd -= OnGameEnd;
+        gameController.OnShowMainMenuWindow -= OnMainMenuOpened;
 
         if (tutorialArrowWindow != null) {
             tutorialArrowWindow.OnMissclick -= ShowMessage;
