@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab client SDK (the game's server): players, statistics and leaderboards kept in memory, title data read from PlayFabTitleData.json beside the program; replies come on a later frame.
+// Stand-in for the PlayFab client SDK (the game's server): players, statistics and leaderboards kept in memory, title data read from PlayFabTitleData.json beside the program; replies come on a later frame; an offline device gets errors.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,8 @@ namespace PlayFab
         Unknown,
         AccountNotFound,
         NotAuthenticated,
-        InvalidParams
+        InvalidParams,
+        ServiceUnavailable
     }
 
     public class PlayFabError
@@ -48,6 +49,8 @@ namespace PlayFab
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
+            if (!Reachable(errorCallback))
+                return;
             Player p;
             string device = request.AndroidDeviceId ?? string.Empty;
             if (!byDevice.TryGetValue(device, out p) && request.CreateAccount == true)
@@ -138,9 +141,20 @@ namespace PlayFab
 
         static bool LoggedIn(Action<PlayFabError> errorCallback)
         {
+            if (!Reachable(errorCallback))
+                return false;
             if (current == null)
                 Fail(errorCallback, 401, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
             return current != null;
+        }
+
+        // A device with no network (Application.internetReachability) reaches no server.
+        static bool Reachable(Action<PlayFabError> errorCallback)
+        {
+            if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable)
+                return true;
+            Fail(errorCallback, 0, PlayFabErrorCode.ServiceUnavailable, "Cannot reach the server");
+            return false;
         }
 
         static void Reply<T>(Action<T> callback, T result)
