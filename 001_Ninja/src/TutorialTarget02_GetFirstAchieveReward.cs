@@ -111,7 +111,7 @@ public class TutorialTarget02_GetFirstAchieveReward : TutorialTarget {
         InputHelper.SwitchOFF();
         dailyMissions.OnCloseAnimationComplete += OnCloseAnimationComplete_StartNext;
 
-        base.Finish(stage);
+        base.Finish(stage, cheatUsed);
     }
 
     void OnCloseAnimationComplete_StartNext() {
