@@ -80,4 +80,39 @@ public class ProgressJobsTests
         Assert.Equal("2", Text(Menu + "DailyMissions/MainMenu/Num"));
         Assert.Equal("Next challenge in 6h", Text(Menu + "DailyMissions/Missions/Time"));
     }
+
+    static int Achieved(string name)
+    {
+        int value = -1;
+        AchievementsController.Instance.DoForAchieve<AchieveCounterData>(name, d => value = d.GetValue());
+        return value;
+    }
+
+    // Plays a round tapping left and right by turns for a while, then lets the zombies end it.
+    static void PlayARound(GameHost host)
+    {
+        host.Tap(Menu + "StartNewGameButton");
+        host.Wait(1);
+        for (int i = 0; i < 60 && EngineHost.Find(NewTop) == null; i++)
+        {
+            host.Tap(Taps + (i % 2 == 0 ? "Left" : "Right"));
+            host.Wait(0.5f);
+        }
+        for (int i = 0; i < 60 && EngineHost.Find(NewTop) == null; i++)
+            host.Wait(1);
+    }
+
+    [Fact]
+    public void AchievementsCountTheRoundAndTheGameServiceConnects()
+    {
+        GameHost host = Boot(new JObject { [PlayerController.PlayerInfoPath] = new JObject { ["Name"] = "Nobody" } });
+        Assert.True(InstancesManager.AchievementsManager.IsConnected);
+        Assert.Equal("Player", Player.Name);
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, InstancesManager.Settings.GetUniqueUserID());
+
+        PlayARound(host);
+        Assert.InRange(Achieved("Shoot"), 30, 60);
+        Assert.InRange(Achieved("ShootFail"), 1, Achieved("Shoot") - 1);
+        Assert.Equal(1, Achieved("Fail"));
+    }
 }
