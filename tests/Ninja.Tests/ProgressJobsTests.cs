@@ -115,4 +115,32 @@ public class ProgressJobsTests
         Assert.InRange(Achieved("ShootFail"), 1, Achieved("Shoot") - 1);
         Assert.Equal(1, Achieved("Fail"));
     }
+
+    [Fact]
+    public void ANewSkinIsSharedThroughTheAndroidShareCall()
+    {
+        const string Skins = "Level/UIRoot/ChooseSkinWindow/", Sharing = "Level/UIRoot/SharingWindow/Window/";
+        GameHost host = Boot(new JObject { [PlayerController.PlayerInfoPath] = new JObject { ["currency"] = new JObject { ["currency"] = 1500 } } });
+        AndroidDevice.Calls.Clear();
+        host.Tap(Menu + "ChooseSkinButton");
+        host.Wait(2);
+        host.Tap(Skins + "SkinShopPanel/ItemsScroll/Grid/ronin");
+        host.Wait(2);
+        Assert.True(host.Tap(Skins + "SkinInfo/BuyButton"));
+        host.Wait(2);
+        Assert.Equal(1, Achieved("UnlockHero"));
+
+        // The screenshot is taken under the game board, which shows again when the skin window closes.
+        Assert.True(host.Tap(Skins + "ShareButton"));
+        host.Tap(Skins + "BackButton");
+        host.Wait(2);
+        string picture = Path.Combine(Application.persistentDataPath, "NewSkinScreenshot.png");
+        Assert.True(File.Exists(picture));
+        Assert.True(host.Tap(Sharing + "ShareButton"));
+        Assert.Contains(AndroidDevice.Calls, c => c.StartsWith("NativeAPI.ShareImage(" + picture + ", My new ninja!, #"));
+        Assert.True(EngineHost.Find(Sharing + "Tap").activeInHierarchy);
+        host.Tap(Sharing + "CloseButton");
+        host.Wait(1);
+        Assert.Null(NewSkinScreenshotInfo.Instance);
+    }
 }
