@@ -143,4 +143,52 @@ public class ProgressJobsTests
         host.Wait(1);
         Assert.Null(NewSkinScreenshotInfo.Instance);
     }
+
+    [Fact]
+    public void SettingsSwitchSoundMusicAndAutoSaveAndRestorePurchases()
+    {
+        const string Settings = "Level/UIRoot/SettingsWindow/";
+        var restored = new System.Collections.Generic.List<string>();
+        Action<string, string, ProductsManager.ProductIdentity, bool> onRestored = (status, id, product, again) => { if (again) restored.Add(product.SKU); };
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        ProductsManager.OnTransactionComplete += onRestored;
+        try
+        {
+            GameHost host = Boot();
+            ProductsManager store = InstancesManager.ProductsManager;
+            store.LoadStore(1.99m, "$");
+            store.ApproveNextPurchase();
+            store.Buy(store.GetProduct("ronin"));
+            host.Wait(1);
+
+            host.Tap(Menu + "SettingsButton");
+            host.Wait(1);
+            Assert.False(InstancesManager.SceneLayersManager.SceneCamera.gameObject.activeSelf);
+            Assert.True(host.Tap(Settings + "SoundButton"));
+            Assert.True(host.Tap(Settings + "MusicButton"));
+            Assert.False(OptionsData.Instance.SoundEnabled);
+            Assert.True(EngineHost.Find(Settings + "SoundButton/Off").activeSelf);
+            Assert.True(InstancesManager.AudioManager.CurrentPlayList.CurPlaying.Reference.mute);
+            Assert.True(host.Tap(Settings + "SaveButton"));
+            Assert.False(Player.AutoSave);
+            Assert.True(EngineHost.Find(Settings + "SaveButton/Off").activeSelf);
+            Assert.True(host.Tap(Settings + "TopListButton"));
+            Assert.True(host.Tap(Settings + "RestorePurchaseButton"));
+            host.Wait(1);
+            Assert.Equal(new[] { "ronin" }, restored);
+            host.Tap(Settings + "CloseButton");
+            host.Wait(1);
+            Assert.True(InstancesManager.SceneLayersManager.SceneCamera.gameObject.activeSelf);
+
+            host.Quit();
+            JObject save = JObject.Parse(File.ReadAllText(PlayersManager.SaveFile));
+            Assert.False((bool)save["Options"]["MusicEnabled"]);
+            Assert.False((bool)save["Nodes"][PlayerController.PlayerInfoPath]["AutoSave"]);
+        }
+        finally
+        {
+            ProductsManager.OnTransactionComplete -= onRestored;
+            Application.platform = RuntimePlatform.Android;
+        }
+    }
 }
