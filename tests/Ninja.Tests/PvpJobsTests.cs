@@ -1,0 +1,209 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
+using UnityEngine;
+using Xunit;
+
+// The PvP jobs (lobby, a round against a bot, leagues, boards, a failed login), played through GameHost.
+// Each data folder is a new device, so each test is a new player on the one PlayFab stand-in of the process.
+public class PvpJobsTests
+{
+    const string Root = "Level/UIRoot/", Menu = Root + "MainMenuWindow/", Lobby = Root + "LobbyWindow/";
+    const string Chest = Root + "LobbyChestPopup/", Board = Lobby + "Data/GlobalBoard/", League = Lobby + "Data/LeagueBoard/";
+
+    readonly GameHost host = new GameHost(new StringWriter());
+
+    static PlayerInfoModel Info { get { return PlayerController.Instance.PlayerInfo; } }
+
+    // A save past the tutorial at level 4 (PvP opens at 3) with these PlayerInfo members; boots into the main menu.
+    void Boot(string info = "", bool offline = false)
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ninja-pvp-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        EngineHost.PersistentDataPath = data;
+        var player = JObject.Parse("{ 'TutorialCompleted': true, 'experience': 1000, 'currency': { 'currency': 100 }" + info + " }");
+        File.WriteAllText(PlayersManager.SaveFile, new JObject { ["Nodes"] = new JObject { [PlayerController.PlayerInfoPath] = player } }.ToString());
+        host.Boot(data);
+        if (offline)
+            Application.internetReachability = NetworkReachability.NotReachable;
+        host.Wait(4);
+    }
+
+    void OpenLobby()
+    {
+        Assert.True(host.Tap(Menu + "PvpButton"));
+        host.Wait(3);
+    }
+
+    string Text(string path)
+    {
+        string line = host.Show().FirstOrDefault(l => l.StartsWith(path + " = "));
+        return line == null ? null : line.Substring(path.Length + 4).Trim('"');
+    }
+
+    static bool IsOpen(string window)
+    {
+        GameObject go = EngineHost.Find(Root + window);
+        return go != null && go.activeInHierarchy;
+    }
+
+    void WaitFor(string window, float seconds)
+    {
+        for (float t = 0; t < seconds && !IsOpen(window); t += 0.5f)
+            host.Wait(0.5f);
+        Assert.True(IsOpen(window), window + " did not open");
+    }
+
+    static Rect LocalCamera { get { return Ninja.Game.StandaloneInstance.SceneLayer.mainCamera.GetComponent<tk2dCamera>().CameraSettings.rect; } }
+
+    [Fact]
+    public void LobbyOpensAfterLoginOnceTheLevelUnlocksPvp()
+    {
+        Boot();
+        Assert.True(PlayfabController.Instance.IsOnline);
+        OpenLobby();
+        Assert.True(IsOpen("LobbyWindow"));
+        Assert.False(IsOpen("MainMenuWindow"));
+        Assert.Equal("Bronze league #3", Text(Lobby + "WeeklyChest/League"));
+        Assert.Equal("1500", Text(Board + "PlayerLine/Elo"));
+    }
+
+    [Fact]
+    public void BotRoundLostByAnIdlePlayerCostsEloAndReturnsToTheLobby()
+    {
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        try
+        {
+            PlayBotRound();
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        Assert.Empty(faults);
+    }
+
+    void PlayBotRound()
+    {
+        Boot();
+        OpenLobby();
+        Assert.True(host.Tap(Lobby + "BotGameButton"));
+        host.Wait(1);
+        Assert.Contains(Text(Root + "NetGameInterfaceWindow/Info/EnemyInfo/Name"), new[] { "Kenji", "Hana" });
+        Assert.Equal(0.88f, LocalCamera.width, 3);
+
+        WaitFor("NetGameEnd", 30);
+        Assert.Equal("Defeat", Text(Root + "NetGameEnd/Loose/Title"));
+        Assert.InRange(Info.EloScore, 1480, 1490);
+        Assert.Equal((Info.EloScore - 1500).ToString(), Text(Root + "NetGameEnd/Elo/IncrementLoose"));
+        Assert.True(Info.PvpSeasonPlayed);
+        Assert.True(Info.NextWeeklyChestDate > DateTime.UtcNow);
+
+        host.Wait(2.1f);
+        Assert.True(host.Tap(Root + "NetGameEnd/CloseButton"));
+        host.Wait(2);
+        Assert.True(IsOpen("LobbyWindow"));
+        Assert.Equal(1f, LocalCamera.width);
+        Assert.False(EngineHost.Find("Level/NetGame").activeSelf);
+        Assert.Equal(Info.EloScore.ToString(), Text(Board + "PlayerLine/Elo"));
+    }
+
+    [Fact]
+    public void WeeklyChestAtTheWeeksEndPaysGoldAndPrizesAndStartsANewSeason()
+    {
+        Boot(", 'eloScore': 1750, 'pvpSeasonPlayed': true, 'NextWeeklyChestDate': '2020-01-01T00:00:00Z'," +
+             " 'Reward': { 'gold': 150, 'prizes': [ { 'ItemName': 'Items.Chests.Rare', 'Count': 1 } ] }");
+        OpenLobby();
+        Assert.True(IsOpen("LobbyChestPopup"));
+        Assert.Equal("Bronze league #1 weekly chest", Text(Chest + "League"));
+        Assert.True(host.Tap(Chest + "OpenButton"));
+        host.Wait(2);
+        int gold = int.Parse(Text(Chest + "Prizes/PrizeTemplate(Clone)#2/Gold"));
+        Assert.True(gold >= 150);
+        Assert.True(host.Tap(Chest + "GetButton"));
+        host.Wait(2);
+
+        Assert.False(IsOpen("LobbyChestPopup"));
+        Assert.Equal(100 + gold, Info.Gold);
+        Assert.Contains(PlayerController.Instance.Inventory.Chests, c => c.ItemName == "Items.Chests.Rare");
+        Assert.Equal(1550, Info.EloScore);
+        Assert.False(Info.PvpSeasonPlayed);
+        Assert.Equal(PlayerInfoModel.NullDateTime, Info.NextWeeklyChestDate);
+        Assert.Equal(0, Info.Reward.Gold);
+        Assert.True(IsOpen("LobbyWindow/WeeklyChest"));
+    }
+
+    [Fact]
+    public void EloCrossingLeagueStepsPaysEachStepOnceAndPrizesOnLeavingALeague()
+    {
+        Boot(", 'eloScore': 1590");
+        Info.EloScore = 1610;
+        Assert.Equal(50, Info.Reward.Gold);
+        Info.EloScore = 1590;
+        Info.EloScore = 1610;
+        Assert.Equal(50, Info.Reward.Gold);
+        Info.EloScore = 1720;
+        Info.EloScore = 1810;
+        Assert.Equal(50 + 100 + 150, Info.Reward.Gold);
+        Assert.Equal("Items.Chests.Simple", Info.Reward.prizes.Single().ItemName);
+    }
+
+    [Fact]
+    public void LobbyBoardsListTheServersPlayersWithThePlayersOwnRow()
+    {
+        for (int i = 1; i <= 12; i++)
+        {
+            PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
+            PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
+                .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
+        }
+        Boot();
+        OpenLobby();
+        Assert.Equal("1", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Pos"));
+        Assert.Equal("5012", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Elo"));
+        Assert.True(int.Parse(Text(Board + "PlayerLine/Pos")) > 12);
+        Assert.Equal("1500", Text(Board + "PlayerLine/Elo"));
+
+        Assert.True(host.Tap(Lobby + "Data/Tabs/LeagueTab"));
+        host.Wait(2);
+        Assert.True(IsOpen("LobbyWindow/Data/LeagueBoard"));
+        Assert.Equal("5012", Text(League + "Scroll/Grid/LineTemplate(Clone)/Elo"));
+        Assert.True(int.Parse(Text(League + "PlayerLine/Pos")) > 12);
+
+        Assert.True(host.Tap(Lobby + "BackButton"));
+        host.Wait(2);
+        Assert.True(host.Tap(Menu + "LeaderboardButton"));
+    }
+
+    [Fact]
+    public void OfflineLoginFailsWithTheErrorAndFailNetworkWindows()
+    {
+        try
+        {
+            Boot(offline: true);
+            Assert.False(PlayfabController.Instance.IsOnline);
+            Assert.True(host.Tap(Menu + "StartNewGameButton"));
+            WaitFor("NewTopValueWindow", 30);
+            host.Tap(Root + "NewTopValueWindow");
+            host.Wait(1);
+            host.Tap(Root + "NewTopValueWindow");
+            WaitFor("MainMenuWindow", 5);
+
+            Assert.True(host.Tap(Menu + "PvpButton"));
+            host.Wait(1.5f);
+            Assert.True(IsOpen("ErrorWindow"));
+            Assert.True(IsOpen("FailNetwork"));
+            Assert.False(IsOpen("LoadingWindow"));
+            Assert.False(IsOpen("LobbyWindow"));
+            Assert.Equal("Network connection lost", Text(Root + "FailNetwork/Message"));
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+    }
+}
