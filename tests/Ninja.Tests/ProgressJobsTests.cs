@@ -191,4 +191,25 @@ public class ProgressJobsTests
             Application.platform = RuntimePlatform.Android;
         }
     }
+
+    [Fact]
+    public void TheCloudSaveMergesWhenTheGameServiceConnects()
+    {
+        string shared = null;
+        var info = new JObject { ["MaxScore"] = 100, ["eloScore"] = 1600 };
+        Boot(new JObject { [PlayerController.PlayerInfoPath] = info }, null, data =>
+        {
+            // Another device left a better best score and a worse rating in the shared copy.
+            shared = new SyncProgressAlgorithm(null).SharedFile;
+            Directory.CreateDirectory(Path.GetDirectoryName(shared));
+            File.WriteAllText(shared, Serialization.SerializeBSONToData(new SharedProgress { TopScores = 500, TopNetScores = 1400, TutorialCompleted = true }));
+        });
+
+        Assert.Equal(500, Player.MaxScore);
+        Assert.Equal(1600, Player.EloScore);
+        SharedProgress merged = Serialization.DeSerializeBSONFromData<SharedProgress>(File.ReadAllText(shared));
+        Assert.Equal(500, merged.TopScores);
+        Assert.Equal(1600, merged.TopNetScores);
+        Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(PlayersManager.SaveFile))["Nodes"][PlayerController.PlayerInfoPath]["MaxScore"]);
+    }
 }
