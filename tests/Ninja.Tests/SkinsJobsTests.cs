@@ -14,20 +14,27 @@ public class SkinsJobsTests
     const string Slot = Window + "/SkinInfo/BonusSlots/Grid/BonusSlotTemplate(Clone)";
     const string Parts = "Level/UIRoot/ChooseSkinModificationsWindow";
 
-    // Boots a save holding the skins, skills and default-skin parts named, 5000 gold and 100 crystals, and
-    // opens the skin window from the main menu.
-    static GameHost OpenSkinWindow(string skins, string skills = "", string parts = "")
+    // Boots into the main menu a save holding the skins, skills and default-skin parts named, 5000 gold, 100
+    // crystals and the given PlayerInfo fields.
+    static GameHost Boot(string skins, string skills = "", string parts = "", string player = "")
     {
         string data = Path.Combine(Path.GetTempPath(), "ninja-skins-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         Func<string, string, string> items = (group, names) => string.Join(",", names.Split(' ', StringSplitOptions.RemoveEmptyEntries)
             .Select(n => "{" + (group == "Bonuses" ? "'$type':'BonusInventoryItem','Value':1," : "") + "'ItemName':'Items." + group + "." + n + "','Count':1}"));
-        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true,'currency':{'currency':5000},'crystals':100},"
+        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true,'currency':{'currency':5000},'crystals':100" + player + "},"
             + "'Inventory.Inventory':{'InventoryItems':{'Skin':[" + items("Skins", skins) + "],'Bonus':[" + items("Bonuses", skills)
             + "],'SkinModification':[" + items("SkinModification.default", parts) + "]}}}}");
         var host = new GameHost(TextWriter.Null);
         host.Boot(data);
         host.Wait(5);
+        return host;
+    }
+
+    // The same, with the skin window opened from the main menu.
+    static GameHost OpenSkinWindow(string skins, string skills = "", string parts = "")
+    {
+        GameHost host = Boot(skins, skills, parts);
         Assert.True(host.Tap("Level/UIRoot/MainMenuWindow/ChooseSkinButton"));
         host.Wait(2);
         return host;
@@ -77,6 +84,32 @@ public class SkinsJobsTests
         Assert.Equal(4000, Player.Gold);
         Assert.Equal("ronin", Player.CurrentSkinID);
         Assert.Contains(Window + "/SkinShopPanel/Count = \"2 / 3\"", host.Show());
+    }
+
+    [Fact]
+    public void TheLevelUpToASkinsLevelGivesTheSkin()
+    {
+        GameHost host = Boot("default", "", "", ",'experience':299");
+        Ninja.Game game = Ninja.Game.StandaloneInstance;
+        Assert.True(host.Tap("Level/UIRoot/MainMenuWindow/StartNewGameButton"));
+        for (int i = 0; i < 3000 && game.ScoreCalculate.Score < 10; i++)
+        {
+            Enemy e = game.enemyGenerator.Enemies.Find(x => x is RegularEnemy && x.State == EnemyState.Running && ((RegularEnemy)x).IsOverDeathPoint);
+            if (e != null && game.gun.Shells.Count == 0)
+                host.Tap("Level/UIRoot/GameInterfaceWindow/Taps/" + (e.transform.position.x < 0 ? "Left" : "Right"));
+            else
+                host.Wait(0.05f);
+        }
+        host.Tap("Level/UIRoot/GameInterfaceWindow/Top/SeppukuButton");
+        host.Wait(8);
+        host.Tap("Level/UIRoot/NewTopValueWindow");
+        host.Tap("Level/UIRoot/NewTopValueWindow");
+        host.Wait(3);
+        Assert.Equal(3, Player.Level);
+        Assert.False(PlayerController.Instance.Inventory.IsSkinOpened("samurai"));
+        Assert.True(host.Tap("Level/UIRoot/GetNewLevelWindow/GetButton"));
+        host.Wait(1);
+        Assert.True(PlayerController.Instance.Inventory.IsSkinOpened("samurai"));
     }
 
     [Fact]
