@@ -371,8 +371,8 @@ public class PlayerController
     #region Skins
     /// <summary>
     /// Switches a skin part on or off. Switching a part on takes off the parts worn in its place; switching
-    /// it off (or switching on the skin's default part of that place) takes it off. Returns the full paths
-    /// of the parts taken off.
+    /// it off (or switching on the skin's default part of that place) takes it off. The skin's views repaint
+    /// (OnSkinChanged). Returns the full paths of the parts taken off.
     /// </summary>
     public List<string> OnOffSkinModification(SkinData data, SkinModificationModel model)
     {
@@ -390,6 +390,7 @@ public class PlayerController
             if (!data.UsedSkinModificationsHistory.Contains(path))
                 data.UsedSkinModificationsHistory.Add(path);
         }
+        PlayerInfo.FireOnSkinChangedEvent();
         return displaced;
     }
     #endregion

@@ -124,6 +124,7 @@ public class SkinsJobsTests
         host.Wait(1);
         Assert.Equal(new[] { "Items.SkinModification.default.head_red" }, DefaultSkin.UsedSkinModifications);
         Assert.False(EngineHost.Find(grid + "head_red").activeSelf);
+        Assert.Equal("head_red", EngineHost.Find(Parts + "/SkinImage").GetComponent<UISpineWidget>().Skeleton.FindSlot("head_bone_slot").AttachmentName);
 
         host.Tap(grid + "head_mask");
         host.Wait(1);
