@@ -132,6 +132,7 @@ public class SkinsJobsTests
         host.Wait(1);
         Assert.Equal(new[] { "Items.SkinModification.default.head_mask" }, DefaultSkin.UsedSkinModifications);
         Assert.True(EngineHost.Find(grid + "head_red").activeSelf);
+        Assert.Equal("head_mask", Ninja.Game.StandaloneInstance.gun.HeroSkiner.skinObject.GetComponentInChildren<Spine.Unity.SkeletonAnimation>(true).Skeleton.FindSlot("head_bone_slot").AttachmentName);
 
         host.Tap(grid + "head_default");
         host.Wait(1);
