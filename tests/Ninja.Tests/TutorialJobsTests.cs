@@ -222,6 +222,7 @@ public class TutorialJobsTests
             if (round == 1)
             {
                 Fight(60, () => Arrow() == "Do not let the tower sink below this line", true);
+                Assert.Equal("Do not let the tower sink below this line", Arrow());
                 Assert.True(Ninja.Game.StandaloneInstance.tower.IsFalling);
             }
             LoseTheRound();
