@@ -280,4 +280,31 @@ public class RoundJobsTests
         Assert.True(G.WavesController.CurrentWave > 3);
         Assert.Equal(0, G.gun.TotalShots);
     }
+
+    [Fact]
+    public void FistBossTakesALeftShotWhileItsEyeIsOpen()
+    {
+        Boot();
+        Play();
+        for (int i = 0; i < 40 && !G.WavesController.GetCurWaveInfo<WavesSettingsModel.WaveNinjaInfo>().IsBossLevel(); i++)
+            Kill(1);
+        FistBoss boss = null;
+        float eyeOpened = -1;
+        for (int i = 0; i < 600 && !G.IsGameEnded && (boss == null || boss.HP == 3); i++)
+        {
+            boss = boss ?? G.enemyGenerator.Enemies.Find(e => e is FistBoss) as FistBoss;
+            bool eye = boss != null && boss.eye.color.a >= 1;
+            eyeOpened = eye ? (eyeOpened < 0 ? Time.time : eyeOpened) : -1;
+            // Zombies higher than the boss are met first: shoot those down, and aim at the boss when none is on the left.
+            Enemy z = boss == null ? null : G.enemyGenerator.Enemies.Find(e => e is RegularEnemy && e.transform.position.y > boss.transform.position.y - 150
+                && (e.transform.position.x < 0 || e.transform.position.y > boss.transform.position.y + 60));
+            // In the open pose the left hand is down; the eye stays open 2 s.
+            bool aim = z == null && eye && Time.time - eyeOpened < 1 && boss.skeleton.AnimationName == "Open" && boss.State == EnemyState.Running && boss.IsTransformOverTowerShieldPoint;
+            if (G.gun.Shells.Count == 0 && (aim || z != null && z.State == EnemyState.Running && ((RegularEnemy)z).IsOverDeathPoint))
+                Tap("GameInterfaceWindow/Taps/" + (aim || z.transform.position.x < 0 ? "Left" : "Right"));
+            else
+                host.Wait(0.05f);
+        }
+        Assert.Equal(2f, boss.HP);
+    }
 }
