@@ -54,10 +54,9 @@ public class RoundJobsTests
     }
 
     // Aims as a player does: taps the side of a zombie that has climbed past the death point (its shield gone).
-    void Kill(int kills)
+    void KillUntil(Func<bool> done)
     {
-        int goal = Scores.KillsCount + kills;
-        for (int i = 0; i < 3000 && Scores.KillsCount < goal && !G.IsGameEnded; i++)
+        for (int i = 0; i < 3000 && !done() && !G.IsGameEnded; i++)
         {
             Enemy e = G.enemyGenerator.Enemies.Find(x => x is RegularEnemy && x.State == EnemyState.Running && ((RegularEnemy)x).IsOverDeathPoint);
             if (e != null && G.gun.Shells.Count == 0)
@@ -65,7 +64,28 @@ public class RoundJobsTests
             else
                 host.Wait(0.05f);
         }
+    }
+
+    void Kill(int kills)
+    {
+        int goal = Scores.KillsCount + kills;
+        KillUntil(() => Scores.KillsCount >= goal);
         Assert.True(Scores.KillsCount >= goal, "kills: " + Scores.KillsCount + " of " + goal);
+    }
+
+    // The default skin with the skill in its slot.
+    static void Equip(string skill)
+    {
+        SkinData skin = CurrentGameState.Instance.GetModel<SkinModel>("Items.Skins.default").GetData();
+        skin.Bonuses[0] = new BonusInventoryItem(CurrentGameState.Instance.GetModel<BonusItemModel>("Items.Bonuses." + skill), 1);
+    }
+
+    // Waits until the highest zombie (the one a shot down the middle meets first) is a plain one past the death point.
+    void WaitForPlainZombieOnTop()
+    {
+        Func<RegularEnemy> top = () => G.enemyGenerator.Enemies.FindAll(e => e.State != EnemyState.Blowing)
+            .OrderByDescending(e => e.transform.position.y).FirstOrDefault() as RegularEnemy;
+        WaitFor(() => top() != null && top().State == EnemyState.Running && top().IsOverDeathPoint && top().Components.Count == 1, 10);
     }
 
     // The menu's Play; the round's interface is touchable once its show animation is over.
@@ -244,18 +264,14 @@ public class RoundJobsTests
     public void EquippedFireballChargesByKillsAndKillsWhenTapped()
     {
         Boot();
-        SkinData skin = CurrentGameState.Instance.GetModel<SkinModel>("Items.Skins.default").GetData();
-        skin.Bonuses[0] = new BonusInventoryItem(CurrentGameState.Instance.GetModel<BonusItemModel>("Items.Bonuses.FireBall"), 1);
+        Equip("FireBall");
         Play();
         Assert.True(Open("GameInterfaceWindow/Bonuses/FireBall"));
         Assert.False(Open("GameInterfaceWindow/Bonuses/IceBall"));
         Assert.False(Open("GameInterfaceWindow/Bonuses/Thunderbolt"));
         Assert.False(Tap("GameInterfaceWindow/Bonuses/FireBall"));
         Kill(10);
-        // The fireball meets the highest zombie first: wait until that one is a plain zombie past the death point.
-        Func<RegularEnemy> top = () => G.enemyGenerator.Enemies.FindAll(e => e.State != EnemyState.Blowing)
-            .OrderByDescending(e => e.transform.position.y).FirstOrDefault() as RegularEnemy;
-        WaitFor(() => top() != null && top().State == EnemyState.Running && top().IsOverDeathPoint && top().Components.Count == 1, 10);
+        WaitForPlainZombieOnTop();
         int kills = Scores.KillsCount, shots = G.gun.TotalShots;
         Assert.True(Tap("GameInterfaceWindow/Bonuses/FireBall"));
         WaitFor(() => Scores.KillsCount > kills, 2);
@@ -306,5 +322,36 @@ public class RoundJobsTests
                 host.Wait(0.05f);
         }
         Assert.Equal(2f, boss.HP);
+    }
+
+    [Fact]
+    public void IceballFreezesTheZombiesAndThunderboltStrikesOne()
+    {
+        Boot();
+        Equip("IceBall");
+        Play();
+        Bonus ice = G.GetBonus(BonusTypes.IceBall);
+        KillUntil(() => ice.IsReady);
+        WaitFor(() => G.enemyGenerator.Enemies.Exists(e => e.State == EnemyState.Running), 5);
+        RegularEnemy[] onTower = G.enemyGenerator.Enemies.FindAll(e => e.State == EnemyState.Running).Cast<RegularEnemy>().ToArray();
+        Assert.True(Tap("GameInterfaceWindow/Bonuses/IceBall"));
+        host.Wait(1);
+        Assert.All(onTower, e => Assert.True(e.HasEnemyComponent(EnemyComponents.Ice)));
+        Vector3 frozen = onTower[0].transform.position;
+        host.Wait(2);
+        Assert.Equal(frozen, onTower[0].transform.position);
+        host.Wait(3);
+        Assert.All(onTower, e => Assert.False(e.HasEnemyComponent(EnemyComponents.Ice)));
+
+        Boot();
+        Equip("Thunderbolt");
+        Play();
+        Kill(15);
+        WaitForPlainZombieOnTop();
+        int kills = Scores.KillsCount;
+        var tb = (BonusThunderbolt)G.GetBonus(BonusTypes.Thunderbolt);
+        Assert.True(Tap("GameInterfaceWindow/Bonuses/Thunderbolt"), $"counter {tb.Counter} ended {G.IsGameEnded} wave {G.WavesController.CurrentWave} t {Time.time}");
+        WaitFor(() => Scores.KillsCount > kills, 2);
+        Assert.Equal(kills + 1, Scores.KillsCount);
     }
 }
