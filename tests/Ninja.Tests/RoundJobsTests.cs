@@ -109,6 +109,7 @@ public class RoundJobsTests
         Play();
         Assert.False(Open("MainMenuWindow"));
         Kill(1);
+        Assert.True(G.tower.IsFalling, "the first shot starts the tower's fall");
         Assert.Contains(UI + "GameInterfaceWindow/Top/Strips/Score = \"1\"", host.Show());
         int wave = G.WavesController.CurrentWave;
         for (int i = 0; i < 20 && G.WavesController.CurrentWave == wave; i++)

@@ -284,6 +284,7 @@ namespace Ninja
         {
             InitNewGame();
             ReInitAll(true);
+            gun.OnShoot += hero_OnShoot;
             InstancesManager.CleanUp();
         }
 
@@ -380,7 +381,7 @@ namespace Ninja
 	            hero.SetActiveMode(true);
 				zombieHeroController.SetActiveMode(false);
 	            // A continued game reconnects the first-shot start; a new game is connected by
-	            // StartActions or the fade callback.
+	            // StartActions, the fade callback or StartNewGame.
 	            if (!newGame)
 				{
 	                gun.OnShoot += hero_OnShoot;
