@@ -37,7 +37,7 @@ public class GameHost
     // A new world in the same process (the tests) starts as a new process would: the data tree unread, no
     // listeners on the game's static events (they all belonged to the objects of the last world), and no lazy
     // singleton holding the last world's data (the daily quests, the rate-me counters).
-    static void ForgetLastWorld()
+    public static void ForgetLastWorld()
     {
         CurrentGameState.Reset();
         foreach (Type t in new[] { typeof(QuestController), typeof(RateMeController) })

@@ -11,7 +11,7 @@ public class DataTests
     {
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "ninja-data-tests-" + System.Guid.NewGuid().ToString("N"));
-        CurrentGameState.Reset();
+        GameHost.ForgetLastWorld();
         PlayersManager players = new PlayersManager();
         players.Load();
         return players;

@@ -10,7 +10,7 @@ public class PlayerControllerTests
     {
         EngineHost.Reset();
         EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "ninja-player-tests-" + Guid.NewGuid().ToString("N"));
-        CurrentGameState.Reset();
+        GameHost.ForgetLastWorld();
         new PlayersManager().Load();
         return PlayerController.Instance;
     }

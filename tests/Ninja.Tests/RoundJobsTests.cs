@@ -25,6 +25,7 @@ public class RoundJobsTests
         File.WriteAllText(Path.Combine(data, "save.json"), "{\"Nodes\":{\"Player.PlayerInfo\":{\"TutorialCompleted\":true" + playerInfo + "}" + hints + "}}");
         host = new GameHost(output);
         host.Boot(data);
+        UnityEngine.Random.InitState(1);
         host.Wait(4);
     }
 
@@ -338,9 +339,9 @@ public class RoundJobsTests
         Assert.True(Tap("GameInterfaceWindow/Bonuses/IceBall"));
         host.Wait(1);
         Assert.All(onTower, e => Assert.True(e.HasEnemyComponent(EnemyComponents.Ice)));
-        Vector3 frozen = onTower[0].transform.position;
+        Vector3 frozen = onTower[0].transform.localPosition;
         host.Wait(2);
-        Assert.Equal(frozen, onTower[0].transform.position);
+        Assert.Equal(frozen, onTower[0].transform.localPosition);
         host.Wait(3);
         Assert.All(onTower, e => Assert.False(e.HasEnemyComponent(EnemyComponents.Ice)));
 
