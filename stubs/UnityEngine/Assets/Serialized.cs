@@ -1,4 +1,4 @@
-// Unity's serialization rules, shared by the prefab loader and Instantiate: which fields are serialized, and how values are copied.
+// Stand-in for Unity's serialization rules, shared by the prefab loader and Instantiate: which fields are serialized, and how values are copied.
 using System;
 using System.Collections;
 using System.Collections.Generic;
