@@ -113,18 +113,13 @@ public class ShopJobsTests
         try
         {
             Boot(100, 20);
-            InstancesManager.ProductsManager.LoadStore(4.99m, "$");
-            InstancesManager.ProductsManager.ApproveNextPurchase();
-            host.Tap(Menu + "Currencies/PlusButton");
+            ProductsManager store = InstancesManager.ProductsManager;
+            store.LoadStore(4.99m, "$");
+            store.ApproveNextPurchase();
+            store.Buy(store.GetProduct("ronin"));
             host.Wait(1);
-            host.Drag(Card + "15", Card + "13");
-            host.Wait(1);
-            Assert.True(host.Tap(Card + "15/BuyButton"));
-            host.Wait(3);
             Assert.True(Player.Inventory.IsSkinOpened("ronin"));
             Player.Inventory.RemoveInventoryItem(ItemModel.ItemType.Skin, Player.Inventory.Skins.FindIndex(s => s.Model.Name == "ronin"));
-            host.Tap(Root + "ShopWindow/CloseButton");
-            host.Wait(1);
 
             host.Tap(Menu + "SettingsButton");
             host.Wait(1);

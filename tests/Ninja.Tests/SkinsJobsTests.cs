@@ -66,7 +66,7 @@ public class SkinsJobsTests
     }
 
     [Fact]
-    public void ALockedSkinTellsItsLevelOrIsBoughtWithGold()
+    public void ALockedSkinTellsItsLevelOrIsBoughtWithCrystals()
     {
         GameHost host = OpenSkinWindow("default");
         host.Tap(Skins + "samurai");
@@ -76,12 +76,12 @@ public class SkinsJobsTests
 
         host.Tap(Skins + "ronin");
         host.Wait(1);
-        Assert.Contains(Window + "/SkinInfo/BuyButton/Price = \"1000\"", host.Show());
+        Assert.Contains(Window + "/SkinInfo/BuyButton/Price = \"20\"", host.Show());
         Assert.True(host.Tap(Window + "/SkinInfo/BuyButton"));
         host.Wait(1);
 
         Assert.True(PlayerController.Instance.Inventory.IsSkinOpened("ronin"));
-        Assert.Equal(4000, Player.Gold);
+        Assert.Equal(80, Player.Crystals);
         Assert.Equal("ronin", Player.CurrentSkinID);
         Assert.Contains(Window + "/SkinShopPanel/Count = \"2 / 3\"", host.Show());
     }
