@@ -120,7 +120,9 @@ public static class UIInputHost
         return true;
     }
 
-    // Press on from, move onto to and release there, with NGUI's drag messages. Returns false when ignored.
+    // Press on from, move onto to and release there, with NGUI's drag messages. Returns false when ignored, or when to
+    // is not active in the hierarchy once the drag has started: a player cannot touch it, so the touch ends over
+    // nothing and the dragged item goes back.
     public static bool Drag(GameObject from, GameObject to)
     {
         if (!CanTouch(from)) return false;
@@ -134,7 +136,9 @@ public static class UIInputHost
         // First move, still over the pressed object: the drag starts (a dragged item may hand over to its clone).
         Move(touch, from, Vector3.Lerp(start, end, 0.1f), (end - start) * 0.1f, true);
         // Second move, onto the drop surface.
-        Move(touch, to, end, (end - start) * 0.9f, false);
+        bool reached = to == null || to.activeInHierarchy;
+        if (reached) Move(touch, to, end, (end - start) * 0.9f, false);
+        else touch.current = UICamera.hoveredObject = null;
 
         // Release over the surface.
         UICamera.Notify(touch.last, "OnDragOut", touch.dragged);
@@ -143,7 +147,7 @@ public static class UIInputHost
         if (touch.dragged == touch.current) UICamera.Notify(touch.pressed, "OnClick", null);
         else UICamera.Notify(touch.current, "OnDrop", touch.dragged);
         UICamera.currentTouch = null;
-        return true;
+        return reached;
     }
 
     static void Move(UICamera.MouseOrTouch touch, GameObject over, Vector3 world, Vector3 delta, bool first)
