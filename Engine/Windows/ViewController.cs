@@ -59,8 +59,6 @@ public class ViewController : MonoBehaviourEx
         set { transform.position = value; }
     }
 
-    public bool IsShown { get { return shown && !closing; } }
-
     public bool IsClosing { get { return closing; } }
 
     public virtual void Init()

@@ -81,8 +81,6 @@ namespace UnityEngine
             EngineHost.behaviours.Remove(this);
         }
 
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;

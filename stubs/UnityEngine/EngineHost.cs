@@ -42,7 +42,7 @@ namespace UnityEngine
                 }
                 return dataPath;
             }
-            set { dataPath = value; PlayerPrefs.Reload(); }
+            set { dataPath = value; }
         }
 
         internal static void Post(Action a) { posted.Add(a); }
@@ -99,7 +99,6 @@ namespace UnityEngine
             QuitCalled = false;
             Time.Reset();
             Input.EndFrame();
-            PlayerPrefs.Reload();
             if (OnReset != null) OnReset();
         }
 
@@ -107,7 +106,6 @@ namespace UnityEngine
         {
             QuitCalled = true;
             foreach (MonoBehaviour b in behaviours.ToArray()) if (!b.destroyed) Messages.Call(b, "OnApplicationQuit");
-            PlayerPrefs.Save();
         }
 
         public static void Pause(bool paused)

@@ -1,10 +1,9 @@
-// Stand-in for Unity's Application, Screen, SystemInfo, Input and PlayerPrefs: a settable stand-in device.
+// Stand-in for Unity's Application, Screen, SystemInfo and Input: a settable stand-in device.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -26,15 +25,12 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; }
         public static readonly List<string> OpenedUrls = new List<string>();
 
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
         public static string identifier { get; set; }
         public static string version { get; set; }
         public static string productName { get; set; }
         public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
 
         static Application()
         {
@@ -63,8 +59,6 @@ namespace UnityEngine
         public static float dpi { get; set; }
 
         static Screen() { width = 750; height = 1334; dpi = 326f; }
-
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
     public static class SystemInfo
@@ -114,49 +108,5 @@ namespace UnityEngine
         internal static void EndFrame() { current.Clear(); }
 
         public static bool GetKeyDown(KeyCode key) { return current.Contains(key); }
-        public static bool GetKey(KeyCode key) { return current.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool anyKeyDown { get { return current.Count > 0; } }
-    }
-
-    // Saved as JSON in the data folder on Save() and on quit.
-    public static class PlayerPrefs
-    {
-        static Dictionary<string, object> values;
-
-        static string FilePath { get { return Path.Combine(EngineHost.PersistentDataPath, "PlayerPrefs.json"); } }
-
-        static Dictionary<string, object> Values
-        {
-            get
-            {
-                if (values == null)
-                {
-                    values = File.Exists(FilePath)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, object>()
-                        : new Dictionary<string, object>();
-                }
-                return values;
-            }
-        }
-
-        internal static void Reload() { values = null; }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
-        public static void SetInt(string key, int value) { Values[key] = (long)value; }
-        public static void SetFloat(string key, float value) { Values[key] = (double)value; }
-        public static void SetString(string key, string value) { Values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && v is long ? (int)(long)v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is double ? (float)(double)v : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-
-        public static void Save()
-        {
-            if (values == null) return;
-            Directory.CreateDirectory(EngineHost.PersistentDataPath);
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
-        }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return unscaledNow; } }
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
         public static float realtimeSinceStartup { get { return unscaledNow; } }
-        public static float timeSinceLevelLoad { get { return now; } }
         public static float fixedTime { get { return fixedNow; } }
         public static float fixedDeltaTime { get; set; }
         public static int frameCount { get; private set; }

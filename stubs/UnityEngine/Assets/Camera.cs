@@ -15,7 +15,6 @@ namespace UnityEngine
         public float depth;
         public float farClipPlane = 1000f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int cullingMask = -1;
         public RenderTexture targetTexture;
 

@@ -92,19 +92,6 @@ namespace UnityEngine
             keys.Insert(i, new Vector2(time, value));
             return i;
         }
-
-        // Linear between keys, flat outside them.
-        public float Evaluate(float time)
-        {
-            if (keys.Count == 0)
-                return 0f;
-            if (time <= keys[0].x)
-                return keys[0].y;
-            for (int i = 1; i < keys.Count; i++)
-                if (time <= keys[i].x)
-                    return Mathf.Lerp(keys[i - 1].y, keys[i].y, (time - keys[i - 1].x) / (keys[i].x - keys[i - 1].x));
-            return keys[keys.Count - 1].y;
-        }
     }
 
     public struct Resolution

@@ -18,12 +18,6 @@ namespace UnityEngine.Networking
                 singleton = this;
         }
 
-        public void StartMatchMaker()
-        {
-            if (matchMaker == null)
-                matchMaker = gameObject.AddComponent<NetworkMatch>();
-        }
-
         public void StopMatchMaker()
         {
             if (matchMaker != null)
