@@ -160,6 +160,7 @@ public class ProgressJobsTests
             store.ApproveNextPurchase();
             store.Buy(store.GetProduct("ronin"));
             host.Wait(1);
+            PlayerController.Instance.Inventory.RemoveInventoryItem(ItemModel.ItemType.Skin, PlayerController.Instance.Inventory.Skins.FindIndex(s => s.Model.Name == "ronin"));
 
             host.Tap(Menu + "SettingsButton");
             host.Wait(1);
@@ -176,6 +177,7 @@ public class ProgressJobsTests
             Assert.True(host.Tap(Settings + "RestorePurchaseButton"));
             host.Wait(1);
             Assert.Equal(new[] { "ronin" }, restored);
+            Assert.True(PlayerController.Instance.Inventory.IsSkinOpened("ronin"));
             host.Tap(Settings + "CloseButton");
             host.Wait(1);
             Assert.True(InstancesManager.SceneLayersManager.SceneCamera.gameObject.activeSelf);

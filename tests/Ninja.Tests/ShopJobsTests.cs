@@ -107,33 +107,6 @@ public class ShopJobsTests
     }
 
     [Fact]
-    public void RestoreOnIPhoneGivesBackAPaidSkin()
-    {
-        Application.platform = RuntimePlatform.IPhonePlayer;
-        try
-        {
-            Boot(100, 20);
-            ProductsManager store = InstancesManager.ProductsManager;
-            store.LoadStore(4.99m, "$");
-            store.ApproveNextPurchase();
-            store.Buy(store.GetProduct("ronin"));
-            host.Wait(1);
-            Assert.True(Player.Inventory.IsSkinOpened("ronin"));
-            Player.Inventory.RemoveInventoryItem(ItemModel.ItemType.Skin, Player.Inventory.Skins.FindIndex(s => s.Model.Name == "ronin"));
-
-            host.Tap(Menu + "SettingsButton");
-            host.Wait(1);
-            Assert.True(host.Tap(Root + "SettingsWindow/RestorePurchaseButton"));
-            host.Wait(1);
-            Assert.True(Player.Inventory.IsSkinOpened("ronin"));
-        }
-        finally
-        {
-            Application.platform = RuntimePlatform.Android;
-        }
-    }
-
-    [Fact]
     public void ChooserPutsAChestAndIncubatorsIntoSlots()
     {
         Boot(100, 200, "'ChestIncubator': [ { 'ItemName': 'Items.ChestIncubator.SlotAny', 'Count': 2 } ], " +
