@@ -315,7 +315,7 @@ public class MainMenuView : ViewController {
 
 	/// <summary>
 	/// The game object is deactivated and its tweens are paused while the skin window is open.
-	/// ReOpen restores both and builds a fresh main menu.
+	/// ReOpen restores both and, unless Play started a game, builds a fresh main menu.
 	/// </summary>
 	public void OnChooseSkinClick() {
 		Close();
@@ -339,8 +339,10 @@ public class MainMenuView : ViewController {
 		gameController.gameObject.SetActive(true);
 		gameController.gameObject.ResumeTweens();
 
-		// A new menu is created rather than reusing this one, which was closed above.
-		InstancesManager.WindowsManager.CreateWindow<MainMenuView>(new MainMenuStarter(gameController)).View.Show();
+		// A new menu is created rather than reusing this one, which was closed above; none when Play
+		// in the skin window started a game.
+		if(!StartGameAfterWndCloseHook)
+			InstancesManager.WindowsManager.CreateWindow<MainMenuView>(new MainMenuStarter(gameController)).View.Show();
 	}
 
 	void ChooseSkin_OnHideWindow (ViewController wnd) {

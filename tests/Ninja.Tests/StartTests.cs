@@ -25,4 +25,25 @@ public class StartTests
         Assert.Contains("/MainMenuWindow/", output.ToString());
         Assert.NotNull(Ninja.Game.StandaloneInstance.MainMenuView);
     }
+
+    [Fact]
+    public void PlayInTheSkinWindowStartsARoundWithNoMainMenuOpen()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true}}}");
+        var host = new GameHost(TextWriter.Null);
+        host.Boot(data);
+        host.Wait(5);
+        Assert.True(host.Tap("Level/UIRoot/MainMenuWindow/ChooseSkinButton"));
+        host.Wait(2);
+        Assert.True(host.Tap("Level/UIRoot/ChooseSkinWindow/PlayButton"));
+        host.Wait(2);
+
+        Ninja.Game game = Ninja.Game.StandaloneInstance;
+        Assert.True(game.gameObject.activeInHierarchy);
+        Assert.True(host.Tap("Level/UIRoot/GameInterfaceWindow/Taps/Left"));
+        Assert.False(game.IsGameEnded);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MainMenuView>());
+    }
 }
