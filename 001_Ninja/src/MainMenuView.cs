@@ -73,6 +73,11 @@ public class MainMenuView : ViewController {
 		}
 		UpdateMasterComboButton();
 		UpdateMasterComboSliderValue();
+		// Only a menu opened after a round counts that round's combos up into the master combo.
+		if(scoreCalculate is NinjaScoresCalculate) {
+			comboSum = (scoreCalculate as NinjaScoresCalculate).ComboSum;
+			ShowComboSum();
+		}
 		// The menu theme is started only if it is not already playing, so reopening the menu does
 		// not restart the music.
 		if(!mainMusicTheme.IsAlive) {

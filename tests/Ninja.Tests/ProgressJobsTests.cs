@@ -117,6 +117,57 @@ public class ProgressJobsTests
     }
 
     [Fact]
+    public void MasterComboCountsTheRoundsCombosAndPaysItsRewardWhenTapped()
+    {
+        GameHost host = Boot();
+        UnityEngine.Random.InitState(1);
+        for (int round = 0; round < 3 && !EngineHost.Find(Menu + "AfterCombo/MasterComboButton").activeSelf; round++)
+        {
+            int before = Achieved("MasterCombo");
+            host.Tap(Menu + "StartNewGameButton");
+            host.Wait(1);
+            var scores = (NinjaScoresCalculate)Ninja.Game.StandaloneInstance.ScoreCalculate;
+            // A shot a second by turns left and right makes combos.
+            for (int i = 0; i < 60 && EngineHost.Find(NewTop) == null; i++)
+            {
+                host.Tap(Taps + (i % 2 == 0 ? "Left" : "Right"));
+                host.Wait(1);
+            }
+            for (int i = 0; i < 5 && EngineHost.Find(NewTop) != null; i++)
+            {
+                host.Tap(NewTop);
+                host.Wait(1);
+            }
+            host.Wait(3);
+            Assert.True(scores.ComboSum > 0);
+            Assert.Equal(before + scores.ComboSum, Achieved("MasterCombo"));
+            Assert.Equal(Achieved("MasterCombo").ToString(), Text(Menu + "AfterCombo/MasterComboValue"));
+        }
+
+        int crystals = Player.Crystals;
+        Assert.True(host.Tap(Menu + "AfterCombo/MasterComboButton"));
+        host.Wait(3);
+        Assert.InRange(Player.Crystals - crystals, 2, 5);
+        Assert.Equal(0, Achieved("MasterCombo"));
+        Assert.False(EngineHost.Find(Menu + "AfterCombo/MasterComboButton").activeSelf);
+    }
+
+    [Fact]
+    public void RateMeComesAfterEnoughDeathsAndCountsAReject()
+    {
+        // The settings ask for 3 deaths; this round's is the third.
+        GameHost host = Boot(null, new JObject { ["RateMeData"] = new JObject { ["$type"] = "RateMeData", ["DeathsCount"] = 2 } });
+        LoseARound(host);
+        host.Wait(3);
+        Assert.True(host.Tap("Level/UIRoot/RateMeWindow/RejectButton"));
+        host.Wait(1);
+        Assert.Null(EngineHost.Find("Level/UIRoot/RateMeWindow"));
+        RateMeData rate = CurrentGameState.Instance.GenericDataStorage.GetData<RateMeData>(RateMeData.DataTypeName);
+        Assert.Equal(1, rate.Rejects);
+        Assert.Equal(0, rate.DeathsCount);
+    }
+
+    [Fact]
     public void ANewSkinIsSharedThroughTheAndroidShareCall()
     {
         const string Skins = "Level/UIRoot/ChooseSkinWindow/", Sharing = "Level/UIRoot/SharingWindow/Window/";
