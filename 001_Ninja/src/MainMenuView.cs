@@ -411,6 +411,7 @@ public class MainMenuView : ViewController {
 	protected override void DeInit(bool fromDestroy) {
 		base.DeInit(fromDestroy);
 		PlayerController.Instance.PlayerInfo.OnLevelChanged -= PlayerInfo_OnLevelChanged;
+		PlayfabController.Instance.OnLoginSuccess -= CheckLobbyButtonEnableCondition;
 		chooseSkinButton.DeInit();
 		playerInfoWidget.DeInit(fromDestroy);
 		currenciesInfoWidget.DeInit(fromDestroy);
