@@ -73,6 +73,11 @@ public class MainMenuView : ViewController {
 		}
 		UpdateMasterComboButton();
 		UpdateMasterComboSliderValue();
+		// Only a menu opened after a round counts that round's combos up into the master combo.
+		if(scoreCalculate is NinjaScoresCalculate) {
+			comboSum = (scoreCalculate as NinjaScoresCalculate).ComboSum;
+			ShowComboSum();
+		}
 		// The menu theme is started only if it is not already playing, so reopening the menu does
 		// not restart the music.
 		if(!mainMusicTheme.IsAlive) {
@@ -315,7 +320,7 @@ public class MainMenuView : ViewController {
 
 	/// <summary>
 	/// The game object is deactivated and its tweens are paused while the skin window is open.
-	/// ReOpen restores both and builds a fresh main menu.
+	/// ReOpen restores both and, unless Play started a game, builds a fresh main menu.
 	/// </summary>
 	public void OnChooseSkinClick() {
 		Close();
@@ -339,8 +344,10 @@ public class MainMenuView : ViewController {
 		gameController.gameObject.SetActive(true);
 		gameController.gameObject.ResumeTweens();
 
-		// A new menu is created rather than reusing this one, which was closed above.
-		InstancesManager.WindowsManager.CreateWindow<MainMenuView>(new MainMenuStarter(gameController)).View.Show();
+		// A new menu is created rather than reusing this one, which was closed above; none when Play
+		// in the skin window started a game.
+		if(!StartGameAfterWndCloseHook)
+			InstancesManager.WindowsManager.CreateWindow<MainMenuView>(new MainMenuStarter(gameController)).View.Show();
 	}
 
 	void ChooseSkin_OnHideWindow (ViewController wnd) {
@@ -404,6 +411,7 @@ public class MainMenuView : ViewController {
 	protected override void DeInit(bool fromDestroy) {
 		base.DeInit(fromDestroy);
 		PlayerController.Instance.PlayerInfo.OnLevelChanged -= PlayerInfo_OnLevelChanged;
+		PlayfabController.Instance.OnLoginSuccess -= CheckLobbyButtonEnableCondition;
 		chooseSkinButton.DeInit();
 		playerInfoWidget.DeInit(fromDestroy);
 		currenciesInfoWidget.DeInit(fromDestroy);
