@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab client SDK (the game's server): players, statistics and leaderboards kept in memory, title data read from PlayFabTitleData.json beside the program; replies come on a later frame; an offline device gets errors.
+// Stand-in for the PlayFab client SDK (the game's server): players, statistics and leaderboards kept in PlayFabServer.json in the data folder (beside the save; read at a launch's first call, written on each change), title data read from PlayFabTitleData.json beside the program; replies come on a later frame; an offline device gets errors.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,8 +41,29 @@ namespace PlayFab
             public readonly Dictionary<string, int> Stats = new Dictionary<string, int>();
         }
 
-        static readonly Dictionary<string, Player> byDevice = new Dictionary<string, Player>();
+        static Dictionary<string, Player> players;
         static Player current;
+
+        // A new world is a new launch: the server is read again from its file.
+        static PlayFabClientAPI() { UnityEngine.EngineHost.OnReset += () => { players = null; current = null; }; }
+
+        static string ServerFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "PlayFabServer.json"); } }
+
+        static Dictionary<string, Player> byDevice
+        {
+            get
+            {
+                if (players == null)
+                    players = File.Exists(ServerFile) ? JsonConvert.DeserializeObject<Dictionary<string, Player>>(File.ReadAllText(ServerFile)) : new Dictionary<string, Player>();
+                return players;
+            }
+        }
+
+        static void Store()
+        {
+            Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+            File.WriteAllText(ServerFile, JsonConvert.SerializeObject(byDevice, Formatting.Indented));
+        }
 
         static readonly string TitleDataPath = Path.Combine(AppContext.BaseDirectory, "PlayFabTitleData.json");
 
@@ -54,7 +75,10 @@ namespace PlayFab
             Player p;
             string device = request.AndroidDeviceId ?? string.Empty;
             if (!byDevice.TryGetValue(device, out p) && request.CreateAccount == true)
+            {
                 byDevice[device] = p = new Player { Id = (byDevice.Count + 1).ToString("X16") };
+                Store();
+            }
             if (p == null)
             {
                 Fail(errorCallback, 400, PlayFabErrorCode.AccountNotFound, "User not found");
@@ -95,6 +119,7 @@ namespace PlayFab
                 return;
             foreach (var s in request.Statistics)
                 current.Stats[s.StatisticName] = s.Value;
+            Store();
             Reply(resultCallback, new UpdatePlayerStatisticsResult());
         }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // The PvP jobs (lobby, a round against a bot, leagues, boards, a failed login), played through GameHost.
-// Each data folder is a new device, so each test is a new player on the one PlayFab stand-in of the process.
+// Each data folder is a new device with its own PlayFab stand-in server (kept in the folder), so each test is a new player.
 public class PvpJobsTests
 {
     const string Root = "Level/UIRoot/", Menu = Root + "MainMenuWindow/", Lobby = Root + "LobbyWindow/";
@@ -18,7 +18,8 @@ public class PvpJobsTests
     static PlayerInfoModel Info { get { return PlayerController.Instance.PlayerInfo; } }
 
     // A save past the tutorial at level 4 (PvP opens at 3) with these PlayerInfo members; boots into the main menu.
-    void Boot(string info = "", bool offline = false)
+    // before runs in the new world before its first frame (other players on the server, a shared copy).
+    void Boot(string info = "", bool offline = false, Action before = null)
     {
         string data = Path.Combine(Path.GetTempPath(), "ninja-pvp-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
@@ -26,6 +27,7 @@ public class PvpJobsTests
         var player = JObject.Parse("{ 'TutorialCompleted': true, 'experience': 1000, 'currency': { 'currency': 100 }" + info + " }");
         File.WriteAllText(PlayersManager.SaveFile, new JObject { ["Nodes"] = new JObject { [PlayerController.PlayerInfoPath] = player } }.ToString());
         host.Boot(data);
+        before?.Invoke();
         if (offline)
             Application.internetReachability = NetworkReachability.NotReachable;
         host.Wait(4);
@@ -155,13 +157,15 @@ public class PvpJobsTests
     [Fact]
     public void LobbyBoardsListTheServersPlayersWithThePlayersOwnRow()
     {
-        for (int i = 1; i <= 12; i++)
+        Boot(before: () =>
         {
-            PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
-            PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
-                .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
-        }
-        Boot();
+            for (int i = 1; i <= 12; i++)
+            {
+                PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
+                PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
+                    .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
+            }
+        });
         OpenLobby();
         Assert.Equal("1", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Pos"));
         Assert.Equal("5012", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Elo"));
