@@ -28,6 +28,8 @@ public interface ISharedData
 /// under Application.persistentDataPath/shared, named after the data tag (and the user id when given).
 /// Run reads it, or starts it from the local state; merges it both ways (ISharedData.Sync) unless onlyLoad;
 /// hands it to onSharedDataLoaded; writes it back unless onlyLoad; then calls onSaved(written).
+/// A copy that this device wrote last (the device keeps what it wrote beside the save) is not merged but
+/// started anew from the local state, so a value lowered since (a lost rating) does not come back.
 /// </summary>
 public abstract class SyncAlgorithm
 {
@@ -69,11 +71,12 @@ public abstract class SyncAlgorithm
 
     public void Run()
     {
-        string file = SharedFile;
+        string file = SharedFile, written = Path.Combine(Application.persistentDataPath, Path.GetFileName(file) + ".written");
+        string text = File.Exists(file) ? File.ReadAllText(file) : null;
         ISharedData shared;
-        if (File.Exists(file))
+        if (text != null && (onlyLoad || !File.Exists(written) || File.ReadAllText(written) != text))
         {
-            shared = Deserialize(File.ReadAllText(file));
+            shared = Deserialize(text);
             if (!onlyLoad)
                 shared.Sync();
         }
@@ -87,7 +90,9 @@ public abstract class SyncAlgorithm
         if (!onlyLoad)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, Serialization.SerializeBSONToData(shared));
+            text = Serialization.SerializeBSONToData(shared);
+            File.WriteAllText(file, text);
+            File.WriteAllText(written, text);
         }
         if (onSaved != null)
             onSaved(!onlyLoad);

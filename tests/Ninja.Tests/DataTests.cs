@@ -73,9 +73,10 @@ public class DataTests
     {
         FreshPlayer();
         PlayerInfoModel info = PlayerController.Instance.PlayerInfo;
-        info.MaxScore = 120;
-        info.TutorialCompleted = true;
-        new SyncProgressAlgorithm(null).Run();
+        // Another device left the shared copy (a copy this device wrote last is started anew from the local state).
+        string file = new SyncProgressAlgorithm(null).SharedFile;
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, Serialization.SerializeBSONToData(new SharedProgress { TopScores = 120, TopNetScores = 1500, TutorialCompleted = true }));
         info.MaxScore = 90;
         info.EloScore = 1600;
         info.TutorialCompleted = false;

@@ -115,6 +115,19 @@ public class PvpJobsTests
     }
 
     [Fact]
+    public void ARelaunchKeepsALostRatingAndTheBoardsOwnRow()
+    {
+        PlayBotRound();
+        int elo = Info.EloScore;
+        host.Quit();
+        host.Boot(EngineHost.PersistentDataPath);
+        host.Wait(4);
+        Assert.Equal(elo, Info.EloScore);
+        OpenLobby();
+        Assert.Equal(elo.ToString(), Text(Board + "PlayerLine/Elo"));
+    }
+
+    [Fact]
     public void WeeklyChestAtTheWeeksEndPaysGoldAndPrizesAndStartsANewSeason()
     {
         Boot(", 'eloScore': 1750, 'pvpSeasonPlayed': true, 'NextWeeklyChestDate': '2020-01-01T00:00:00Z'," +
