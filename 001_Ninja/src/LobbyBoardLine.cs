@@ -21,29 +21,26 @@ public class LobbyBoardLine : MonoBehaviourEx
 
     /// <summary>
     /// Shows a loaded row; separator says whether the line under it shows (not under the last
-    /// row). A row without a name is the player's own (statistic rows carry no name).
+    /// row). The player's own row is the one with the logged-in PlayFab id; another player's row without a
+    /// display name shows the net settings' default player name.
     /// </summary>
     public void Init(LeaderboardPositionInfo info, bool separator)
     {
         Partition = null;
         Pos = info.Pos;
-        bool own = info.Name == null;
+        bool own = info.PlayFabId == PlayfabController.Instance.PlayFabId;
         PlayerInfoModel player = PlayerController.Instance.PlayerInfo;
         PosLabel.text = (info.Pos + 1).ToString();
-        NameLabel.text = own ? player.Name : info.Name;
+        NameLabel.text = own ? player.Name : info.Name ?? CurrentGameState.Instance.GetModel<NetSettingsModel>(NetSettingsModel.Path).PlayerName;
         EloLabel.text = info.Elo.ToString();
-        if (info.Avatar != null || own)
-        {
-            AvatarSprite.spriteName = info.Avatar ?? player.Avatar;
-        }
         LobbyBoard board = GetComponentInParent<LobbyBoard>();
+        // Rows are reused as the list scrolls: one that is not the player's takes the template's avatar and colour back.
+        LobbyBoardLine template = board != null ? board.BoardLineTemplate.GetComponent<LobbyBoardLine>() : this;
+        AvatarSprite.spriteName = info.Avatar ?? (own ? player.Avatar : template.AvatarSprite.spriteName);
         if (board != null)
         {
             ScoreIcon.spriteName = board.ScoreIconName;
-            if (own)
-            {
-                Background.color = board.SelectedLineColor;
-            }
+            Background.color = own ? board.SelectedLineColor : template.Background.color;
         }
         Separator.SetActive(separator);
         LoadingMark.SetActive(false);

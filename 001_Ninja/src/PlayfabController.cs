@@ -13,6 +13,8 @@ public class PlayfabController : MonoBehaviourEx
 
     public bool IsConnecting;
 
+    public string PlayFabId;
+
     public event Action OnLoginSuccess;
 
     public event Action OnNetSettingsUpdate;
@@ -106,6 +108,7 @@ public class PlayfabController : MonoBehaviourEx
     private void OnLoginSuccessCallback(PlayFab.ClientModels.LoginResult result)
     {
         Debug.Log("OnLoginSuccessCallback");
+        PlayFabId = result.PlayFabId;
         GetNetSettings(OnNetSettingsLoad, delegate
         {
             IsConnecting = false;
@@ -240,6 +243,7 @@ public class PlayfabController : MonoBehaviourEx
         {
             list.Add(new LeaderboardPositionInfo
             {
+                PlayFabId = res.Leaderboard[i].PlayFabId,
                 Name = res.Leaderboard[i].DisplayName,
                 Elo = res.Leaderboard[i].StatValue,
                 Pos = res.Leaderboard[i].Position
@@ -351,6 +355,7 @@ public class PlayfabController : MonoBehaviourEx
     {
         onPlayerStatisticLoad(new LeaderboardPositionInfo
         {
+            PlayFabId = res.Leaderboard[0].PlayFabId,
             Elo = res.Leaderboard[0].StatValue,
             Pos = res.Leaderboard[0].Position
         });
@@ -384,6 +389,7 @@ public class PlayfabController : MonoBehaviourEx
         {
             list.Add(new LeaderboardPositionInfo
             {
+                PlayFabId = res.Leaderboard[i].PlayFabId,
                 Name = res.Leaderboard[i].DisplayName,
                 Elo = res.Leaderboard[i].StatValue,
                 Pos = res.Leaderboard[i].Position
@@ -416,6 +422,7 @@ public class PlayfabController : MonoBehaviourEx
     {
         onLeaguePlayerStatisticLoad(new LeaderboardPositionInfo
         {
+            PlayFabId = res.Leaderboard[0].PlayFabId,
             Elo = res.Leaderboard[0].StatValue,
             Pos = res.Leaderboard[0].Position
         });

@@ -65,6 +65,7 @@ namespace PlayFab.ClientModels
 
     public class PlayerLeaderboardEntry
     {
+        public string PlayFabId;
         public string DisplayName;
         public int Position;
         public int StatValue;

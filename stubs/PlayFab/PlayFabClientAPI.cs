@@ -158,6 +158,7 @@ namespace PlayFab
         {
             return ranked.Skip(start).Take(count).Select((p, i) => new PlayerLeaderboardEntry
             {
+                PlayFabId = p.Id,
                 DisplayName = p.DisplayName,
                 Position = start + i,
                 StatValue = p.Stats.TryGetValue(statistic, out int v) ? v : 0

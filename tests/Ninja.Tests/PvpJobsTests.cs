@@ -182,6 +182,7 @@ public class PvpJobsTests
         OpenLobby();
         Assert.Equal("1", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Pos"));
         Assert.Equal("5012", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Elo"));
+        Assert.NotEqual(EngineHost.Find(Board + "PlayerLine").GetComponent<UIWidget>().color, EngineHost.Find(Board + "Scroll/Grid/LineTemplate(Clone)").GetComponent<UIWidget>().color);
         Assert.True(int.Parse(Text(Board + "PlayerLine/Pos")) > 12);
         Assert.Equal("1500", Text(Board + "PlayerLine/Elo"));
 
