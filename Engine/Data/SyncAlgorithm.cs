@@ -30,6 +30,7 @@ public interface ISharedData
 /// hands it to onSharedDataLoaded; writes it back unless onlyLoad; then calls onSaved(written).
 /// A copy that this device wrote last (the device keeps what it wrote beside the save) is not merged but
 /// started anew from the local state, so a value lowered since (a lost rating) does not come back.
+/// A device with no network reaches no shared storage: Run then only calls onSaved(false).
 /// </summary>
 public abstract class SyncAlgorithm
 {
@@ -71,6 +72,12 @@ public abstract class SyncAlgorithm
 
     public void Run()
     {
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+        {
+            if (onSaved != null)
+                onSaved(false);
+            return;
+        }
         string file = SharedFile, written = Path.Combine(Application.persistentDataPath, Path.GetFileName(file) + ".written");
         string text = File.Exists(file) ? File.ReadAllText(file) : null;
         ISharedData shared;

@@ -21,7 +21,8 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
 
-        // Stand-in settings: the device is an Android phone on a local network unless a test says otherwise.
+        // Stand-in settings: the device is an Android phone on a local network (offline when the environment variable
+        // NINJA_OFFLINE is 1) unless a test says otherwise.
         public static RuntimePlatform platform { get; set; }
         public static NetworkReachability internetReachability { get; set; }
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -39,7 +40,7 @@ namespace UnityEngine
         static Application()
         {
             platform = RuntimePlatform.Android;
-            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            internetReachability = Environment.GetEnvironmentVariable("NINJA_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
             identifier = "com.standin.ninja";
             version = "1.0";
             productName = "Ninja";

@@ -198,18 +198,34 @@ public class PvpJobsTests
     }
 
     [Fact]
-    public void OfflineLoginFailsWithTheErrorAndFailNetworkWindows()
+    public void OfflineARoundWithANewBestEndsAndPvpShowsTheErrorAndFailNetworkWindows()
     {
         try
         {
-            Boot(offline: true);
+            // Another device left a shared copy, which a round's sync would merge if the cloud were reachable.
+            Boot(offline: true, before: () =>
+            {
+                string shared = new SyncProgressAlgorithm(null).SharedFile;
+                Directory.CreateDirectory(Path.GetDirectoryName(shared));
+                File.WriteAllText(shared, Serialization.SerializeBSONToData(new SharedProgress { TopNetScores = 1500 }));
+            });
             Assert.False(PlayfabController.Instance.IsOnline);
             Assert.True(host.Tap(Menu + "StartNewGameButton"));
+            // A kill beats the save's best score of 0, so the round's end syncs the progress.
+            Ninja.Game game = Ninja.Game.StandaloneInstance;
+            for (int i = 0; i < 600 && game.ScoreCalculate.Score == 0; i++)
+            {
+                Enemy e = game.enemyGenerator.Enemies.Find(x => x is RegularEnemy && ((RegularEnemy)x).IsOverDeathPoint);
+                if (e != null)
+                    host.Tap(Root + "GameInterfaceWindow/Taps/" + (e.transform.position.x < 0 ? "Left" : "Right"));
+                host.Wait(0.1f);
+            }
             WaitFor("NewTopValueWindow", 30);
             host.Tap(Root + "NewTopValueWindow");
             host.Wait(1);
             host.Tap(Root + "NewTopValueWindow");
             WaitFor("MainMenuWindow", 5);
+            Assert.True(Info.MaxScore > 0);
 
             Assert.True(host.Tap(Menu + "PvpButton"));
             host.Wait(1.5f);
