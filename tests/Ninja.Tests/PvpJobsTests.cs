@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // The PvP jobs (lobby, a round against a bot, leagues, boards, a failed login), played through GameHost.
-// Each data folder is a new device, so each test is a new player on the one PlayFab stand-in of the process.
+// Each data folder is a new device with its own PlayFab stand-in server (kept in the folder), so each test is a new player.
 public class PvpJobsTests
 {
     const string Root = "Level/UIRoot/", Menu = Root + "MainMenuWindow/", Lobby = Root + "LobbyWindow/";
@@ -18,7 +18,8 @@ public class PvpJobsTests
     static PlayerInfoModel Info { get { return PlayerController.Instance.PlayerInfo; } }
 
     // A save past the tutorial at level 4 (PvP opens at 3) with these PlayerInfo members; boots into the main menu.
-    void Boot(string info = "", bool offline = false)
+    // before runs in the new world before its first frame (other players on the server, a shared copy).
+    void Boot(string info = "", bool offline = false, Action before = null)
     {
         string data = Path.Combine(Path.GetTempPath(), "ninja-pvp-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
@@ -26,6 +27,7 @@ public class PvpJobsTests
         var player = JObject.Parse("{ 'TutorialCompleted': true, 'experience': 1000, 'currency': { 'currency': 100 }" + info + " }");
         File.WriteAllText(PlayersManager.SaveFile, new JObject { ["Nodes"] = new JObject { [PlayerController.PlayerInfoPath] = player } }.ToString());
         host.Boot(data);
+        before?.Invoke();
         if (offline)
             Application.internetReachability = NetworkReachability.NotReachable;
         host.Wait(4);
@@ -113,6 +115,19 @@ public class PvpJobsTests
     }
 
     [Fact]
+    public void ARelaunchKeepsALostRatingAndTheBoardsOwnRow()
+    {
+        PlayBotRound();
+        int elo = Info.EloScore;
+        host.Quit();
+        host.Boot(EngineHost.PersistentDataPath);
+        host.Wait(4);
+        Assert.Equal(elo, Info.EloScore);
+        OpenLobby();
+        Assert.Equal(elo.ToString(), Text(Board + "PlayerLine/Elo"));
+    }
+
+    [Fact]
     public void WeeklyChestAtTheWeeksEndPaysGoldAndPrizesAndStartsANewSeason()
     {
         Boot(", 'eloScore': 1750, 'pvpSeasonPlayed': true, 'NextWeeklyChestDate': '2020-01-01T00:00:00Z'," +
@@ -155,16 +170,19 @@ public class PvpJobsTests
     [Fact]
     public void LobbyBoardsListTheServersPlayersWithThePlayersOwnRow()
     {
-        for (int i = 1; i <= 12; i++)
+        Boot(before: () =>
         {
-            PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
-            PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
-                .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
-        }
-        Boot();
+            for (int i = 1; i <= 12; i++)
+            {
+                PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
+                PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
+                    .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
+            }
+        });
         OpenLobby();
         Assert.Equal("1", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Pos"));
         Assert.Equal("5012", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Elo"));
+        Assert.NotEqual(EngineHost.Find(Board + "PlayerLine").GetComponent<UIWidget>().color, EngineHost.Find(Board + "Scroll/Grid/LineTemplate(Clone)").GetComponent<UIWidget>().color);
         Assert.True(int.Parse(Text(Board + "PlayerLine/Pos")) > 12);
         Assert.Equal("1500", Text(Board + "PlayerLine/Elo"));
 
@@ -180,18 +198,34 @@ public class PvpJobsTests
     }
 
     [Fact]
-    public void OfflineLoginFailsWithTheErrorAndFailNetworkWindows()
+    public void OfflineARoundWithANewBestEndsAndPvpShowsTheErrorAndFailNetworkWindows()
     {
         try
         {
-            Boot(offline: true);
+            // Another device left a shared copy, which a round's sync would merge if the cloud were reachable.
+            Boot(offline: true, before: () =>
+            {
+                string shared = new SyncProgressAlgorithm(null).SharedFile;
+                Directory.CreateDirectory(Path.GetDirectoryName(shared));
+                File.WriteAllText(shared, Serialization.SerializeBSONToData(new SharedProgress { TopNetScores = 1500 }));
+            });
             Assert.False(PlayfabController.Instance.IsOnline);
             Assert.True(host.Tap(Menu + "StartNewGameButton"));
+            // A kill beats the save's best score of 0, so the round's end syncs the progress.
+            Ninja.Game game = Ninja.Game.StandaloneInstance;
+            for (int i = 0; i < 600 && game.ScoreCalculate.Score == 0; i++)
+            {
+                Enemy e = game.enemyGenerator.Enemies.Find(x => x is RegularEnemy && ((RegularEnemy)x).IsOverDeathPoint);
+                if (e != null)
+                    host.Tap(Root + "GameInterfaceWindow/Taps/" + (e.transform.position.x < 0 ? "Left" : "Right"));
+                host.Wait(0.1f);
+            }
             WaitFor("NewTopValueWindow", 30);
             host.Tap(Root + "NewTopValueWindow");
             host.Wait(1);
             host.Tap(Root + "NewTopValueWindow");
             WaitFor("MainMenuWindow", 5);
+            Assert.True(Info.MaxScore > 0);
 
             Assert.True(host.Tap(Menu + "PvpButton"));
             host.Wait(1.5f);
