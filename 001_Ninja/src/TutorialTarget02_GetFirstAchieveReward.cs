@@ -111,7 +111,7 @@ public class TutorialTarget02_GetFirstAchieveReward : TutorialTarget {
         InputHelper.SwitchOFF();
         dailyMissions.OnCloseAnimationComplete += OnCloseAnimationComplete_StartNext;
 
-        base.Finish(stage, cheatUsed);
+        base.Finish(stage);
     }
 
     void OnCloseAnimationComplete_StartNext() {

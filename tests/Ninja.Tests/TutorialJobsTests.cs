@@ -255,11 +255,17 @@ public class TutorialJobsTests
         int gold = Player.Gold;
         Assert.True(host.Tap(Skip));
         host.Wait(3);
-        Assert.Equal(gold + 20, Player.Gold);
+        Assert.Equal(gold, Player.Gold);
         Assert.True(Player.TutorialCompleted);
         Assert.True(Complete("07_SkillUpgrade"));
         Assert.False(Complete("Bomb"));
         Assert.Null(Arrow());
+        Assert.True(host.Tap(Menu + "DailyMissions/MainMenu"));
+        host.Wait(3);
+        Assert.True(host.Tap(Missions + "#2"));
+        host.Wait(3);
+        Assert.Equal(gold + 20, Player.Gold);
+        Assert.Null(Text(Missions + "#2/Task"));
 
         Restart();
         Assert.Null(EngineHost.Find(Root + "TutorialInterfaceWindow"));
