@@ -9,9 +9,11 @@ public static class Program
         var host = new GameHost(Console.Out);
         host.Boot(args.Length > 0 ? args[0] : null);
         string line;
-        while ((line = Console.ReadLine()) != null)
+        // Once the game has quit (Application.Quit wrote the save), no more commands run.
+        while (!UnityEngine.EngineHost.QuitCalled && (line = Console.ReadLine()) != null)
             host.Run(line);
-        host.Quit();
+        if (!UnityEngine.EngineHost.QuitCalled)
+            host.Quit();
         return 0;
     }
 }

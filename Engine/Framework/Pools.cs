@@ -122,6 +122,16 @@ public class PoolMonoBehaviourEx : MonoBehaviourEx
         }
     }
 
+    // Destroyed while out of its pool (with a parent that went, say): pushed all the same, OnPush once.
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (inPool)
+            return;
+        inPool = true;
+        OnPush();
+    }
+
     /// <summary>Runs when the object goes back to its pool.</summary>
     public virtual void OnPush() { }
 

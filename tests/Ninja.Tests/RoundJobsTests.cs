@@ -190,6 +190,22 @@ public class RoundJobsTests
     }
 
     [Fact]
+    public void ResultsClosedQuicklyStillPayEveryCoinOfTheRound()
+    {
+        Boot();
+        Play();
+        KillUntil(() => Scores.GoldCollected > 0);
+        Lose();
+        int gold = Player.Gold + Scores.GoldCollected;
+        Shown("NewTopValueWindow");
+        Assert.True(Tap("NewTopValueWindow"));
+        Assert.True(Tap("NewTopValueWindow"));
+        host.Wait(1);
+        Assert.True(Open("MainMenuWindow"));
+        Assert.Equal(gold, Player.Gold);
+    }
+
+    [Fact]
     public void LevelUpShowsItsPrizesOnceAndGivesThemOnClose()
     {
         Boot(",\"experience\":139");
