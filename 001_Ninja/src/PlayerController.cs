@@ -106,7 +106,7 @@ public class PlayerController
     public InventoryModel.Item GetRandomItem(ItemQualityTypes quality)
     {
         LevelPrizesSettings weights = PlayerInfo.LevelSettings;
-        List<KeyValuePair<float, List<ItemModel>>> kinds = new List<KeyValuePair<float, List<ItemModel>>>();
+        List<KeyValuePair<List<ItemModel>, float>> kinds = new List<KeyValuePair<List<ItemModel>, float>>();
         CurrentGameState data = CurrentGameState.Instance;
         InventoryModel inventory = Inventory;
         AddKind(kinds, weights != null ? weights.SkillProbability : 1f,
@@ -117,28 +117,14 @@ public class PlayerController
             data.GetAllModelsInGroup<SkinModel>(SkinModel.Path).FindAll(e => !inventory.IsSkinOpened(e.Name)).ConvertAll(e => (ItemModel)e), quality);
         if (kinds.Count == 0)
             return quality != ItemQualityTypes.Normal ? GetRandomItem(ItemQualityTypes.Normal) : null;
-
-        float total = 0;
-        kinds.ForEach(e => total += e.Key);
-        float roll = Randomizer.GetRandValue(0f, total);
-        List<ItemModel> kind = kinds[kinds.Count - 1].Value;
-        foreach (KeyValuePair<float, List<ItemModel>> e in kinds)
-        {
-            if (roll < e.Key)
-            {
-                kind = e.Value;
-                break;
-            }
-            roll -= e.Key;
-        }
-        return NewItem(Randomizer.GetRandomElement(kind));
+        return NewItem(Randomizer.GetRandomElement(Roll(kinds, kinds[kinds.Count - 1].Key)));
     }
 
-    private static void AddKind(List<KeyValuePair<float, List<ItemModel>>> kinds, float weight, List<ItemModel> items, ItemQualityTypes quality)
+    private static void AddKind(List<KeyValuePair<List<ItemModel>, float>> kinds, float weight, List<ItemModel> items, ItemQualityTypes quality)
     {
         items = items.FindAll(e => e.QualityType == quality);
         if (weight > 0 && items.Count > 0)
-            kinds.Add(new KeyValuePair<float, List<ItemModel>>(weight, items));
+            kinds.Add(new KeyValuePair<List<ItemModel>, float>(items, weight));
     }
 
     private static InventoryModel.Item NewItem(ItemModel model)
@@ -146,19 +132,22 @@ public class PlayerController
         return model.Type == ItemModel.ItemType.Bonus ? new BonusInventoryItem(model, 1) : new InventoryModel.Item(model, 1);
     }
 
-    private static ItemQualityTypes RollQuality(Dictionary<ItemQualityTypes, float> chances)
+    /// <summary>
+    /// One key drawn by its weight (weights below zero count as zero); fallback when the roll falls past them all.
+    /// </summary>
+    private static T Roll<T>(IEnumerable<KeyValuePair<T, float>> weights, T fallback)
     {
         float total = 0;
-        foreach (float chance in chances.Values)
-            total += Mathf.Max(chance, 0);
+        foreach (KeyValuePair<T, float> weight in weights)
+            total += Mathf.Max(weight.Value, 0);
         float roll = Randomizer.GetRandValue(0f, total);
-        foreach (KeyValuePair<ItemQualityTypes, float> chance in chances)
+        foreach (KeyValuePair<T, float> weight in weights)
         {
-            if (chance.Value > 0 && roll < chance.Value)
-                return chance.Key;
-            roll -= Mathf.Max(chance.Value, 0);
+            if (weight.Value > 0 && roll < weight.Value)
+                return weight.Key;
+            roll -= Mathf.Max(weight.Value, 0);
         }
-        return ItemQualityTypes.Normal;
+        return fallback;
     }
     #endregion
 
@@ -224,7 +213,7 @@ public class PlayerController
             return items;
         foreach (ChestSettingsModel.ChestPrizeItem prize in chest.Prizes)
         {
-            InventoryModel.Item item = GetRandomItem(RollQuality(prize.QualityPossibilities));
+            InventoryModel.Item item = GetRandomItem(Roll(prize.QualityPossibilities, ItemQualityTypes.Normal));
             if (item != null)
                 items.Add(item);
         }
