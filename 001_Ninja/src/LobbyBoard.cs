@@ -301,9 +301,9 @@ public class LobbyBoard : MonoBehaviourEx
         {
             for (int i = 0; i < TopListPartitions.Count; i++)
             {
-                // Partitions are searched in the order they were added; the first that ends after
-                // pos holds the row.
-                if (pos < TopListPartitions[i].startPos + TopListPartitions[i].count)
+                // Partitions are searched in the order they were added; the first whose page
+                // covers pos holds the row.
+                if (pos >= TopListPartitions[i].startPos && pos < TopListPartitions[i].startPos + TopListPartitions[i].count)
                 {
                     line.Init(pos, TopListPartitions[i]);
                     return;

@@ -157,6 +157,7 @@ public class NetGameController : NetController
         }
         if (isClientReady && isServerReady && NetController.Player)
         {
+            isServerReady = isClientReady = false;
             NetController.Player.CallCmd_StartGame();
         }
     }
@@ -216,9 +217,8 @@ public class NetGameController : NetController
             bonus.Value.onExecute -= Bonus_onExecute;
         }
 
-        // Mirror enemies had colliders turned off; they are turned back on for those still active
-        // so they act as normal once the sync stops.
-        foreach (var enemy in netGame.enemyGenerator.Enemies)
+        // Local enemies stop reporting to the peer.
+        foreach (var enemy in standaloneGame.enemyGenerator.Enemies)
         {
             RegularEnemy zombie = enemy as RegularEnemy;
             if (zombie != null)
@@ -228,6 +228,16 @@ public class NetGameController : NetController
                 zombie.OnKillEvent -= Enemy_OnKillEvent;
                 zombie.OnPushOutEvent -= Enemy_OnPushOutEvent;
                 zombie.OnEatHeroEvent -= Enemy_OnEatHeroEvent;
+            }
+        }
+
+        // Mirror enemies had colliders turned off; they are turned back on for those still active
+        // so they act as normal once the sync stops.
+        foreach (var enemy in netGame.enemyGenerator.Enemies)
+        {
+            RegularEnemy zombie = enemy as RegularEnemy;
+            if (zombie != null)
+            {
                 if (enemy.State.IsActiveState())
                 {
                     enemy.GetComponent<Collider2D>().enabled = true;
