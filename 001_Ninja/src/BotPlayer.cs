@@ -157,6 +157,8 @@ public class BotPlayer : MonoBehaviourEx {
             statistics += "Continue click\n";
             Debug.Log("Continue click");
         } else {
+            gc.OnGameEnd -= OnGameEnd;
+            gc.OnNewWave -= OnNewWave;
             StopShoot();
         }
     }

@@ -64,6 +64,7 @@ public class LobbyView : ViewController
 		mainMusicTheme = InstancesManager.AudioManager.PlayMusicInterruptive(mainTheme, true, 0.2f, 0.2f, true);
 
 		WinStreakWidget.ShowWinStreak(PlayerController.Instance.PlayerInfo.NetWinStreake);
+		PlayerController.Instance.PlayerInfo.OnLevelChanged += PlayerInfo_OnLevelChanged;
 
 		// When the weekly chest is due, the popup opens after a 2 second delay and the chest
 		// widget only appears once the popup is closed.
@@ -253,6 +254,10 @@ public class LobbyView : ViewController
 		var wnd = InstancesManager.WindowsManager.CreateWindow(this, 
 			new LobbyChestPopupStarter()).View;
 		wnd.Show();
+		wnd.OnWindowClosed += (ViewController v) =>
+		{
+			ShowWeeklyChestWidget();
+		};
 	}
 
     public void OnChooseSkinClick()

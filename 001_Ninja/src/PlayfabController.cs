@@ -260,8 +260,8 @@ public class PlayfabController : MonoBehaviourEx
             if (playfabRequest != null)
             {
                 requests.Remove(playfabRequest);
+                onLeaderboardLoad(e);
             }
-            onLeaderboardLoad(e);
         };
     }
 
@@ -273,8 +273,8 @@ public class PlayfabController : MonoBehaviourEx
             if (playfabRequest != null)
             {
                 requests.Remove(playfabRequest);
+                onError();
             }
-            onError();
             OnApiCallError(e);
         };
     }
