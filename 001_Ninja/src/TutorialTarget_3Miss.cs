@@ -15,6 +15,7 @@ public class TutorialTarget_3Miss : TutorialTarget
         if (PlayerController.Instance.PlayerInfo.GameRunCount>=3)
         {
             Finish(Tutorial);
+            return;
         }
 
         gameController = Game.StandaloneInstance;

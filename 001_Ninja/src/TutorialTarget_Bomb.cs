@@ -155,12 +155,12 @@ public class TutorialTarget_Bomb : TutorialTarget
     }
 
     /// <summary>
-    /// Re-shows the arrow on the same skeleton after a jump lands. Clean first drops the enemy
-    /// hooks and the enemyWithBomb reference.
+    /// Re-shows the arrow on the same skeleton after a jump lands; the enemy hooks stay, so a kill
+    /// or shield drop still ends the showing.
     /// </summary>
     void OnJumpEnded_Update(RegularEnemy regularEnemy)
     {
-        Clean();
+        TutorialArrow.HideObject();
         tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, ArrowAttentedObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
     }
 

@@ -232,6 +232,8 @@ public class TutorialJobsTests
         Assert.True(host.Tap(Menu + "StartNewGameButton"));
         host.Wait(1);
         Assert.True(Complete("3Miss"));
+        Fight(10, () => Arrow() != null, true);
+        Assert.NotEqual("Three misses and the tower sinks!", Arrow());
 
         Restart();
         Assert.True(Complete("Bomb") && Complete("3Miss"));
