@@ -13,6 +13,7 @@ public class TutorialTarget_TowerFall : TutorialTarget
     public override void Launch(TutorialStageModel stage)
     {
         base.Launch(stage);
+        arrowShown = false;
 
         gameController = Game.StandaloneInstance;
 
@@ -59,6 +60,7 @@ public class TutorialTarget_TowerFall : TutorialTarget
     {
         Clean();
         arrowShowingNow = false;
+        shownCount++;
         // The stage finishes only once shownCount is at least 2; otherwise the arrow is just
         // hidden.
         if (shownCount >= 2)
@@ -80,9 +82,10 @@ public class TutorialTarget_TowerFall : TutorialTarget
     bool arrowShown;
     void Update()
     {
-        // Runs only while the tower falls in a running game. The arrow appears when shieldPoint
-        // comes within 100 units of middlePoint, and arrowShown then keeps it to one showing.
-        if (Active && gameController.tower.IsFalling && !gameController.IsGameEnded)
+        // Runs only while the tower falls in a running single-player game. The arrow appears when
+        // shieldPoint comes within 100 units of middlePoint, and arrowShown then keeps it to one
+        // showing a round.
+        if (Active && gameController.netMode == NetMode.SinglePlayer && gameController.tower.IsFalling && !gameController.IsGameEnded)
         {
             if (!arrowShown && Vector2.Distance(gameController.tower.shieldPoint.position, gameController.tower.middlePoint.position) < 100)
             {

@@ -219,13 +219,11 @@ public class TutorialJobsTests
             Thread.Sleep(1100); // the hint counts only when shown for its shortest time, on the device's clock
             Fight(10, () => Arrow() == null);
             Assert.Equal(2 - round, RepeatsLeft("TutorialTarget_Bomb"));
-            if (round == 1)
-            {
-                Fight(60, () => Arrow() == "Do not let the tower sink below this line", true);
-                Assert.Equal("Do not let the tower sink below this line", Arrow());
-                Assert.True(Ninja.Game.StandaloneInstance.tower.IsFalling);
-            }
+            Fight(60, () => Arrow() == "Do not let the tower sink below this line", true);
+            Assert.Equal("Do not let the tower sink below this line", Arrow());
+            Assert.True(Ninja.Game.StandaloneInstance.tower.IsFalling);
             LoseTheRound();
+            Assert.Equal(round == 2, Complete("TowerFall"));
         }
         Assert.True(Complete("Bomb"));
         Assert.False(Complete("3Miss"));
@@ -236,8 +234,8 @@ public class TutorialJobsTests
         Assert.NotEqual("Three misses and the tower sinks!", Arrow());
 
         Restart();
-        Assert.True(Complete("Bomb") && Complete("3Miss"));
-        Assert.False(Complete("Blackspot") || Complete("Poison") || Complete("TowerFall"));
+        Assert.True(Complete("Bomb") && Complete("3Miss") && Complete("TowerFall"));
+        Assert.False(Complete("Blackspot") || Complete("Poison"));
     }
 
     [Fact]
