@@ -89,6 +89,12 @@ public class TutorialTarget_Blackspot : TutorialTarget
         RegularEnemy enemyHero = enemy as RegularEnemy;
         if (enemyHero != null && enemyHero.HasEnemyComponent(EnemyComponents.BlackSpot))
         {
+            if (enemyWithBlackspot != null)
+            {
+                enemyWithBlackspot.OnKillEvent -= OnKillEvent_Hide;
+                enemyWithBlackspot.OnDropShieldEvent -= OnDropShieldEvent;
+                gameController.OnGameEnd -= OnGameEnd_Hide;
+            }
             enemyWithBlackspot = enemyHero;
             ShowArrowForEnemyWithBlackspot();
         }
