@@ -30,8 +30,11 @@ public static class TutorialDraggingHand
     private static void OnHideWindow(ViewController obj)
     {
         // Unsubscribes so the static handler is not left on the window after it hides.
-        TutorialDraggingHand.currentWindow.OnHideWindow -= new Action<ViewController>(TutorialDraggingHand.OnHideWindow);
-        TutorialDraggingHand.currentWindow = null;
+        obj.OnHideWindow -= new Action<ViewController>(TutorialDraggingHand.OnHideWindow);
+        if (TutorialDraggingHand.currentWindow == obj)
+        {
+            TutorialDraggingHand.currentWindow = null;
+        }
     }
     private static TutorialDraggingHandWindow currentWindow;
 
@@ -73,8 +76,8 @@ public static class TutorialDraggingHand
         public Options(Vector3 point, float time = 0f)
         {
             this.DontMove = true;
-            this.StartPoint = Vector3.zero;
-            this.EndPoint = Vector3.zero;
+            this.StartPoint = point;
+            this.EndPoint = point;
             this.MoveTime = time;
             this.Repeatable = false;
             this.PauseTime = 0f;

@@ -68,10 +68,15 @@ public class TutorialDraggingHandWindow : ViewController
 
     /// <summary>
     /// One cycle: the hand jumps to the start, plays "tap", then moves once "tap" completes. The
-    /// cancel keeps a repeat from overlapping a move that is still running.
+    /// cancel keeps a repeat from overlapping a move that is still running. A closing window starts
+    /// no cycle.
     /// </summary>
     private void StartMoving()
     {
+        if (base.IsClosing)
+        {
+            return;
+        }
         LeanTween.cancel(this.HandSpineWidget.gameObject);
         this.HandSpineWidget.transform.position = ((this.Options.BezierArray == null) ? this.Options.StartPoint : this.ltPath.pts[0]);
         this.HandSpineWidget.AnimationState.SetAnimation(0, "tap", false);

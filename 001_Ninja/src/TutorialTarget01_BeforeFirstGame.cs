@@ -292,7 +292,7 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
     }
 
     /// <summary>
-    /// Kill counts 3 to 6 and 8 to 11 only advance the counter and the quest.
+    /// Kill counts 3 to 6, 8 to 11 and past 12 only advance the counter and the quest.
     /// </summary>
     void OnEnemyKill(RegularEnemy enemy, Weapon weapon) {
         enemy.OnKillEvent -= OnEnemyKill;
@@ -343,7 +343,7 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
             gameController.gun.OnShoot -= OnShoot;
             numShoots = 0;
             numRestarts = 0;
-        } else if (kills >= 12) {
+        } else if (kills == 12) {
             endTime = DateTime.Now;
             DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();
             parameters.AddParam("Name", "Step 03");

@@ -150,6 +150,7 @@ public class TutorialTarget03_StartGame : TutorialTarget {
         gameController.OnStart -= OnGameStart;
         gameController.OnGameEnd -= OnGameEnd;
         gameController.OnShowMainMenuWindow -= OnMainMenuOpened;
+        gameController.MainMenuView.OnWindowWasShown -= OnMainMenuShown;
 
         if (tutorialArrowWindow != null) {
             tutorialArrowWindow.OnMissclick -= ShowMessage;

@@ -156,6 +156,7 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         bonusSlotBusy = true;
         dragDropItem.OnNotReparentAfterDrag -= OnFailFinishDraggingSkill1;
         dragDropItem.OnReparentAfterDrag -= OnSuccessFinishDraggingSkill1;
+        bonusItem.OnItemClicked -= OnItemClicked;
         bonusItem.BlockClick = false;
         chooseSkinView.bonusShopPanel.itemsScroll.enabled = true;
 
@@ -191,6 +192,7 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
     void OnSkill1Click()
     {
         TutorialArrow.HideObject();
+        triggerNext.onClick.RemoveAt(0);
         triggerNext.gameObject.UIWidget().depth -= 3;
         // Clicks the item in slot 0 for the player, which is expected to open the merge area for
         // the second copy.

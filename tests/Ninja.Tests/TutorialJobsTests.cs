@@ -270,4 +270,110 @@ public class TutorialJobsTests
         Restart();
         Assert.Null(EngineHost.Find(Root + "TutorialInterfaceWindow"));
     }
+
+    // The analytics events of the tutorial step with this name sent so far.
+    static int Sent(string step)
+    {
+        return DevToDev.Analytics.Sent.Count(e => e.Value != null && e.Value.Params.ContainsKey("Name") && (string)e.Value.Params["Name"] == step);
+    }
+
+    static bool Shootable(bool left)
+    {
+        return UnityEngine.Object.FindObjectsOfType<RegularEnemy>().Any(z => z.State == EnemyState.Running
+            && z.IsTransformOverTowerMiddlePoint && z.transform.position.x < 0 == left);
+    }
+
+    [Fact]
+    public void AKillWhileTheFightsLastFadeOpensEndsTheFightOnce()
+    {
+        Boot();
+        for (int i = 0; i < 120 && EngineHost.Find(Root + "Fading") == null; i++)
+            host.Wait(1);
+        host.Wait(3);
+        Fight(150, () => Text(Strip + "ValueGrid/Value") == "9/10");
+        for (int i = 0; i < 1800 && !(Shootable(true) && Shootable(false)); i++)
+            host.Wait(1f / GameHost.FramesPerSecond);
+        // Two shots as fast as the ninja throws: the second kill lands while the fade after the first opens.
+        host.Tap(Taps + "Left");
+        host.Wait(0.3f);
+        host.Tap(Taps + "Right");
+        host.Wait(3);
+        Assert.True(Complete("01_BeforeFirstGame"));
+        Assert.Equal(1, Sent("Step 03"));
+    }
+
+    [Fact]
+    public void SkipWhileTheMenuComesBackAfterTheFirstGameOpensNoRewardArrow()
+    {
+        Boot(new JObject { ["Tutorial.01_BeforeFirstGame"] = new JObject { ["Complete"] = true },
+            ["Tutorial.02_GetFirstAchieveReward"] = new JObject { ["Complete"] = true } });
+        host.Wait(5);
+        Assert.Equal("Start a new game", Arrow());
+        Assert.True(host.Tap(Menu + "StartNewGameButton"));
+        host.Wait(1);
+        host.Tap(Taps + "Left");
+        for (int i = 0; i < 60 && EngineHost.Find(NewTop) == null; i++)
+            host.Wait(1);
+        host.Wait(2);
+        host.Tap(NewTop);
+        for (int i = 0; i < 30 && !host.Tap(Skip); i++)
+        {
+        }
+        host.Wait(3);
+        Assert.True(Player.TutorialCompleted);
+        Assert.Null(EngineHost.Find(Root + "TutorialArrowWindow"));
+    }
+
+    [Fact]
+    public void TappingTheSkillSlotAgainAfterTheMergeBringsNoHandBack()
+    {
+        var nodes = new JObject();
+        foreach (string stage in new[] { "01_BeforeFirstGame", "02_GetFirstAchieveReward", "03_StartGame", "04_ShopBuyChest", "05_ChestIncubator", "06_OpenChestAndGetSkills" })
+            nodes["Tutorial." + stage] = new JObject { ["Complete"] = true };
+        JObject ice = JObject.Parse("{ '$type': 'BonusInventoryItem', 'Value': 1.0, 'ItemName': 'Items.Bonuses.IceBall', 'Count': 1 }");
+        nodes["Inventory.Inventory"] = new JObject { ["InventoryItems"] = new JObject {
+            ["Skin"] = JArray.Parse("[ { 'ItemName': 'Items.Skins.default', 'Count': 1 } ]"), ["Bonus"] = new JArray(ice, ice.DeepClone()) } };
+        Boot(nodes);
+        host.Wait(5);
+        Assert.Equal("Upgrade a skill", Arrow());
+        Assert.True(host.Tap(Menu + "ChooseSkinButton"));
+        host.Wait(3);
+        string slot = Skins + "SkinInfo/BonusSlots/Grid/BonusSlotTemplate(Clone)";
+        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", slot + "/Container"));
+        host.Wait(2);
+        Assert.True(host.Tap(slot));
+        host.Wait(2);
+        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", Skins + "FuseToolTip/Container/FuseArea"));
+        host.Wait(2);
+        Assert.Equal("LVL 2", Text(slot + "/Level"));
+        Assert.True(host.Tap(slot));
+        host.Wait(2);
+        Assert.Null(EngineHost.Find(Root + "TutorialDraggingHandWindow"));
+        Assert.Equal(1, Sent("Step 10"));
+        Assert.True(host.Tap(Skins + "BackButton"));
+        host.Wait(3);
+        Assert.True(Player.TutorialCompleted);
+        Assert.Null(EngineHost.Find(Root + "TutorialDraggingHandWindow"));
+    }
+
+    [Fact]
+    public void TutorialHandStandsAtItsPointAndTheLastShownHidesWithoutStartingAgain()
+    {
+        Boot(new JObject { [PlayerController.PlayerInfoPath] = new JObject { ["TutorialCompleted"] = true } });
+        host.Wait(5);
+        Vector3 start = new Vector3(-100, 0, 0), end = new Vector3(100, 50, 0);
+        Transform hand = TutorialDraggingHand.Show(new TutorialDraggingHand.Options(end)).HandSpineWidget.transform;
+        host.Wait(2);
+        Assert.Equal(end, hand.position);
+
+        // A repeating hand shown over the standing one, hidden as it pauses at the end of its move.
+        hand = TutorialDraggingHand.Show(new TutorialDraggingHand.Options(start, end, 0.5f, true, 0.1f)).HandSpineWidget.transform;
+        for (int i = 0; i < 60 && hand.position != end; i++)
+            host.Wait(1f / GameHost.FramesPerSecond);
+        TutorialDraggingHand.Hide();
+        host.Wait(0.2f);
+        Assert.Equal(end, hand.position);
+        host.Wait(1);
+        Assert.Null(EngineHost.Find(Root + "TutorialDraggingHandWindow"));
+    }
 }
