@@ -177,6 +177,11 @@ public class LobbyBoard : MonoBehaviourEx
         {
             SetPlayersCount(allLeaderboardInfos.Count + leaderboardPositionInfos.Count);
         }
+        else if (boardType == BoardType.GlobalTop)
+        {
+            // A full page: one row more, so the next page is asked for when that row scrolls in.
+            maxArrayListSize = allLeaderboardInfos.Count + leaderboardPositionInfos.Count + 1;
+        }
 
         allLeaderboardInfos.AddRange(leaderboardPositionInfos);
 

@@ -27,7 +27,8 @@ public class LobbyBoardPartition
 
     /// <summary>
     /// Keeps the rows in the board. A short page is the last one, so the board learns its size
-    /// (and shows its rows again); otherwise the rows still waiting on this page are filled.
+    /// (and shows its rows again); otherwise the board grows to one row past this page, and the
+    /// rows still waiting on this page are filled.
     /// </summary>
     public void OnLoadSuccess(List<LeaderboardPositionInfo> list)
     {
@@ -45,6 +46,8 @@ public class LobbyBoardPartition
             board.SetPlayersCount(startPos + list.Count);
             return;
         }
+        board.maxArrayListSize = startPos + count + 1;
+        board.Grid.minIndex = -board.maxArrayListSize;
         for (int i = 0; i < lines.Count; i++)
         {
             LobbyBoardLine line = lines[i];

@@ -58,6 +58,17 @@ public class PvpJobsTests
         Assert.True(IsOpen(window), window + " did not open");
     }
 
+    // Other players on the server, with Elo 5001 to 5000 + count (above the new player's 1500).
+    static void Rivals(int count)
+    {
+        for (int i = 1; i <= count; i++)
+        {
+            PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
+            PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
+                .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
+        }
+    }
+
     static Rect LocalCamera { get { return Ninja.Game.StandaloneInstance.SceneLayer.mainCamera.GetComponent<tk2dCamera>().CameraSettings.rect; } }
 
     [Fact]
@@ -170,15 +181,7 @@ public class PvpJobsTests
     [Fact]
     public void LobbyBoardsListTheServersPlayersWithThePlayersOwnRow()
     {
-        Boot(before: () =>
-        {
-            for (int i = 1; i <= 12; i++)
-            {
-                PlayFab.PlayFabClientAPI.LoginWithAndroidDeviceID(new LoginWithAndroidDeviceIDRequest { AndroidDeviceId = "pvp-rival-" + i, CreateAccount = true }, null, null);
-                PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new[] { "Elo", "Elo15" }
-                    .Select(s => new StatisticUpdate { StatisticName = s, Value = 5000 + i }).ToList() }, null, null);
-            }
-        });
+        Boot(before: () => Rivals(12));
         OpenLobby();
         Assert.Equal("1", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Pos"));
         Assert.Equal("5012", Text(Board + "Scroll/Grid/LineTemplate(Clone)/Elo"));
@@ -239,5 +242,26 @@ public class PvpJobsTests
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
+    }
+
+    [Fact]
+    public void GlobalBoardScrollsPageByPageToTheServersLastPlayer()
+    {
+        Boot(before: () => Rivals(25));
+        OpenLobby();
+        Func<string[]> shown = () => host.Show().Where(l => l.StartsWith(Board + "Scroll/Grid/") && l.Contains("/Pos = "))
+            .Select(l => l.Substring(l.IndexOf(" = ") + 3).Trim('"')).ToArray();
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, shown());
+        // Scrolling down a row at a time asks for each next page as its first row comes in.
+        var seen = new System.Collections.Generic.HashSet<string>();
+        UIScrollView scroll = EngineHost.Find(Board + "Scroll").GetComponent<UIScrollView>();
+        for (int i = 0; i < 40; i++)
+        {
+            seen.UnionWith(shown());
+            scroll.MoveRelative(new Vector3(0, 80, 0));
+            host.Wait(0.2f);
+        }
+        Assert.Equal(Enumerable.Range(1, 26).Select(n => n.ToString()), seen.OrderBy(int.Parse));
+        Assert.Equal(-26, EngineHost.Find(Board + "Scroll/Grid").GetComponent<UIWrapContent>().minIndex);
     }
 }
