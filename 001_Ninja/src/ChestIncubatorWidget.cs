@@ -71,6 +71,7 @@ public class ChestIncubatorWidget : MonoBehaviourEx
 		if (data == null || data.Chest == string.Empty)
 		{
 			timeRoot.SetActive(false);
+			InstancesManager.OnUpdate -= UpdateTimer;
 			// Counts as no slot when none is owned or the count is zero, unless the model is
 			// endless.
 			if (incubator == null || incubator.Count == 0 && !incubatorModel.Endless)
@@ -348,6 +349,10 @@ public class ChestIncubatorWidget : MonoBehaviourEx
 			{
 				minutes += 1;
 				seconds = 0;
+			}
+			if (minutes == 60)
+			{
+				return GetTimeString(1);
 			}
 			str += minutes + LocalizationManager.GetLocalizedString("ID_Text_M", true);
 			if (seconds != 0)

@@ -247,6 +247,8 @@ public class ChestPopupView : ViewController
         else
         {
             timeLabel.text = ChestIncubatorWidget.GetTimeString(time);
+            // The open price follows the time left, as OnOpenClick charges it.
+            openLabel.text = Mathf.RoundToInt(prices.OpenChestPricePerHour*time).ToString();
         }
 
         clockTable.Reposition();
@@ -258,6 +260,8 @@ public class ChestPopupView : ViewController
         // Unsubscribes in both destroy and DeInit so a closed popup is no longer called each
         // frame.
         InstancesManager.OnUpdate -= UpdateTimer;
+        // Nor at the end of an ad it started.
+        AdsManager.OnInterstitialAdEnded -= AdsEnd;
     }
 
     protected override void DeInit(bool fromDestroy)

@@ -259,16 +259,19 @@ public class ChestsPanel : ScrollShopPanel<ItemModel>
     {
         BuyChestPriceLabel.text = shopItem.GetPriceString();
         // Real-money prices show a currency symbol in place of the coin icon and shift the label 8
-        // units right at once.
+        // units right at once; other prices show the icon and put the label back.
         if (shopItem.Type == ProductShopModel.ProductTypes.RealMoney)
         {
             BuyChestPriceIcon.gameObject.SetActive(false);
+            BuyChestCurrencyLabel.gameObject.SetActive(true);
             BuyChestCurrencyLabel.text = shopItem.GetCurrencySymbol();
             LeanTween.moveLocalX(BuyChestPriceLabel.gameObject, 8, 0);
         }
         else
         {
             BuyChestCurrencyLabel.gameObject.SetActive(false);
+            BuyChestPriceIcon.gameObject.SetActive(true);
+            LeanTween.moveLocalX(BuyChestPriceLabel.gameObject, 0, 0);
             BuyChestPriceIcon.spriteName = shopItem.GetPriceSpriteName();
             BuyChestPriceIcon.UpdateAnchors();
         }

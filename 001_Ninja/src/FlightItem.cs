@@ -73,9 +73,10 @@ public class FlightItem : MonoBehaviourEx
     void OnDisable()
     {
         LeanTween.cancel(gameObject);
-        // If disabled mid-flight, the item is still applied; isAnimationEnded stops it being
-        // applied twice after a normal finish.
+        // If disabled mid-flight, the item is still applied, once; isAnimationEnded stops it being
+        // applied again after a normal finish or a later disable.
         if (!isAnimationEnded)
             ApplyItem();
+        isAnimationEnded = true;
     }
 }

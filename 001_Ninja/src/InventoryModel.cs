@@ -259,7 +259,7 @@ public class InventoryModel : DataNode
 
 	/// <summary>
 	/// Null means there were not enough; taking the exact count removes the whole entry and returns
-	/// it.
+	/// it. An unlimited (-1) entry is returned unchanged.
 	/// </summary>
 	public Item ReduceInventoryItemCount(ItemModel.ItemType type, int index, int count)
 	{
@@ -271,7 +271,9 @@ public class InventoryModel : DataNode
 		if (index < 0 || index >= typeList.Count)
 			return null;
 
-		if (typeList[index].Count < count)
+		if (typeList[index].Count == -1)
+			return typeList[index];
+		else if (typeList[index].Count < count)
 			return null;
 		else if (typeList[index].Count == count)
 			return RemoveInventoryItem(type, index);
@@ -358,9 +360,7 @@ public class InventoryModel : DataNode
 
 		int minValue = int.MaxValue;
 		int minIndex = -1;
-		// The search starts at index 1, so the first incubator is never chosen; with fewer than
-		// two incubators minIndex stays -1.
-		for (int i = 1; i < ChestIncubators.Count; ++i)
+		for (int i = 0; i < ChestIncubators.Count; ++i)
 		{
 			if (ChestIncubators[i].Count < minValue)
 			{

@@ -39,7 +39,7 @@ public class OpenChestGrid : MonoBehaviourEx
 		if (CenterUncompletedRow && grid.transform.childCount % 2 != 0)
 		{
 			Vector3 position0 = grid.transform.GetChild(0).localPosition;
-			grid.transform.GetChild(0).localPosition += position0.x > 0 ? new Vector3(-position0.x, 0, 0) : new Vector3(position0.x, 0, 0);
+			grid.transform.GetChild(0).localPosition += new Vector3(-position0.x, 0, 0);
 		}
 	}
 }

@@ -123,10 +123,11 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		GetButton.GetComponent<BoxCollider>().enabled = true;
 		
 		// An empty chest never gets the first automatic extraction, so the grid only appears after
-		// the player taps the chest.
+		// the player taps the chest; it is skipped too when the player's taps emptied the chest
+		// within that second.
 		if (prizesCountLeft > 0)
 		{
-			LeanTween.delayedCall(gameObject,ExtractPrizeFromChest,1);
+			LeanTween.delayedCall(gameObject,() => { if (prizesCountLeft > 0) ExtractPrizeFromChest(); },1);
 		}
 		
 		CurrenciesInfoWidget.Init(this);
@@ -214,6 +215,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		oci.IsLocked = false;
 			
 		oci.Init(this,newItem,true);
+		oci.CheckItemIsDuplicate();
 		
 		DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();
 		

@@ -375,9 +375,9 @@ public class PlayerInfoModel : DataNode, IModelLink
 
     protected override void Deserialized()
     {
-        // A null currency after loading means the save only had the gold field; it is moved into a
-        // new currency and the field is set back to -1.
-        if(currency == null)
+        // A gold field other than -1 (or a null currency) after loading means an older save that
+        // only had the gold field; it is moved into a new currency and the field is set back to -1.
+        if(currency == null || gold != -1)
         {
             currency = new InGameCurrency(gold);
             gold = -1;

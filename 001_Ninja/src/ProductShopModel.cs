@@ -37,9 +37,9 @@ public class ProductShopModel : DataNode
 
         public object Clone()
         {
-            // Throws if AssignedItemModel is null, which happens when AssignedItem was empty. The
-            // category reference is shared with the original, not copied.
-            return new Item() { SKU = SKU, Type = Type, Price = Price, ID = ID, AssignedItem = AssignedItem, AssignedItemModel = AssignedItemModel.Clone() as SimpleModelLink<ItemModel>,
+            // AssignedItemModel stays null when AssignedItem was empty. The category reference is
+            // shared with the original, not copied.
+            return new Item() { SKU = SKU, Type = Type, Price = Price, ID = ID, AssignedItem = AssignedItem, AssignedItemModel = AssignedItemModel != null ? AssignedItemModel.Clone() as SimpleModelLink<ItemModel> : null,
                                 AssignedCategoryModel = AssignedCategoryModel};
         }
 

@@ -79,7 +79,7 @@ public abstract class ScrollShopPanel<ItemType> : MonoBehaviourEx
         this.wnd = wnd;
         // Grid cell width converted to world units, since focus distances are measured between
         // world positions.
-        cellWidth = transform.TransformPoint(scrollGrid.cellWidth, 0, 0).x;
+        cellWidth = transform.TransformPoint(scrollGrid.cellWidth, 0, 0).x - transform.position.x;
         UpdateView();
     }
 

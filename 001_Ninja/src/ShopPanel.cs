@@ -126,6 +126,10 @@ public class ShopPanel : ScrollShopPanel<ProductShopModel.Item>
                             {
                                 newSelectedItemKey = categories[i][1].ToString();
                             }
+                            else
+                            {
+                                newSelectedItemKey = categories[i][0].ToString();
+                            }
                             break;
                         case FocusOnItem.WithPremiumCoins:
                             bool noGems = false;

@@ -183,12 +183,17 @@ public class ShopJobsTests
         Assert.True(Shows(Opening + "ItemCount/Count", "1"));
         host.Tap(Opening + "Chest");
         host.Wait(6);
+        // The ad's prize (drawn after the ad) is the owned headband again: a duplicate too.
+        UnityEngine.Random.InitState(0);
         Assert.True(host.Tap(Opening + "ShowAdsButton"));
         host.Wait(10);
 
         OpenChestItem[] prizes = EngineHost.Find(Opening + "Prizes").GetComponentsInChildren<OpenChestItem>().Where(p => p.gameObject.activeSelf).ToArray();
         Assert.Equal(4, prizes.Length);
-        Assert.Contains(prizes, p => p.IsDuplicate);
+        OpenChestItem adPrize = prizes.Single(p => p.IsAdsItem);
+        Assert.Equal("Items.SkinModification.default.head_red", adPrize.Item.ItemName);
+        Assert.True(adPrize.IsDuplicate);
+        Assert.Contains(prizes, p => p.IsDuplicate && !p.IsAdsItem);
         int duplicateGold = prizes.Where(p => p.IsDuplicate).Sum(p => 50 * (int)p.Item.Model.QualityType);
         Assert.True(host.Tap(Opening + "GetButton"));
         host.Wait(3);
@@ -196,5 +201,27 @@ public class ShopJobsTests
         Assert.All(prizes.Where(p => !p.IsDuplicate), p => Assert.True(Player.Inventory.ContainsItemByModel(p.Item.Model)));
         Assert.Equal("", Player.PlayerInfo.GetIncubatorDataBySlotNumber(0).Chest);
         Assert.False(IsOpen("OpenChestWindow"));
+    }
+
+    [Fact]
+    public void ChestOpenedEarlyAndTappedEmptyAtOnceIsGivenAndItsSlotStaysEmpty()
+    {
+        Boot(100, 200, "", "Items.Chests.Simple", 1);
+        host.Tap(Slot1);
+        host.Wait(1);
+        Assert.True(host.Tap(Popup + "OpenButton"));
+        host.Wait(0.5f);
+        // All three prizes come out before the window's own first one, due a second after it opened.
+        for (int i = 0; i < 3; i++)
+            Assert.True(host.Tap(Opening + "Chest"));
+        Assert.True(Shows(Opening + "ItemCount/Count", "0"));
+        host.Wait(8);
+        Assert.True(host.Tap(Opening + "GetButton"));
+        host.Wait(3);
+        Assert.False(IsOpen("OpenChestWindow"));
+        Assert.Equal("", Player.PlayerInfo.GetIncubatorDataBySlotNumber(0).Chest);
+
+        // The emptied slot stays empty: the old chest's countdown no longer runs in it.
+        Assert.Equal(ChestIncubatorWidget.States.NoChest, EngineHost.Find(Slot1).GetComponent<ChestIncubatorWidget>().CurState);
     }
 }

@@ -46,4 +46,20 @@ public class StartTests
         Assert.False(game.IsGameEnded);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MainMenuView>());
     }
+
+    [Fact]
+    public void AnOlderSaveWithOnlyTheGoldFieldKeepsItsGold()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true,'gold':500}}}");
+        var output = new StringWriter();
+        var host = new GameHost(output);
+        host.Boot(data);
+        host.Run("wait 5");
+        host.Run("show");
+        host.Quit();
+
+        Assert.Contains("Level/UIRoot/MainMenuWindow/Currencies/Gold/Count = \"500\"", output.ToString());
+    }
 }
