@@ -1026,7 +1026,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
     //  Снять запрет на зум.
     public static void RunZoom(GameObject go)
     {
-        if (Instance != null && ZoomHolders.Count > 0)
+        if (Instance != null)
         {
             //  Удалить все объекты, у которых нет более родителя.
             ZoomHolders.RemoveAll((GameObject obj) =>

@@ -76,7 +76,7 @@ public class DailyMissions : MonoBehaviourEx
         quests = achieveBaseDatas;
         UpdateMissionsNumLabel();
         UpdateHasDoneIcon();
-        Clean();
+        Clean(true);
         CreateLines();
     }
 
@@ -85,7 +85,7 @@ public class DailyMissions : MonoBehaviourEx
         UpdateMissionsNumLabel();
         UpdateHasDoneIcon();
         OnNextAchieveTimeChange(QuestController.Instance.GetRemainingTimeForNextQuest());
-        Clean();
+        Clean(true);
         CreateLines();
     }
 
@@ -134,7 +134,7 @@ public class DailyMissions : MonoBehaviourEx
         missionsGO.SetActive(true);
         paperRoll.gameObject.SetActive(false);
         UpdateMissionsNumLabel();
-        Clean();
+        Clean(true);
         CreateLines();
 
         if (OnOpenAnimationComplete != null)

@@ -72,11 +72,11 @@ public class MessageWindowView : ViewController {
 	}
 
 	/// <summary>
-	/// Only Close is called here; Instance is left set, so a later Show of the same type returns
-	/// without showing anything.
+	/// Clearing Instance lets the next Show create a new window.
 	/// </summary>
 	public static void Hide() {
 		if(Instance != null)
 			Instance.Close();
+		Instance = null;
 	}
 }

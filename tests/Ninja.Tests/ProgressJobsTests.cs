@@ -55,6 +55,31 @@ public class ProgressJobsTests
         host.Wait(1);
     }
 
+    // A new mission arriving while the scroll is closed, or while it is open, is listed from the table's first place.
+    [Fact]
+    public void MissionLinesStartAtTheTopAfterANewMissionArrives()
+    {
+        foreach (bool openWhenItComes in new[] { false, true })
+        {
+            var day = new JObject { ["$type"] = "CurrentDayQuestData", ["CurrentQuestIDs"] = new JArray("Shoot50", "Fail3"), ["DateStarted"] = DateTime.Now.AddHours(-6).AddSeconds(12) };
+            GameHost host = Boot(null, new JObject { ["CurrentDayQuestData"] = day });
+            Transform table = EngineHost.Find(Menu + "DailyMissions/Missions/Table").transform;
+            host.Tap(Menu + "DailyMissions/MainMenu");
+            host.Wait(2);
+            Vector3 first = table.GetChild(0).localPosition;
+            if (!openWhenItComes)
+            {
+                host.Tap(Menu + "DailyMissions/Missions/CloseButton");
+                host.Wait(6);
+                Assert.Equal("3", Text(Menu + "DailyMissions/MainMenu/Num"));
+                host.Tap(Menu + "DailyMissions/MainMenu");
+            }
+            host.Wait(6);
+            Assert.Equal(3, table.childCount);
+            Assert.Equal(first, table.GetChild(0).localPosition);
+        }
+    }
+
     [Fact]
     public void DailyMissionsCountTheRoundPayWhenTappedAndANewOneComesAfterTheInterval()
     {
