@@ -1059,7 +1059,9 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         cachedCamera.rect = new Rect(newRect);
         // The content area is reloaded from the current orientation setting before ReInit refits
         // it.
-        curContentArea = GetOrientation(InstancesManager.WindowsManager.CurrentOrientation).ContentArea;
+        var setting = GetOrientation(InstancesManager.WindowsManager.CurrentOrientation);
+        if (setting != null)
+            curContentArea = setting.ContentArea;
 
         ReInit();   //  Выполняет полную переинициализацию зумера т.к. меняется размер rect камеры.
     }

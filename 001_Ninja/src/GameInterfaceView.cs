@@ -317,9 +317,8 @@ public class GameInterfaceView : ViewController {
 
     void OnHideBanner(NewWaveBanner newWaveBanner) {
         pauseButton.SetActive(true);
-        // The strip comes back only when a quest exists. This check does not look at net mode or
-        // at whether the quest is done.
-        if(quest != null) {
+        // The strip comes back only for a quest that is not done, and not in a net game.
+        if(quest != null && !quest.IsDone() && gameController.netMode != Ninja.NetMode.Net) {
             achieveStrip.SetActive(true);
         }
         stripsGrid.Reposition();

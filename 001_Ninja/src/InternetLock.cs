@@ -21,4 +21,10 @@ public class InternetLock : MonoBehaviourEx
         var collider = GetComponent<BoxCollider>();
         collider.enabled = true;
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        PlayfabController.Instance.OnLoginSuccess -= OnLoginSuccess;
+    }
 }

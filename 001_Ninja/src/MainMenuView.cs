@@ -301,14 +301,15 @@ public class MainMenuView : ViewController {
 	}
 
 	void OnLoginSuccess() {
-		// Each handler removes only itself, so after a success the fail handler stays subscribed,
-		// and after a failure the success handler stays subscribed.
+		// Each handler removes both, so only the first result of the login is handled.
 		PlayfabController.Instance.OnLoginSuccess -= OnLoginSuccess;
+		PlayfabController.Instance.OnNetOperationFail -= OnNetOperationFail;
 		MessageWindowView.Hide();
 		OnLobbyClick();
 	}
 
 	void OnNetOperationFail() {
+		PlayfabController.Instance.OnLoginSuccess -= OnLoginSuccess;
 		PlayfabController.Instance.OnNetOperationFail -= OnNetOperationFail;
 		MessageWindowView.Hide();
 		MessageWindowView.Show(MessageWindowView.MessageType.Error);

@@ -55,6 +55,32 @@ public class ProgressJobsTests
         host.Wait(1);
     }
 
+    [Fact]
+    public void AQuestDoneInTheRoundStaysOffTheStripAfterTheNewWaveBanner()
+    {
+        var nodes = new JObject { ["Quests.Shoot50"] = new JObject { ["currentNumber"] = 49 } };
+        var day = new JObject { ["$type"] = "CurrentDayQuestData", ["CurrentQuestIDs"] = new JArray("Shoot50", "Fail3"), ["DateStarted"] = DateTime.Now };
+        GameHost host = Boot(nodes, new JObject { ["CurrentDayQuestData"] = day });
+        host.Tap(Menu + "StartNewGameButton");
+        host.Wait(1);
+        Ninja.Game game = Ninja.Game.StandaloneInstance;
+        GameObject strip = game.GameInterface.achieveStrip;
+        Assert.True(strip.activeSelf);
+        // Shoots the zombies past the death point until the second wave's banner has come and gone.
+        int wave = game.WavesController.CurrentWave;
+        for (int i = 0; i < 3000 && !game.IsGameEnded && (game.WavesController.CurrentWave == wave || game.newWaveBanner.gameObject.activeSelf); i++)
+        {
+            Enemy e = game.enemyGenerator.Enemies.Find(x => x is RegularEnemy && x.State == EnemyState.Running && ((RegularEnemy)x).IsOverDeathPoint);
+            if (e != null && game.gun.Shells.Count == 0)
+                host.Tap(Taps + (e.transform.position.x < 0 ? "Left" : "Right"));
+            else
+                host.Wait(0.05f);
+        }
+        Assert.True(game.WavesController.CurrentWave > wave);
+        Assert.True(QuestController.Instance.CurrentQuests[0].IsDone());
+        Assert.False(strip.activeSelf);
+    }
+
     // A new mission arriving while the scroll is closed, or while it is open, is listed from the table's first place.
     [Fact]
     public void MissionLinesStartAtTheTopAfterANewMissionArrives()

@@ -61,6 +61,30 @@ public class PvpJobsTests
     static Rect LocalCamera { get { return Ninja.Game.StandaloneInstance.SceneLayer.mainCamera.GetComponent<tk2dCamera>().CameraSettings.rect; } }
 
     [Fact]
+    public void PvpTappedOfflineThenOnlineFromANewMenuOpensOneLobby()
+    {
+        try
+        {
+            Boot(offline: true);
+            Assert.True(host.Tap(Menu + "PvpButton"));
+            host.Wait(1);
+            Assert.True(host.Tap(Root + "ErrorWindow"));
+            // Back from the skin window builds a new main menu.
+            Assert.True(host.Tap(Menu + "ChooseSkinButton"));
+            host.Wait(2);
+            Assert.True(host.Tap(Root + "ChooseSkinWindow/BackButton"));
+            host.Wait(2);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            OpenLobby();
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<LobbyView>());
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+    }
+
+    [Fact]
     public void LobbyOpensAfterLoginOnceTheLevelUnlocksPvp()
     {
         Boot();
