@@ -952,7 +952,8 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         // State is written only when saveState is set.
         Save();
 
-        instance = null;
+        if (instance == this)
+            instance = null;
 
         CancelInvoke("EnableWork");             //  To prevent execution in Edit mode after scene changing 
         CancelInvoke("DisableWork");            //  To prevent execution in Edit mode after scene changing 
