@@ -37,11 +37,10 @@ public class BackgroundSkiner : Skiner
 
         skinObject = skinObj;
 
-        // lastPath is updated before the color step, so the color fades from lastColor when the
-        // prefab has not changed.
-        lastPath = Path;
-
+        // lastPath is updated after the color step, so a changed prefab starts at the current color.
         OnChangeBackgroundColor();
+
+        lastPath = Path;
     }
 
     protected override void OnChangeBackgroundColor()

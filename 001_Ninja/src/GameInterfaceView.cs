@@ -359,7 +359,7 @@ public class GameInterfaceView : ViewController {
         // Fades in over half the lifetime and ping-pongs back once. Both tweens ignore time scale,
         // so they still run while the game is paused.
         Tweeners.TweenUIWidgetAlpha(newRecordBanner, 0, 1, lifeTime / 2).setEase(LeanTweenType.easeOutQuad).setLoopPingPong(1).setOnComplete(() => {
-            newRecordBanner.gameObject.SetActive(true);
+            newRecordBanner.gameObject.SetActive(false);
         }).setIgnoreTimeScale(true);
         newRecordBanner.transform.localScale = Vector3.one * 0.3f;
         LeanTween.scale(newRecordBanner.gameObject, Vector3.one * 3f, lifeTime).setIgnoreTimeScale(true);
