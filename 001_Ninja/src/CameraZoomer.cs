@@ -952,7 +952,8 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         // State is written only when saveState is set.
         Save();
 
-        instance = null;
+        if (instance == this)
+            instance = null;
 
         CancelInvoke("EnableWork");             //  To prevent execution in Edit mode after scene changing 
         CancelInvoke("DisableWork");            //  To prevent execution in Edit mode after scene changing 
@@ -1026,7 +1027,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
     //  Снять запрет на зум.
     public static void RunZoom(GameObject go)
     {
-        if (Instance != null && ZoomHolders.Count > 0)
+        if (Instance != null)
         {
             //  Удалить все объекты, у которых нет более родителя.
             ZoomHolders.RemoveAll((GameObject obj) =>
@@ -1059,7 +1060,9 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         cachedCamera.rect = new Rect(newRect);
         // The content area is reloaded from the current orientation setting before ReInit refits
         // it.
-        curContentArea = GetOrientation(InstancesManager.WindowsManager.CurrentOrientation).ContentArea;
+        var setting = GetOrientation(InstancesManager.WindowsManager.CurrentOrientation);
+        if (setting != null)
+            curContentArea = setting.ContentArea;
 
         ReInit();   //  Выполняет полную переинициализацию зумера т.к. меняется размер rect камеры.
     }

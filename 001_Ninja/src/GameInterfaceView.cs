@@ -317,9 +317,8 @@ public class GameInterfaceView : ViewController {
 
     void OnHideBanner(NewWaveBanner newWaveBanner) {
         pauseButton.SetActive(true);
-        // The strip comes back only when a quest exists. This check does not look at net mode or
-        // at whether the quest is done.
-        if(quest != null) {
+        // The strip comes back only for a quest that is not done, and not in a net game.
+        if(quest != null && !quest.IsDone() && gameController.netMode != Ninja.NetMode.Net) {
             achieveStrip.SetActive(true);
         }
         stripsGrid.Reposition();
@@ -360,7 +359,7 @@ public class GameInterfaceView : ViewController {
         // Fades in over half the lifetime and ping-pongs back once. Both tweens ignore time scale,
         // so they still run while the game is paused.
         Tweeners.TweenUIWidgetAlpha(newRecordBanner, 0, 1, lifeTime / 2).setEase(LeanTweenType.easeOutQuad).setLoopPingPong(1).setOnComplete(() => {
-            newRecordBanner.gameObject.SetActive(true);
+            newRecordBanner.gameObject.SetActive(false);
         }).setIgnoreTimeScale(true);
         newRecordBanner.transform.localScale = Vector3.one * 0.3f;
         LeanTween.scale(newRecordBanner.gameObject, Vector3.one * 3f, lifeTime).setIgnoreTimeScale(true);
