@@ -61,7 +61,7 @@ public class FullNinjaScoresCalculate : NinjaScoresCalculate {
 
 	public float FinalAccuracy {
 		get {
-			// Returns the accuracy snapshot taken when IsNewRecord last detected a record.
+			// Returns the accuracy snapshot taken when IsNewRecord or EndGame last detected a record.
 			return IsNewRecord ? bestAccuracy : Accuracy;
 		}
 	}
@@ -138,13 +138,16 @@ public class FullNinjaScoresCalculate : NinjaScoresCalculate {
 	}
 
 	public override void EndGame(bool win) {
-		isNewRecord = PlayerController.Instance.PlayerInfo.MaxScore < Score && Score >= PlayerController.Instance.PlayerInfo.Settings.MinTopScore;
+		this.win = win;
+		var score = Score + AccBonus + ComboBonus + BossBonus;
+		isNewRecord = PlayerController.Instance.PlayerInfo.MaxScore < score && score >= PlayerController.Instance.PlayerInfo.Settings.MinTopScore;
 
-		if (isNewRecord || PlayerController.Instance.PlayerInfo.MaxScore < Score) {
-			PlayerController.Instance.PlayerInfo.MaxScore = Score;
+		if (isNewRecord || PlayerController.Instance.PlayerInfo.MaxScore < score) {
+			bestAccuracy = Accuracy;
+			PlayerController.Instance.PlayerInfo.MaxScore = score;
 			PlayerController.Instance.PlayerInfo.MaxScoreSkinID = PlayerController.Instance.PlayerInfo.CurrentSkinID;
 
-			ReportScore(Score);
+			ReportScore(score);
 
 			InstancesManager.PlayersManager.Sync();
 		}

@@ -184,7 +184,7 @@ public class RoundJobsTests
         {
             Console.SetOut(console);
         }
-        Assert.Contains("Leaderboard LEADERBOARD_ID_PLACEHOLDER: Player " + scores.Score, log.ToString());
+        Assert.Contains("Leaderboard LEADERBOARD_ID_PLACEHOLDER: Player " + total, log.ToString());
         host.Quit();
         Assert.Contains("\"MaxScore\": " + total, File.ReadAllText(PlayersManager.SaveFile));
     }
