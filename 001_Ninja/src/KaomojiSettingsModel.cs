@@ -21,8 +21,9 @@ public class KaomojiSettingsModel : DataNode
     {
         var curTypeEmos = Emos.FindAll(e => e.Type == type);
         // Picks among the first min(lvl, count) emos of this type, so higher levels widen the
-        // pool. Assuming an exclusive upper bound, a type with no entries or lvl of 0 leaves an
-        // empty range.
+        // pool. A type with no entries or lvl of 0 leaves an empty range and gives null.
+        if (Math.Min(lvl, curTypeEmos.Count) <= 0)
+            return null;
         return curTypeEmos[Randomizer.GetRandValue(0, Math.Min(lvl, curTypeEmos.Count))];
     }
 
