@@ -136,6 +136,7 @@ public class QuestController {
 	private void OnNextQuestTimerFinished(Timer obj) {
 		if (obj != null) {
 			obj.OnTimerFinished -= OnNextQuestTimerFinished;
+			dayQuest.DateStarted = DateTime.Now;
 		}
 
 		nextQuestTimer = null;

@@ -56,6 +56,17 @@ public class ProgressJobsTests
     }
 
     [Fact]
+    public void AMissionThatComesAfterTheIntervalStartsTheIntervalForTheNextOne()
+    {
+        var day = new JObject { ["$type"] = "CurrentDayQuestData", ["CurrentQuestIDs"] = new JArray("Shoot50"), ["DateStarted"] = DateTime.Now.AddHours(-6).AddSeconds(6) };
+        GameHost host = Boot(null, new JObject { ["CurrentDayQuestData"] = day });
+        host.Wait(8);
+        Assert.Equal(2, QuestController.Instance.CurrentQuests.Count);
+        Assert.Equal("2", Text(Menu + "DailyMissions/MainMenu/Num"));
+        Assert.InRange(QuestController.Instance.GetRemainingTimeForNextQuest().TotalHours, 5.9, 6);
+    }
+
+    [Fact]
     public void DailyMissionsCountTheRoundPayWhenTappedAndANewOneComesAfterTheInterval()
     {
         var nodes = new JObject { ["Quests.Shoot50"] = new JObject { ["currentNumber"] = 49 }, ["Quests.Fail3"] = new JObject { ["currentNumber"] = 2 } };
