@@ -68,9 +68,9 @@ public class SkinModel : ItemModel
         // list.
         for (var i = 0;i<skinMods.Count;i++)
         {
-            // Looks up every modification whose SkinID equals the equipped name, once for each
+            // Looks up every modification whose full path equals the equipped entry, once for each
             // equipped entry.
-            var skinModsWithSounds = CurrentGameState.Instance.GetAllModelsInGroup<SkinModificationModel>(SkinModificationModel.Path).FindAll(e => e.SkinID == skinMods[i]);
+            var skinModsWithSounds = CurrentGameState.Instance.GetAllModelsInGroup<SkinModificationModel>(SkinModificationModel.Path).FindAll(e => e.GetFullPath() == skinMods[i]);
             if (skinModsWithSounds.Count > 0 && skinModsWithSounds[0].SkinSounds.Count > 0)
                 return skinModsWithSounds[0].SkinSounds.GetRandomElement();
         }

@@ -49,6 +49,23 @@ public class SkinsJobsTests
     static string CenteredSkill { get { return Skills + View.bonusShopPanel.CurrentItemObj.name; } }
 
     [Fact]
+    public void APartWithItsOwnSoundsGivesTheSkinItsSound()
+    {
+        GameHost host = OpenSkinWindow("default samurai", "", "body_dragon");
+        Assert.True(host.Tap(Skins + "default"));
+        host.Wait(2);
+        Assert.True(host.Tap(Parts + "/ModificationsPanel/ItemsScroll/Grid/body_dragon"));
+        host.Wait(1);
+        Assert.True(host.Tap(Parts + "/BackButton"));
+        host.Wait(1);
+        host.Tap(Skins + "samurai");
+        host.Wait(2);
+        host.Tap(Skins + "default");
+        host.Wait(1);
+        Assert.Contains(EngineHost.Find("AudioManager").GetComponentsInChildren<SoundObject>(), so => so.Sound.name == "skin_dragon");
+    }
+
+    [Fact]
     public void ChoosingAnOwnedSkinInTheCarouselRepaintsTheHeroAndItsShells()
     {
         GameHost host = OpenSkinWindow("default samurai");
