@@ -88,8 +88,8 @@ public class QuestModel : DataNode
 	public virtual void Notify(string questEvent, params object[] parameters)
 	{
 		// Completion needs an exact match, so a count that skips past TargetNumber never
-		// completes. Duration is converted from milliseconds to days.
-		if(currentNumber == TargetNumber)
+		// completes. Duration is converted from milliseconds to days. A completed quest reports once.
+		if(currentNumber == TargetNumber && !isCompleted)
 		{
 			isCompleted = true;
             DevToDev.CustomEventParams par = new DevToDev.CustomEventParams();

@@ -90,13 +90,13 @@ public class SkinsSettingsModel : DataNode
                 return false;
 
             // Equality needs the same name and the same prefab mapping. The hash below uses the
-            // dictionary reference instead.
+            // mapping's size, which equal mappings share.
             return SkinName == c.SkinName && EnemyPrefabs.DictionaryEqual(c.EnemyPrefabs);
         }
 
         public override int GetHashCode()
         {
-            return SkinName.GetHashCode() ^ EnemyPrefabs.GetHashCode();
+            return SkinName.GetHashCode() ^ EnemyPrefabs.Count.GetHashCode();
         }
 
         public object Clone()
