@@ -55,7 +55,7 @@ public abstract class ScoreCalculate
 
     #region End Game
     /// <summary>
-    /// Subclasses decide here whether Score beats the stored best and set isNewRecord.
+    /// Subclasses decide here whether the game's score beats the stored best and set isNewRecord.
     /// </summary>
     public abstract void EndGame(bool win);
     #endregion
