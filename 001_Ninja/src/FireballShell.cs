@@ -24,13 +24,11 @@ public class FireballShell : Shell {
     {
         base.BreakDown(fail);
 
-        // The instance is cloned before the template's collider radius and scale are set, so those
-        // values apply to the next clone, not this one.
         GameObject obj = GameObject.Instantiate(explosion, explosion.transform.position, Quaternion.identity) as GameObject;
         obj.transform.parent = SceneLayerHelper.GameController(SceneLayer).tower.transform;
         // Explosion radius varies randomly between 120 and 140.
-        explosion.GetComponent<CircleCollider2D>().radius = Randomizer.GetRandValue(120,140);
-        explosion.transform.localScale = new Vector3(radiusCoeff, radiusCoeff, 1);
+        obj.GetComponent<CircleCollider2D>().radius = Randomizer.GetRandValue(120,140);
+        obj.transform.localScale = new Vector3(radiusCoeff, radiusCoeff, 1);
         obj.SetActive(true);
     }
 

@@ -64,6 +64,12 @@ public class FrogBoss : BossEnemy
         }
 
         State = EnemyState.PushingOut;
+        // A shown boss drops its tongue's pending calls (the minion, HideTongue); a hidden one keeps
+        // its move.
+        if (skeleton.gameObject.activeSelf)
+        {
+            LeanTween.cancel(gameObject);
+        }
 
         // Clears the damage overlays before hiding.
         skeleton.AnimationState.SetEmptyAnimation(1, 0);
@@ -155,7 +161,7 @@ public class FrogBoss : BossEnemy
     private void ShowTongue()
     {
         // Minion appears 0.2 s into the shoot animation; hidingTong tracks the tongue phase.
-        LeanTween.delayedCall(0.2f, () =>
+        LeanTween.delayedCall(gameObject, 0.2f, () =>
             {
                 enemy = GenerateEnemy();
                 hidingTong = false;

@@ -372,4 +372,51 @@ public class RoundJobsTests
         WaitFor(() => Scores.KillsCount > kills, 2);
         Assert.Equal(kills + 1, Scores.KillsCount);
     }
+
+    // The boss wave with a frog boss; a zombie reaching the hero sets off the ready shield (two charges at level 5),
+    // which pushes the boss out: just as its tongue shoots, and later while its tongue is out.
+    [Fact]
+    public void FrogBossPushedOutByTheShieldHidesAndComesBackWithoutAStrayMinion()
+    {
+        Boot();
+        Equip("Shield");
+        CurrentGameState.Instance.GetModel<SkinModel>("Items.Skins.default").GetData().Bonuses[0].Value += 9;
+        ((WavesSettingsModel.WaveNinjaInfo)CurrentGameState.Instance.GetModel<WavesSettingsModel>("Settings.WavesSettings.NinjaStandalone").WaveInfoes[2]).Boss = EnemyTypes.FrogBoss;
+        Play();
+        for (int i = 0; i < 40 && !G.WavesController.GetCurWaveInfo<WavesSettingsModel.WaveNinjaInfo>().IsBossLevel(); i++)
+            Kill(1);
+        FrogBoss boss = null;
+        Func<string, bool> phase = anim => (boss = boss ?? G.enemyGenerator.Enemies.Find(e => e is FrogBoss) as FrogBoss) != null
+            && boss.State == EnemyState.Running && boss.skeleton.gameObject.activeSelf && boss.skeleton.AnimationName == anim;
+        KillUntil(() => phase("tong_shoot_body"));
+        Assert.True(G.hero.EnemyArrived() == false && boss.State == EnemyState.PushingOut);
+        KillUntil(() => boss.State == EnemyState.Running);
+        Assert.Null(boss.tongue.GetComponentInChildren<RegularEnemy>());
+        // The tongue stays out its plain 1 s (not twice that), so it is due to hide during the push's hide.
+        boss.doubleDelayProb = 0;
+        KillUntil(() => phase("passive_body"));
+        float tongueOut = Time.time;
+        KillUntil(() => Time.time - tongueOut > 0.7f);
+        Assert.True(phase("passive_body"));
+        Assert.True(G.hero.EnemyArrived() == false && boss.State == EnemyState.PushingOut);
+        KillUntil(() => boss.State == EnemyState.Running);
+        Assert.Equal(EnemyState.Running, boss.State);
+        Assert.False(G.IsGameEnded);
+    }
+
+    // The fireball's blast on the tower takes the skill's size.
+    [Fact]
+    public void FireballBlastTakesTheSkillsSize()
+    {
+        Boot();
+        Equip("FireBall");
+        Play();
+        var fireball = (BonusFireball)G.GetBonus(BonusTypes.FireBall);
+        Kill(fireball.CurMinCounter);
+        Assert.True(Tap("GameInterfaceWindow/Bonuses/FireBall"));
+        Func<Transform> blast = () => G.tower.transform.Cast<Transform>().FirstOrDefault(t => t.name == "explosion(Clone)");
+        WaitFor(() => blast() != null, 2);
+        Assert.Equal(1 + fireball.Lvl * 0.1f, blast().localScale.x, 4);
+        Assert.InRange(blast().GetComponent<CircleCollider2D>().radius, 120, 140);
+    }
 }
