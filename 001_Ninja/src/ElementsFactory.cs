@@ -93,11 +93,9 @@ public class ElementsFactory : MonoBehaviourEx
         return poolManager.PopOrCreate(enemyComponentsPrefabs[type]) as EnemyComponent;
     }
     
-    public T InstantiateEnemyComponent<T>(EnemyComponents type) where T : Enemy
+    public T InstantiateEnemyComponent<T>(EnemyComponents type) where T : EnemyComponent
     {
-        // Routed through object because EnemyComponent does not convert to an Enemy-constrained T;
-        // the result is null unless the component is also an Enemy.
-        return (object)InstantiateEnemyComponent(type) as T;
+        return InstantiateEnemyComponent(type) as T;
     }
     
     public GameObject GetHeroPrefab(string heroPrefabName)

@@ -24,6 +24,7 @@ public class ThunderboltBonus : Shell {
     {
         // Reset because pooled shells are reused.
         directionalMovement = false;
+        targetEnemy = null;
         base.Shoot(speed, damage, target, onPushCallBack, slowMode);
         skeleton.AnimationState.SetAnimation(0, "fly", true);
     }

@@ -17,14 +17,16 @@ public class TowerMiddlePoint : MonoBehaviourEx
 
     public void SetMiddlePointActive(bool active)
     {
-        // Already in the wanted state: returns without restarting a fade.
-        if (middlePointSprite.activeSelf == active)
+        // Already in the wanted state, with no hide pending: returns without restarting a fade.
+        if (middlePointSprite.activeSelf == active && !LeanTween.isTweening(middlePointSprite))
             return;
 
         ColorSkiner cSkiner = GetComponent<ColorSkiner>();
 
         if (active)
         {
+            // Stops a hide's fade and its pending turn-off.
+            LeanTween.cancel(middlePointSprite);
             middlePointSprite.SetActive(true);
 
             if (cSkiner != null)
@@ -53,7 +55,7 @@ public class TowerMiddlePoint : MonoBehaviourEx
             }
 
             // Turned off after the 0.33 s fade ends, so the fade can be seen.
-            LeanTween.delayedCall(gameObject, 0.33f, () => middlePointSprite.SetActive(false));
+            LeanTween.delayedCall(middlePointSprite, 0.33f, () => middlePointSprite.SetActive(false));
         }
     }
 
@@ -61,7 +63,7 @@ public class TowerMiddlePoint : MonoBehaviourEx
     {
         base.OnDestroy();
 
-        // Cancels the pending turn-off so it cannot run on a destroyed object.
+        // Cancels the tweens on this object so none can run on a destroyed object.
         LeanTween.cancel(gameObject);
     }
 }

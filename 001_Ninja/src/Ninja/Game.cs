@@ -668,7 +668,7 @@ namespace Ninja
             pars.AddParam("PvpRateDiff", PlayerController.Instance.PlayerInfo.EloScore - prevElo);
             pars.AddParam("Duration", (float)(DateTime.Now - startTime).TotalSeconds);
             pars.AddParam("Shots", gun.TotalShots);
-            // Expects an EloScroreCalculate; called only for non-classic matches and wins.
+            // Expects an EloScroreCalculate; called only for net matches.
             var scores = scoreCalculate as EloScroreCalculate;
             var bonusUses = scores.BonusUses;
             foreach (var item in bonusUses.Keys)
@@ -742,7 +742,7 @@ namespace Ninja
                 DevToDev.Analytics.CustomEvent("Battle_End", GenerateDeathStatistics(new DevToDev.CustomEventParams()));
                
             }
-            else
+            else if (netMode == NetMode.Net)
             {
                 NetGameEndAnalytics(oldRate, 0);
             }
