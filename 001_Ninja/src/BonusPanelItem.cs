@@ -401,7 +401,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				{
 					// The target slot is taken, so the scroll list should not recenter on the last
 					// item when this item's original is removed.
-					shift = false;
+					Original.shift = false;
 				}
 				bool flag = false;
 				// The fuse tooltip is closed before the slot changes and shown again after, so it

@@ -84,7 +84,7 @@ public class BonusShield : Bonus {
     {
         string locDescr = LocalizationManager.GetLocalizedString(descr);
         // Shows the radius as a percentage and the charge count, (lvl + 1) / 5 + 1.
-        return string.Format(locDescr, (int)(Radius * 100), (lvl + 1) / 5 + 1);
+        return string.Format(locDescr, (int)((GetPower(lvl) - 1) * 100), (lvl + 1) / 5 + 1);
     }
 
     private float GetPower(float lvl)

@@ -37,7 +37,7 @@ public class BonusShootSpeed : Bonus {
     {
         string locDescr = LocalizationManager.GetLocalizedString(descr);
         // Shows the bonus as a whole percent, 1.15 giving 15.
-        return string.Format(locDescr, (int)((GetPower(lvl) - 1) * 100));
+        return string.Format(locDescr, Mathf.RoundToInt((GetPower(lvl) - 1) * 100));
     }
 
     private float GetPower(float lvl)

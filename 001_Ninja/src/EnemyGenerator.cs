@@ -497,6 +497,8 @@ public class EnemyGenerator : MonoBehaviourEx
     {
         base.OnDestroy();
         enemies.Clear();
+        GameTimeManager.OnGamePaused -= OnGamePause;
+        GameTimeManager.OnGameUnpaused -= OnGameUnpaused;
         PlayerController.Instance.PlayerInfo.OnBeforeSkinChanged -= OnBeforeSkinChanged;
         if (game != null)
         {

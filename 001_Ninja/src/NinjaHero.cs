@@ -223,6 +223,7 @@ public class NinjaHero : MonoBehaviourEx {
 	protected override void OnDestroy() {
 		base.OnDestroy();
 
+		PlayerController.Instance.PlayerInfo.OnSkinChanged -= OnSkinChanged;
 		GameInterfaceView.OnLeftTap -= ShootLeft;
 		GameInterfaceView.OnRightTap -= ShootRight;
 	}

@@ -55,9 +55,9 @@ public class Shell : Weapon
             // only then flies to target.y at speed. Example: dx 200 gives a 200 drop first.
             LeanTween.moveY(gameObject, Yold - Mathf.Abs(target.x - transform.position.x), startFlyTime * startFlyTimeSlowModeMultiCoeff).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
             {
-                // Time is distance over speed, so speed must not be 0. A target above the start
-                // gives a negative time.
-                LeanTween.moveY(gameObject, target.y, (Yold - target.y)/speed).setOnComplete(OnShootComplete).setIgnoreTimeScale(true);
+                // Time is distance over speed, so speed must not be 0. A target above the height
+                // after the drop gives a negative time.
+                LeanTween.moveY(gameObject, target.y, (transform.position.y - target.y)/speed).setOnComplete(OnShootComplete).setIgnoreTimeScale(true);
             }).setIgnoreTimeScale(true);
         }
         else

@@ -59,8 +59,9 @@ public class ZombieHeroController : MonoBehaviourEx
         enemy.OnPushCallBack += Enemy_OnPushCallBack;
         enemy.StartRun();
         
-        // Not removed here; it only comes off when the enemy is pushed. Calling StartRun again
-        // before that adds a second copy.
+        // Removed first so a StartRun before the enemy is pushed keeps one copy; it comes off when
+        // the enemy is pushed.
+        InstancesManager.OnUpdate -= InstancesManager_OnUpdate;
         InstancesManager.OnUpdate += InstancesManager_OnUpdate;
     }
 
@@ -100,5 +101,6 @@ public class ZombieHeroController : MonoBehaviourEx
         base.OnDestroy();
         GameInterfaceView.OnLeftTap -= Tap;
         GameInterfaceView.OnRightTap -= Tap;
+        InstancesManager.OnUpdate -= InstancesManager_OnUpdate;
     }
 }
