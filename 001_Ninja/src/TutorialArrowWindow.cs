@@ -581,10 +581,9 @@ public class TutorialArrowWindow : ViewController
             {
                 MessageLabel.transform.localPosition = MessageLabel.transform.localPosition.X(MessageLabel.transform.localPosition.x + x_pos - leftBorder);
                 var messageImageBounds = MessageImage.CalculateBounds();
-                var arrowBounds = Arrow != null ? Arrow.CalculateBounds() : new Bounds();
                 // When the horizontal shift pushes the message over the arrow, it is lifted above
                 // the arrow with a 5-px gap.
-                if(Arrow != null && messageImageBounds.Intersects(arrowBounds))
+                if(Arrow != null && messageImageBounds.Intersects(Arrow.CalculateBounds()))
                 {
                     MessageLabel.transform.localPosition = MessageLabel.transform.localPosition.Y(Arrow.transform.localPosition.y + Arrow.height / 2 + 5 + MessageImage.height / 2);
                 }

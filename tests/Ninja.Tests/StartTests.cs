@@ -6,14 +6,20 @@ using Xunit;
 
 public class StartTests
 {
+    // A new data folder whose save holds the given player info.
+    static string DataFolder(JObject playerInfo)
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        var save = new JObject { ["Nodes"] = new JObject { [PlayerController.PlayerInfoPath] = playerInfo } };
+        File.WriteAllText(Path.Combine(data, "save.json"), save.ToString());
+        return data;
+    }
+
     [Fact]
     public void StartReachesTheMainMenuOnASaveWithTheTutorialDone()
     {
-        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
-        EngineHost.PersistentDataPath = data;
-        Directory.CreateDirectory(data);
-        var save = new JObject { ["Nodes"] = new JObject { [PlayerController.PlayerInfoPath] = new JObject { ["TutorialCompleted"] = true } } };
-        File.WriteAllText(PlayersManager.SaveFile, save.ToString());
+        string data = DataFolder(new JObject { ["TutorialCompleted"] = true });
 
         var output = new StringWriter();
         var host = new GameHost(output);
@@ -29,9 +35,7 @@ public class StartTests
     [Fact]
     public void PlayInTheSkinWindowStartsARoundWithNoMainMenuOpen()
     {
-        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true}}}");
+        string data = DataFolder(new JObject { ["TutorialCompleted"] = true });
         var host = new GameHost(TextWriter.Null);
         host.Boot(data);
         host.Wait(5);
@@ -50,9 +54,7 @@ public class StartTests
     [Fact]
     public void AnOlderSaveWithOnlyTheGoldFieldKeepsItsGold()
     {
-        string data = Path.Combine(Path.GetTempPath(), "ninja-start-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "save.json"), "{'Nodes':{'Player.PlayerInfo':{'TutorialCompleted':true,'gold':500}}}");
+        string data = DataFolder(new JObject { ["TutorialCompleted"] = true, ["gold"] = 500 });
         var output = new StringWriter();
         var host = new GameHost(output);
         host.Boot(data);

@@ -19,6 +19,22 @@ public class TutorialJobsTests
 
     static PlayerInfoModel Player { get { return PlayerController.Instance.PlayerInfo; } }
 
+    // Opens the skin window, puts the first skill in the slot and merges the second copy into it.
+    string MergeTheTwoSkillsInTheSkinWindow()
+    {
+        Assert.True(host.Tap(Menu + "ChooseSkinButton"));
+        host.Wait(3);
+        string slot = Skins + "SkinInfo/BonusSlots/Grid/BonusSlotTemplate(Clone)";
+        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", slot + "/Container"));
+        host.Wait(2);
+        Assert.True(host.Tap(slot));
+        host.Wait(2);
+        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", Skins + "FuseToolTip/Container/FuseArea"));
+        host.Wait(2);
+        Assert.Equal("LVL 2", Text(slot + "/Level"));
+        return slot;
+    }
+
     // A new data folder with the given save (none: a first launch), booted.
     void Boot(JObject nodes = null)
     {
@@ -176,16 +192,7 @@ public class TutorialJobsTests
         Assert.Equal(2, PlayerController.Instance.Inventory.Bonuses.Count(b => b.ItemName == "Items.Bonuses.IceBall"));
         Assert.Equal("Upgrade a skill", Arrow());
 
-        Assert.True(host.Tap(Menu + "ChooseSkinButton"));
-        host.Wait(3);
-        string slot = Skins + "SkinInfo/BonusSlots/Grid/BonusSlotTemplate(Clone)";
-        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", slot + "/Container"));
-        host.Wait(2);
-        Assert.True(host.Tap(slot));
-        host.Wait(2);
-        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", Skins + "FuseToolTip/Container/FuseArea"));
-        host.Wait(2);
-        Assert.Equal("LVL 2", Text(slot + "/Level"));
+        MergeTheTwoSkillsInTheSkinWindow();
         Assert.True(host.Tap(Skins + "BackButton"));
         host.Wait(3);
         Assert.True(Player.TutorialCompleted);
@@ -336,16 +343,7 @@ public class TutorialJobsTests
         Boot(nodes);
         host.Wait(5);
         Assert.Equal("Upgrade a skill", Arrow());
-        Assert.True(host.Tap(Menu + "ChooseSkinButton"));
-        host.Wait(3);
-        string slot = Skins + "SkinInfo/BonusSlots/Grid/BonusSlotTemplate(Clone)";
-        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", slot + "/Container"));
-        host.Wait(2);
-        Assert.True(host.Tap(slot));
-        host.Wait(2);
-        Assert.True(host.Drag(Skins + "BonusShopPanel/ItemsScroll/Grid/0", Skins + "FuseToolTip/Container/FuseArea"));
-        host.Wait(2);
-        Assert.Equal("LVL 2", Text(slot + "/Level"));
+        string slot = MergeTheTwoSkillsInTheSkinWindow();
         Assert.True(host.Tap(slot));
         host.Wait(2);
         Assert.Null(EngineHost.Find(Root + "TutorialDraggingHandWindow"));
