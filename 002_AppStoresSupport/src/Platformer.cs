@@ -81,7 +81,7 @@ public static class Platformer
 	{
 		get
 		{
-			return (float)Screen.width / (float)Screen.height;
+			return (float)Screen.width / Screen.height;
 		}
 	}
 
