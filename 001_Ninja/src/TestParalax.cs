@@ -7,7 +7,7 @@ public class TestParalax : MonoBehaviourEx
         base.Awake();
         // Expects the main camera to have a parent and a grandparent; the grandparent is what gets
         // rotated.
-        this.cameraAxis = Extensions.SceneLayer(base.gameObject).mainCamera.transform.parent.parent.gameObject;
+        this.cameraAxis = Extensions.SceneLayer(gameObject).mainCamera.transform.parent.parent.gameObject;
     }
 
     private void Update()
@@ -25,14 +25,14 @@ public class TestParalax : MonoBehaviourEx
     {
         // A press in the other direction restarts the count. Each press in the same direction adds
         // one step.
-        if (Mathf.Sign((float)val) != Mathf.Sign((float)this.strength))
+        if (Mathf.Sign(val) != Mathf.Sign(this.strength))
         {
             this.strength = 0;
         }
         this.strength += ((val <= 0) ? -1 : 1);
         // With maxEffVal 4 and base 1.5, this gives 6° for one press, 10° for two and about 12.7°
         // for three.
-        float val2 = this.getPowSeriesSum(this.maxEffVal, Mathf.Abs(this.strength), 1.5f) * Mathf.Sign((float)this.strength);
+        float val2 = this.getPowSeriesSum(this.maxEffVal, Mathf.Abs(this.strength), 1.5f) * Mathf.Sign(this.strength);
         // Each press restarts the rise from the current angle. When it completes, strength resets
         // and the camera returns to 0°.
         LeanTween.cancel(this.cameraAxis);
@@ -50,7 +50,7 @@ public class TestParalax : MonoBehaviourEx
         {
             // The exponent starts at -1, so the first term is baseVal * powBase, not baseVal. A
             // count of 0 returns 0.
-            num += baseVal / Mathf.Pow(powBase, (float)(i - 1));
+            num += baseVal / Mathf.Pow(powBase, i - 1);
         }
         return num;
     }

@@ -13,7 +13,7 @@ public class ThunderPush : Weapon
     { 
         base.Awake();
         DeathEffect();
-        Destroy(base.gameObject, delay);
+        Destroy(gameObject, delay);
     }
 
     /// <summary>

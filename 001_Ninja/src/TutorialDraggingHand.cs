@@ -22,7 +22,7 @@ public static class TutorialDraggingHand
     {
         if (TutorialDraggingHand.currentWindow != null)
         {
-            TutorialDraggingHand.currentWindow.OnHideWindow += new Action<ViewController>(TutorialDraggingHand.OnHideWindow);
+            TutorialDraggingHand.currentWindow.OnHideWindow += TutorialDraggingHand.OnHideWindow;
             TutorialDraggingHand.currentWindow.Close();
         }
     }
@@ -30,7 +30,7 @@ public static class TutorialDraggingHand
     private static void OnHideWindow(ViewController obj)
     {
         // Unsubscribes so the static handler is not left on the window after it hides.
-        obj.OnHideWindow -= new Action<ViewController>(TutorialDraggingHand.OnHideWindow);
+        obj.OnHideWindow -= TutorialDraggingHand.OnHideWindow;
         if (TutorialDraggingHand.currentWindow == obj)
         {
             TutorialDraggingHand.currentWindow = null;

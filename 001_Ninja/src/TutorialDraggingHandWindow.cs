@@ -52,16 +52,16 @@ public class TutorialDraggingHandWindow : ViewController
             // filled changes.
             this.ltPath = new LTBezierPath(new Vector3[]
             {
-                Extensions.Z(this.Options.BezierArray[0], base.transform.position.z),
-                Extensions.Z(this.Options.BezierArray[2], base.transform.position.z),
-                Extensions.Z(this.Options.BezierArray[1], base.transform.position.z),
-                Extensions.Z(this.Options.BezierArray[3], base.transform.position.z)
+                Extensions.Z(this.Options.BezierArray[0], transform.position.z),
+                Extensions.Z(this.Options.BezierArray[2], transform.position.z),
+                Extensions.Z(this.Options.BezierArray[1], transform.position.z),
+                Extensions.Z(this.Options.BezierArray[3], transform.position.z)
             });
         }
         else
         {
-            Extensions.Z(this.Options.StartPoint, base.transform.position.z);
-            Extensions.Z(this.Options.EndPoint, base.transform.position.z);
+            Extensions.Z(this.Options.StartPoint, transform.position.z);
+            Extensions.Z(this.Options.EndPoint, transform.position.z);
         }
         this.StartMoving();
     }
@@ -91,11 +91,11 @@ public class TutorialDraggingHandWindow : ViewController
         this.HandSpineWidget.AnimationState.SetAnimation(0, "taped", false);
         if (this.Options.BezierArray != null)
         {
-            LeanTween.move(this.HandSpineWidget.gameObject, this.ltPath.pts, this.Options.MoveTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(new Action(this.CheckToRepeat));
+            LeanTween.move(this.HandSpineWidget.gameObject, this.ltPath.pts, this.Options.MoveTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(this.CheckToRepeat);
         }
         else
         {
-            LeanTween.move(this.HandSpineWidget.gameObject, this.Options.EndPoint, this.Options.MoveTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(new Action(this.CheckToRepeat));
+            LeanTween.move(this.HandSpineWidget.gameObject, this.Options.EndPoint, this.Options.MoveTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(this.CheckToRepeat);
         }
     }
 
@@ -106,7 +106,7 @@ public class TutorialDraggingHandWindow : ViewController
         {
             // Waits PauseTime seconds and then starts the next tap-and-move cycle. The wait is tied to the hand,
             // so DeInit's cancel stops it with the window.
-            LeanTween.delayedCall(this.HandSpineWidget.gameObject, this.Options.PauseTime, new Action(this.StartMoving));
+            LeanTween.delayedCall(this.HandSpineWidget.gameObject, this.Options.PauseTime, this.StartMoving);
         }
     }
     public override void OnBackButton()

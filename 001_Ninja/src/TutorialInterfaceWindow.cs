@@ -13,7 +13,7 @@ public class TutorialInterfaceWindow : ViewController
         this.CloseSound = string.Empty;
         // Listens to TutorialArrowWindow's blocker event, not the hand window's, and unsubscribes
         // in DeInit.
-        TutorialArrowWindow.OnBlockerUsed += new Action<int>(this.KeepButtonsOnTop);
+        TutorialArrowWindow.OnBlockerUsed += this.KeepButtonsOnTop;
         // The Next button is removed when the window is created.
         UnityEngine.Object.Destroy(this.NextTutorialButton);
     }
@@ -32,7 +32,7 @@ public class TutorialInterfaceWindow : ViewController
     public void ShowSkull()
     {
         GameObject skullGO = UnityEngine.Object.Instantiate<GameObject>(this.skullTemplate);
-        skullGO.transform.parent = base.transform;
+        skullGO.transform.parent = transform;
         skullGO.transform.position = this.skullTemplate.transform.position;
         skullGO.transform.localScale = Vector3.one * 0.2f;
         skullGO.SetActive(true);
@@ -75,7 +75,7 @@ public class TutorialInterfaceWindow : ViewController
     protected override void DeInit(bool fromDestroy)
     {
         base.DeInit(fromDestroy);
-        TutorialArrowWindow.OnBlockerUsed -= new Action<int>(this.KeepButtonsOnTop);
+        TutorialArrowWindow.OnBlockerUsed -= this.KeepButtonsOnTop;
     }
     public GameObject skullTemplate;
     public GameObject SkipTutorialButton;

@@ -9,6 +9,6 @@ public class TutorialMessageWindow7 : TutorialMessageWindow
     /// </summary>
     protected override void HideAnimation()
     {
-        this.AnimateAlpha(1f, 0.01f, new Action(this.OnHidden));
+        this.AnimateAlpha(1f, 0.01f, this.OnHidden);
     }
 }
