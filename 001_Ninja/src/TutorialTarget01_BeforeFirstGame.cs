@@ -84,7 +84,7 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
         }
     }
 
-    void OnShoot(Shell arg1, Direction arg2, float arg3) {
+    void OnShoot(Shell shell, Direction direction, float speed) {
         numShoots++;
     }
 

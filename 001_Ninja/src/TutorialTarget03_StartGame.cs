@@ -74,7 +74,7 @@ public class TutorialTarget03_StartGame : TutorialTarget {
     /// Notifies the quest before the menu returns, so its line is complete when the mission roll
     /// opens.
     /// </summary>
-    void OnGameEnd(bool b, DeathType deathType) {
+    void OnGameEnd(bool win, DeathType deathType) {
         gameController.OnGameEnd -= OnGameEnd;
 
         QuestController.Instance.Notify("Complete1Game", this);

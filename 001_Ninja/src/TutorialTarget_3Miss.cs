@@ -103,7 +103,7 @@ public class TutorialTarget_3Miss : TutorialTarget
         LeanTween.delayedCall(3, Hide);
     }
 
-    void OnGameEnd_Hide(bool b, DeathType deathType)
+    void OnGameEnd_Hide(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd_Hide;
         gameController.enemyGenerator.OnRunNewEnemy -= WatchForPushOut;

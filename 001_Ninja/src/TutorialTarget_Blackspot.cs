@@ -74,7 +74,7 @@ public class TutorialTarget_Blackspot : TutorialTarget
         ((RegularEnemy)newEnemy).OnPushOutFromTower += OnPushOutFromTower;
     }
 
-    private void OnGameEnd(bool arg1, DeathType arg2)
+    private void OnGameEnd(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd;
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBlackspot;
@@ -125,7 +125,7 @@ public class TutorialTarget_Blackspot : TutorialTarget
         }
     }
 
-    void OnGameEnd_Hide(bool b, DeathType deathType)
+    void OnGameEnd_Hide(bool win, DeathType deathType)
     {
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBlackspot;
         Clean();

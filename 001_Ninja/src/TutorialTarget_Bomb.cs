@@ -72,7 +72,7 @@ public class TutorialTarget_Bomb : TutorialTarget
         ((RegularEnemy)newEnemy).OnPushOutFromTower += OnPushOutFromTower;
     }
 
-    private void OnGameEnd(bool arg1, DeathType arg2)
+    private void OnGameEnd(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd;
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBomb;
@@ -117,7 +117,7 @@ public class TutorialTarget_Bomb : TutorialTarget
         }
     }
 
-    void OnGameEnd_Hide(bool b, DeathType deathType)
+    void OnGameEnd_Hide(bool win, DeathType deathType)
     {
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBomb;
         Clean();

@@ -23,7 +23,7 @@ public class TutorialTarget_Poison : TutorialTarget
         gameController.OnGameEnd += OnGameEnd;
     }
 
-    void OnGameEnd(bool arg1, DeathType arg2)
+    void OnGameEnd(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd;
         gameController.hero.OnBecameDrunk -= OnBecameDrunk;

@@ -69,7 +69,7 @@ public class TutorialTarget_TowerFall : TutorialTarget
         }
     }
 
-    void OnGameEnd_Hide(bool b, DeathType deathType)
+    void OnGameEnd_Hide(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd_Hide;
         Clean();
