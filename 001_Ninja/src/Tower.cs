@@ -51,10 +51,9 @@ public class Tower : MonoBehaviourEx
     {
         get
         {
-            Transform heroPos = SceneLayerHelper.GameController(gameObject.SceneLayer()).hero.transform;
-            BoxCollider2D heroCollider = heroPos.GetComponent<BoxCollider2D>();
-            float heroUpPosY = heroPos.position.y + heroCollider.offset.y - heroCollider.size.y / 2;
-            return heroUpPosY;
+            Transform heroTransform = SceneLayerHelper.GameController(gameObject.SceneLayer()).hero.transform;
+            BoxCollider2D heroCollider = heroTransform.GetComponent<BoxCollider2D>();
+            return heroTransform.position.y + heroCollider.offset.y - heroCollider.size.y / 2;
         }
     }
 
@@ -110,8 +109,8 @@ public class Tower : MonoBehaviourEx
             active = false;
         else
         {
-            WavesSettingsModel.WaveNinjaInfo curWaveNinfaInfo = SceneLayerHelper.GameController(SceneLayer).WavesController.GetCurWaveInfo<WavesSettingsModel.WaveNinjaInfo>();
-            if (curWaveNinfaInfo != null && curWaveNinfaInfo.IsBossLevel())
+            WavesSettingsModel.WaveNinjaInfo curWaveNinjaInfo = SceneLayerHelper.GameController(SceneLayer).WavesController.GetCurWaveInfo<WavesSettingsModel.WaveNinjaInfo>();
+            if (curWaveNinjaInfo != null && curWaveNinjaInfo.IsBossLevel())
                 active = false;
         }
         middlePoint.gameObject.SetActive(active);

@@ -174,7 +174,7 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
         StartCoroutine(GenerateEnemies(0.35f));
     }
 
-    void ShowBunner() {
+    void ShowBanner() {
         gameController.newWaveBanner.ShowCustomMessage(BannerTitleMessageID, BannerMessageID, true);
         gameController.newWaveBanner.OnHideCompleted += OnNewWaveBannerHidden;
     }
@@ -330,7 +330,7 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
 
             TutorialArrow.HideObject();
 
-            ShowBunner();
+            ShowBanner();
 
             endTime = DateTime.Now;
             DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();

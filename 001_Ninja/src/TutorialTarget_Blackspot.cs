@@ -86,8 +86,8 @@ public class TutorialTarget_Blackspot : TutorialTarget
     /// </summary>
     private void CheckEnemyHasBlackspot(Enemy enemy)
     {
-        RegularEnemy enemyHero = enemy as RegularEnemy;
-        if (enemyHero != null && enemyHero.HasEnemyComponent(EnemyComponents.BlackSpot))
+        RegularEnemy regularEnemy = enemy as RegularEnemy;
+        if (regularEnemy != null && regularEnemy.HasEnemyComponent(EnemyComponents.BlackSpot))
         {
             if (enemyWithBlackspot != null)
             {
@@ -95,13 +95,13 @@ public class TutorialTarget_Blackspot : TutorialTarget
                 enemyWithBlackspot.OnDropShieldEvent -= OnDropShieldEvent;
                 gameController.OnGameEnd -= OnGameEnd_Hide;
             }
-            enemyWithBlackspot = enemyHero;
+            enemyWithBlackspot = regularEnemy;
             ShowArrowForEnemyWithBlackspot();
         }
     }
 
     RegularEnemy enemyWithBlackspot;
-    System.DateTime showBombArrowStartTime;
+    System.DateTime showArrowStartTime;
     void ShowArrowForEnemyWithBlackspot()
     {
         ArrowAttentedObject = enemyWithBlackspot.skeleton.gameObject;
@@ -110,7 +110,7 @@ public class TutorialTarget_Blackspot : TutorialTarget
         GameTimeManager.SlowStart(7, 0.1f);
         // The start time lets HideMessage tell an early kill or shield drop from one after
         // MinShowTime.
-        showBombArrowStartTime = System.DateTime.Now;
+        showArrowStartTime = System.DateTime.Now;
 
         enemyWithBlackspot.OnKillEvent += OnKillEvent_Hide;
         enemyWithBlackspot.OnDropShieldEvent += OnDropShieldEvent;
@@ -142,7 +142,7 @@ public class TutorialTarget_Blackspot : TutorialTarget
     /// </summary>
     void HideMessage()
     {
-        if ((System.DateTime.Now - showBombArrowStartTime).TotalSeconds >= MinShowTime)
+        if ((System.DateTime.Now - showArrowStartTime).TotalSeconds >= MinShowTime)
         {
             Finish(Tutorial);
         }

@@ -81,11 +81,11 @@ public class TutorialTarget_Bomb : TutorialTarget
 
     private void CheckEnemyHasBomb(Enemy enemy)
     {
-        RegularEnemy enemyHero = enemy as RegularEnemy;
+        RegularEnemy regularEnemy = enemy as RegularEnemy;
         // Enemies that also carry BlackSpot are skipped and left to the BlackSpot hint.
-        if (enemyHero != null && enemyHero.HasEnemyComponent(EnemyComponents.Bomb) && !enemyHero.HasEnemyComponent(EnemyComponents.BlackSpot))
+        if (regularEnemy != null && regularEnemy.HasEnemyComponent(EnemyComponents.Bomb) && !regularEnemy.HasEnemyComponent(EnemyComponents.BlackSpot))
         {
-            enemyWithBomb = enemyHero;
+            enemyWithBomb = regularEnemy;
             ShowArrowForEnemyWithBomb();
         }
     }
