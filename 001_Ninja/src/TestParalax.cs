@@ -32,11 +32,11 @@ public class TestParalax : MonoBehaviourEx
         this.strength += ((val <= 0) ? -1 : 1);
         // With maxEffVal 4 and base 1.5, this gives 6° for one press, 10° for two and about 12.7°
         // for three.
-        float val2 = this.getPowSeriesSum(this.maxEffVal, Mathf.Abs(this.strength), 1.5f) * Mathf.Sign(this.strength);
+        float angle = this.getPowSeriesSum(this.maxEffVal, Mathf.Abs(this.strength), 1.5f) * Mathf.Sign(this.strength);
         // Each press restarts the rise from the current angle. When it completes, strength resets
         // and the camera returns to 0°.
         LeanTween.cancel(this.cameraAxis);
-        LeanTween.rotateY(this.cameraAxis, val2, this.effUpTime).setEase(LeanTweenType.easeOutCirc).setOnComplete(delegate ()
+        LeanTween.rotateY(this.cameraAxis, angle, this.effUpTime).setEase(LeanTweenType.easeOutCirc).setOnComplete(delegate ()
         {
             this.strength = 0;
             LeanTween.rotateY(this.cameraAxis, 0f, this.effDownTime).setEase(LeanTweenType.easeOutCirc);
@@ -45,14 +45,14 @@ public class TestParalax : MonoBehaviourEx
 
     private float getPowSeriesSum(float baseVal, int count, float powBase = 2f)
     {
-        float num = 0f;
+        float sum = 0f;
         for (int i = 0; i < count; i++)
         {
             // The exponent starts at -1, so the first term is baseVal * powBase, not baseVal. A
             // count of 0 returns 0.
-            num += baseVal / Mathf.Pow(powBase, i - 1);
+            sum += baseVal / Mathf.Pow(powBase, i - 1);
         }
-        return num;
+        return sum;
     }
     private GameObject cameraAxis;
     public float dist = 700f;

@@ -97,8 +97,8 @@ public class ThunderboltBonus : Shell {
         {
             enemies[i].PushOut(this);
             //создаем молнию к врагу
-            Lightings ligts = GameObject.Instantiate(LightingsPrefab.gameObject, SceneLayerHelper.GameController(SceneLayer).tower.transform).GetComponent<Lightings>();
-            ligts.UpdatePositions(transform, enemies[i].transform);
+            Lightings lightings = GameObject.Instantiate(LightingsPrefab.gameObject, SceneLayerHelper.GameController(SceneLayer).tower.transform).GetComponent<Lightings>();
+            lightings.UpdatePositions(transform, enemies[i].transform);
         }
     }
 

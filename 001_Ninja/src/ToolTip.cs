@@ -30,9 +30,9 @@ public class ToolTip : MonoBehaviourEx
     {
         // Converts the target's position into the parent's space and lifts it by the border
         // height, so the tooltip sits above the target.
-        var v3 = (Vector2)gameObject.transform.parent.InverseTransformPoint(go.transform.position);
-        var x = v3.x;
-        var y = v3.y + border.localSize.y;
+        var localPos = (Vector2)gameObject.transform.parent.InverseTransformPoint(go.transform.position);
+        var x = localPos.x;
+        var y = localPos.y + border.localSize.y;
 
         return new Vector3(x, y);
     }

@@ -260,9 +260,9 @@ public class TutorialArrowWindow : ViewController
     /// </summary>
     void ApplyTouchPosition(GameObject go)
     {
-        Vector3 buff = ReturnTouchPointFromBounds(ArrowProxy.direction, GetProxyBoundsSize());
+        Vector3 touchOffset = ReturnTouchPointFromBounds(ArrowProxy.direction, GetProxyBoundsSize());
         Table.transform.position = GetProxyPosition();
-        Table.transform.localPosition += buff;
+        Table.transform.localPosition += touchOffset;
         Table.transform.localPosition = Table.transform.localPosition.Z(0);
         Table.transform.localScale = Vector3.one;
         Table.transform.localPosition = Table.transform.localPosition.Z(0);
@@ -383,19 +383,18 @@ public class TutorialArrowWindow : ViewController
         {
             // World targets without a Collider fall back to the Renderer and need one of the two.
             Bounds colBounds = (gobject.GetComponent<Collider>() != null)? gobject.GetComponent<Collider>().bounds : gobject.GetComponent<Renderer>().bounds;
-            var size = CMHelper.returnSizeInPixelsFromUnitsInDepth(gobject.SceneLayer().mainCamera, colBounds.size.x, colBounds.size.y, gobject.transform.position.z);
-            return size;
+            return CMHelper.returnSizeInPixelsFromUnitsInDepth(gobject.SceneLayer().mainCamera, colBounds.size.x, colBounds.size.y, gobject.transform.position.z);
         }
         else if (gobject.SceneLayer().style == SceneLayer.LayerType.GUI)
         {
 
-            BoxCollider colBounds = (gobject.GetComponent<BoxCollider>() as BoxCollider);
-            if (colBounds != null)
-                return colBounds.size;
+            BoxCollider boxCollider = gobject.GetComponent<BoxCollider>();
+            if (boxCollider != null)
+                return boxCollider.size;
             else
             {
-                UIWidget square = gobject.UIWidget();
-                return square.CalculateBounds().size;
+                UIWidget widget = gobject.UIWidget();
+                return widget.CalculateBounds().size;
             }
         }
         return Vector2.zero;
@@ -576,10 +575,10 @@ public class TutorialArrowWindow : ViewController
             float leftBorder = Table.transform.localPosition.x + MessageLabel.transform.localPosition.x + MessageImage.transform.localPosition.x;
             // Keeps the message image's centre within the borders container, inset by half the
             // image width.
-            float x_pos = Mathf.Clamp(leftBorder, -bordersContainer.width / 2 + MessageImage.width / 2, bordersContainer.width / 2 - MessageImage.width / 2);
-            if (leftBorder != x_pos)
+            float clampedX = Mathf.Clamp(leftBorder, -bordersContainer.width / 2 + MessageImage.width / 2, bordersContainer.width / 2 - MessageImage.width / 2);
+            if (leftBorder != clampedX)
             {
-                MessageLabel.transform.localPosition = MessageLabel.transform.localPosition.X(MessageLabel.transform.localPosition.x + x_pos - leftBorder);
+                MessageLabel.transform.localPosition = MessageLabel.transform.localPosition.X(MessageLabel.transform.localPosition.x + clampedX - leftBorder);
                 var messageImageBounds = MessageImage.CalculateBounds();
                 // When the horizontal shift pushes the message over the arrow, it is lifted above
                 // the arrow with a 5-px gap.

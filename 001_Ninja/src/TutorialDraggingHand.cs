@@ -44,13 +44,13 @@ public static class TutorialDraggingHand
         /// Straight move from startPoint to endPoint over moveTime seconds; when repeatable, it
         /// restarts after pauseTime seconds.
         /// </summary>
-        public Options(Vector3 startPoint, Vector3 endPoint, float moveTime, bool repetable, float pauseTime)
+        public Options(Vector3 startPoint, Vector3 endPoint, float moveTime, bool repeatable, float pauseTime)
         {
             this.DontMove = false;
             this.StartPoint = startPoint;
             this.EndPoint = endPoint;
             this.MoveTime = moveTime;
-            this.Repeatable = repetable;
+            this.Repeatable = repeatable;
             this.PauseTime = pauseTime;
             this.BezierArray = null;
         }
@@ -59,13 +59,13 @@ public static class TutorialDraggingHand
         /// Curved move; bezierArray needs at least four points, because the window reads indices 0
         /// to 3.
         /// </summary>
-        public Options(Vector3[] bezierArray, float moveTime, bool repetable, float pauseTime)
+        public Options(Vector3[] bezierArray, float moveTime, bool repeatable, float pauseTime)
         {
             this.DontMove = false;
             this.StartPoint = Vector3.zero;
             this.EndPoint = Vector3.zero;
             this.MoveTime = moveTime;
-            this.Repeatable = repetable;
+            this.Repeatable = repeatable;
             this.PauseTime = pauseTime;
             this.BezierArray = bezierArray;
         }

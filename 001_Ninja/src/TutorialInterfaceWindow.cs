@@ -40,8 +40,8 @@ public class TutorialInterfaceWindow : ViewController
         {
             UnityEngine.Object.Destroy(skullGO);
         });
-        UIWidget component = skullGO.GetComponent<UIWidget>();
-        Tweeners.TweenUIWidgetAlpha(component, 0f, 1f, 0.25f).setLoopPingPong(1);
+        UIWidget skullWidget = skullGO.GetComponent<UIWidget>();
+        Tweeners.TweenUIWidgetAlpha(skullWidget, 0f, 1f, 0.25f).setLoopPingPong(1);
     }
 
     public void OnSkipTutorialClick()

@@ -27,8 +27,8 @@ public class TutorialMessageStarter : IWindowStarter
     {
         try
         {
-            TutorialMessageWindow TutorialMessageWindow = (TutorialMessageWindow)viewController;
-            TutorialMessageWindow.Options = options;
+            TutorialMessageWindow messageWindow = (TutorialMessageWindow)viewController;
+            messageWindow.Options = options;
         }
         catch (InvalidCastException e)
         {

@@ -56,12 +56,12 @@ public class WavesController  {
     public T GetCurWaveInfo<T>() where T : WavesSettingsModel.WaveInfo
     {
         // Wave 1 maps to index 0; a set modifier may return a changed copy of the info.
-        var res = Settings.GetWaveInfo(CurrentWave - 1) as T;
+        var waveInfo = Settings.GetWaveInfo(CurrentWave - 1) as T;
         if (waveModifier != null)
         {
-            return waveModifier.Modify(res) as T;
+            return waveModifier.Modify(waveInfo) as T;
         }
-        return res;
+        return waveInfo;
     }
 
     public Dictionary<EnemyComponents, float> EffectsProbs
@@ -156,10 +156,10 @@ public class WavesController  {
 
         // Keys are copied first; odds are overwritten or added per key, and keys missing from the
         // new wave keep their old odds.
-        var effs = new List<EnemyComponents>(wave.EffectsProbs.Keys);
-        for(var i = 0; i < effs.Count; i++)
+        var effectKeys = new List<EnemyComponents>(wave.EffectsProbs.Keys);
+        for(var i = 0; i < effectKeys.Count; i++)
         {
-            effectsProbs[effs[i]] = wave.EffectsProbs[effs[i]];
+            effectsProbs[effectKeys[i]] = wave.EffectsProbs[effectKeys[i]];
         }
     }
 
