@@ -254,10 +254,10 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         dragDropItem.OnNotReparentAfterDrag -= OnFailFinishDraggingSkill2;
         bonusItem.OnItemDropped -= OnSuccessFinishDraggingSkill2;
 
-        SkinData sData = PlayerController.Instance.GetCurrentSkinModel().GetData();
-        if (sData.IsBonusOn(BonusTypes.IceBall))
+        SkinData skinData = PlayerController.Instance.GetCurrentSkinModel().GetData();
+        if (skinData.IsBonusOn(BonusTypes.IceBall))
         {
-            BonusInventoryItem bonus = sData.GetBonusModel(BonusTypes.IceBall) as BonusInventoryItem;
+            BonusInventoryItem bonus = skinData.GetBonusModel(BonusTypes.IceBall) as BonusInventoryItem;
             if (bonus != null)
             {
                 // After the merge the equipped IceBall is set to Value 2.
@@ -341,12 +341,12 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
     /// </summary>
     protected override void CheatUsed()
     {
-        SkinData sData = PlayerController.Instance.GetCurrentSkinModel().GetData();
-        if (!sData.IsBonusOn(BonusTypes.IceBall))
+        SkinData skinData = PlayerController.Instance.GetCurrentSkinModel().GetData();
+        if (!skinData.IsBonusOn(BonusTypes.IceBall))
         {
             BonusInventoryItem bonus = PlayerController.Instance.GetBonus(BonusTypes.IceBall);
             bonus.Value++;
-            sData.Bonuses[0] = bonus;
+            skinData.Bonuses[0] = bonus;
         }
 
         if (trigger != null && trigger.onClick[0].methodName != methodNameOriginal)
@@ -368,8 +368,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         }
         else if (bonusSlotBusy)
         {
-            SkinData sData = PlayerController.Instance.GetCurrentSkinModel().GetData();
-            sData.Bonuses[0] = null;
+            SkinData skinData = PlayerController.Instance.GetCurrentSkinModel().GetData();
+            skinData.Bonuses[0] = null;
             BonusInventoryItem bonus = PlayerController.Instance.GetBonus(BonusTypes.IceBall);
             bonus.Value = 0;
             PlayerController.Instance.Inventory.AddInventoryItem(bonus);
