@@ -72,7 +72,7 @@ public class TutorialTarget_Bomb : TutorialTarget
         ((RegularEnemy)newEnemy).OnPushOutFromTower += OnPushOutFromTower;
     }
 
-    private void OnGameEnd(bool arg1, DeathType arg2)
+    private void OnGameEnd(bool win, DeathType deathType)
     {
         gameController.OnGameEnd -= OnGameEnd;
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBomb;
@@ -81,11 +81,11 @@ public class TutorialTarget_Bomb : TutorialTarget
 
     private void CheckEnemyHasBomb(Enemy enemy)
     {
-        RegularEnemy enemyHero = enemy as RegularEnemy;
+        RegularEnemy regularEnemy = enemy as RegularEnemy;
         // Enemies that also carry BlackSpot are skipped and left to the BlackSpot hint.
-        if (enemyHero != null && enemyHero.HasEnemyComponent(EnemyComponents.Bomb) && !enemyHero.HasEnemyComponent(EnemyComponents.BlackSpot))
+        if (regularEnemy != null && regularEnemy.HasEnemyComponent(EnemyComponents.Bomb) && !regularEnemy.HasEnemyComponent(EnemyComponents.BlackSpot))
         {
-            enemyWithBomb = enemyHero;
+            enemyWithBomb = regularEnemy;
             ShowArrowForEnemyWithBomb();
         }
     }
@@ -117,7 +117,7 @@ public class TutorialTarget_Bomb : TutorialTarget
         }
     }
 
-    void OnGameEnd_Hide(bool b, DeathType deathType)
+    void OnGameEnd_Hide(bool win, DeathType deathType)
     {
         gameController.enemyGenerator.OnRunNewEnemy -= CheckEnemyHasBomb;
         Clean();
