@@ -182,9 +182,9 @@ public class ChestsPanel : ScrollShopPanel<ItemModel>
         // base class always builds from itemTemplate.
         var normalTemplate = itemTemplate;
         itemTemplate = ItemTemplateIncubator;
-        var inventoryItem = base.InstantiateItem(itemModel, modelPresentation);
+        var incubatorItem = base.InstantiateItem(itemModel, modelPresentation);
         itemTemplate = normalTemplate;
-        return inventoryItem;
+        return incubatorItem;
     }
 
     protected override string GetModelPresentation(ItemModel itemModel, int index)
@@ -201,10 +201,10 @@ public class ChestsPanel : ScrollShopPanel<ItemModel>
             return;
         }
 
-        var chestSetings = CurrentGameState.Instance.GetModel<ChestSettingsModel>(ChestSettingsModel.Path + "." + currentModel.Name);
-        if (chestSetings != null)
+        var chestSettings = CurrentGameState.Instance.GetModel<ChestSettingsModel>(ChestSettingsModel.Path + "." + currentModel.Name);
+        if (chestSettings != null)
         {
-            DescriptionLabel.text = string.Format(LocalizationManager.GetLocalizedString("ID_Text_ChooseChest_ChestDescription"), LocalizationManager.GetLocalizedString(chestSetings.GetDefaultLocalizationID()), chestSetings.Hours);
+            DescriptionLabel.text = string.Format(LocalizationManager.GetLocalizedString("ID_Text_ChooseChest_ChestDescription"), LocalizationManager.GetLocalizedString(chestSettings.GetDefaultLocalizationID()), chestSettings.Hours);
             DescriptionLabel.gameObject.SetActive(true);
         }
 

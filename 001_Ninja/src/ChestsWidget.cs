@@ -26,7 +26,6 @@ public class ChestsWidget : MonoBehaviourEx
 	{
 		PlayerController.Instance.Inventory.OnInventoryItemAdded += Inventory_OnInventoryItemAdded;
 		PlayerController.Instance.Inventory.OnInventoryItemRemoved += Inventory_OnInventoryItemRemoved;
-		var chestDatas = PlayerController.Instance.PlayerInfo;
 		var incubatorModels = CurrentGameState.Instance.GetAllModelsInGroup<ChestIncubatorModel>(ChestIncubatorModel.Path);
 		for (int i = 0; i < incubatorModels.Count; i++)
 		{

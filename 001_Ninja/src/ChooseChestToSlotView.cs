@@ -80,12 +80,12 @@ public class ChooseChestToSlotView : ViewController
         // Turns the panel index into an index in the chest inventory. The 1 is taken off only when
         // a SlotAny item exists and the slot is not the first, matching the entry the incubator
         // adds at the front.
-        int num = chestsPanel.CurrentModelIndex - (inventoryItem != null && SlotIndex > 0 ? 1 : 0);
+        int chestIndex = chestsPanel.CurrentModelIndex - (inventoryItem != null && SlotIndex > 0 ? 1 : 0);
        
         // The chest type is read before the move, which takes the chest out of the inventory.
-        string chestType = PlayerController.Instance.Inventory.Chests[num].Model.QualityType.ToString();
+        string chestType = PlayerController.Instance.Inventory.Chests[chestIndex].Model.QualityType.ToString();
       
-        PlayerController.Instance.MoveChestIntoIncubator(num, SlotIndex);
+        PlayerController.Instance.MoveChestIntoIncubator(chestIndex, SlotIndex);
 
         DevToDev.CustomEventParams eventParams = new DevToDev.CustomEventParams();
         eventParams.AddParam("Name", chestType);

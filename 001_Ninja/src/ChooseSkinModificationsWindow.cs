@@ -54,16 +54,16 @@ public class ChooseSkinModificationsView : ViewController, ICoverScreenWindow
         skinDescription.text = LocalizationManager.GetLocalizedString(currentModel.GetDefaultLocalizationID());
         // The handler removes itself, so the skin image is built only on the first actual-size
         // init.
-        OnActualSizeInit += ChooseChestToSlotView_OnActualSizeInit;
+        OnActualSizeInit += ChooseSkinModificationsView_OnActualSizeInit;
 
         // This subscription is matched by the unsubscribe in DeInit; without it the closed view
         // would keep receiving events.
         PlayerController.Instance.PlayerInfo.OnSkinChanged += PlayerInfo_OnSkinChanged;
     }
 
-    private void ChooseChestToSlotView_OnActualSizeInit(ViewController wnd)
+    private void ChooseSkinModificationsView_OnActualSizeInit(ViewController wnd)
     {
-        OnActualSizeInit -= ChooseChestToSlotView_OnActualSizeInit;
+        OnActualSizeInit -= ChooseSkinModificationsView_OnActualSizeInit;
         modificationsPanel.OnActualSizeInit();
         InitSkinImage();
         UpdateSkinImage();
