@@ -72,7 +72,7 @@ public class ElementsFactory : MonoBehaviourEx
     
     public Enemy InstantiateEnemy(EnemyTypes type)
     {
-        return poolManager.PopOrCreate(enemyPrefabs[type]) as Enemy;
+        return poolManager.PopOrCreate(enemyPrefabs[type]);
     }
     
     public T InstantiateEnemy<T>(EnemyTypes type) where T : Enemy
@@ -90,7 +90,7 @@ public class ElementsFactory : MonoBehaviourEx
     
     public EnemyComponent InstantiateEnemyComponent(EnemyComponents type)
     {
-        return poolManager.PopOrCreate(enemyComponentsPrefabs[type]) as EnemyComponent;
+        return poolManager.PopOrCreate(enemyComponentsPrefabs[type]);
     }
     
     public T InstantiateEnemyComponent<T>(EnemyComponents type) where T : EnemyComponent
@@ -100,8 +100,7 @@ public class ElementsFactory : MonoBehaviourEx
     
     public GameObject GetHeroPrefab(string heroPrefabName)
     {
-        GameObject o = Resources.Load("Elements/Hero/" + heroPrefabName) as GameObject;
-        return o;
+        return Resources.Load("Elements/Hero/" + heroPrefabName) as GameObject;
     }
     
     public Spine.Unity.SkeletonDataAsset GetHeroSkeletonAnimationDataAsset(string heroPrefabName)

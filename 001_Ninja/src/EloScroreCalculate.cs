@@ -71,7 +71,7 @@ public class EloScroreCalculate : NinjaScoresCalculate
         {
             float accuracy = 0;
             if (KillCount + FailCount > 0)
-                accuracy = (float)KillCount / (float)(KillCount + FailCount);
+                accuracy = (float)KillCount / (KillCount + FailCount);
             return accuracy;
         }
     }

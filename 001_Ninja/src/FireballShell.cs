@@ -24,12 +24,12 @@ public class FireballShell : Shell {
     {
         base.BreakDown(fail);
 
-        GameObject obj = GameObject.Instantiate(explosion, explosion.transform.position, Quaternion.identity) as GameObject;
-        obj.transform.parent = SceneLayerHelper.GameController(SceneLayer).tower.transform;
+        GameObject blast = GameObject.Instantiate(explosion, explosion.transform.position, Quaternion.identity);
+        blast.transform.parent = SceneLayerHelper.GameController(SceneLayer).tower.transform;
         // Explosion radius varies randomly between 120 and 140.
-        obj.GetComponent<CircleCollider2D>().radius = Randomizer.GetRandValue(120,140);
-        obj.transform.localScale = new Vector3(radiusCoeff, radiusCoeff, 1);
-        obj.SetActive(true);
+        blast.GetComponent<CircleCollider2D>().radius = Randomizer.GetRandValue(120,140);
+        blast.transform.localScale = new Vector3(radiusCoeff, radiusCoeff, 1);
+        blast.SetActive(true);
     }
 
     protected override void AnimateBreakDown(bool fail)

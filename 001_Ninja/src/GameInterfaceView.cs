@@ -191,7 +191,7 @@ public class GameInterfaceView : ViewController {
 
         // Example: manualWidth 720 and reference ratio 1.5 on a 1920x1080 screen (n about 1.78)
         // gives 720/2*1.5/1.78, about 304 per tap zone.
-        float n = (float)Screen.height / (float)Screen.width;
+        float n = (float)Screen.height / Screen.width;
         // manualWidth / (2 or 3) is integer division when manualWidth is an int, so the fraction
         // is dropped before scaling.
         int width = Mathf.RoundToInt(InstancesManager.WindowsManager.UIRoot.manualWidth / (2 + (isNet ? 1 : 0)) * InstancesManager.Settings.gameReferenceRatio / n);
