@@ -302,11 +302,11 @@ public abstract class Enemy : PoolMonoBehaviourEx
         base.OnPush();
     }
 
-    protected void RaiseOnPushOutEvent(Enemy arg1, Weapon arg2)
+    protected void RaiseOnPushOutEvent(Enemy enemy, Weapon shell)
     {
         if (OnPushOutEvent != null)
         {
-            OnPushOutEvent(arg1, arg2);
+            OnPushOutEvent(enemy, shell);
         }
     }
 }

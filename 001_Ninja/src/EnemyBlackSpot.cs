@@ -49,9 +49,9 @@ public class EnemyBlackSpot : EnemyTimerComponent
         if (enemy.IsTransformOverTowerShieldPoint)
         {
             // Fireballs, explosions and frozen enemies break the curse without harm.
-            bool enemyState = shell is FireballShell || shell is Explosion || enemy.HasEnemyComponent(EnemyComponents.Ice);
+            bool quietDrop = shell is FireballShell || shell is Explosion || enemy.HasEnemyComponent(EnemyComponents.Ice);
             
-            if (!enemyState)
+            if (!quietDrop)
             {
                 Bonus shield = gameController.GetBonus(BonusTypes.Shield);
                 if (shield != null && shield.IsActive && shield.IsReady)
@@ -71,7 +71,7 @@ public class EnemyBlackSpot : EnemyTimerComponent
                 }
             }
 
-            enemy.DropEnemyComponent(EnemyComponents.BlackSpot, enemyState);
+            enemy.DropEnemyComponent(EnemyComponents.BlackSpot, quietDrop);
             enemy = null;
             return true;
         }

@@ -40,11 +40,11 @@ public class EnemyDrunk : EnemyTimerComponent
 	{
 		if (enemy.IsTransformOverTowerShieldPoint)
 		{
-			bool enemyState = shell is Explosion || enemy.HasEnemyComponent(EnemyComponents.Ice);
+			bool quietDrop = shell is Explosion || enemy.HasEnemyComponent(EnemyComponents.Ice);
 
-			enemy.DropEnemyComponent(EnemyComponents.Drunk, enemyState);
+			enemy.DropEnemyComponent(EnemyComponents.Drunk, quietDrop);
 
-			if (!enemyState)
+			if (!quietDrop)
 			{
 				SceneLayerHelper.GameController(SceneLayer).hero.Drunk();
 			}
@@ -57,12 +57,12 @@ public class EnemyDrunk : EnemyTimerComponent
 	{
 		base.Drop();
 		LeanTween.cancel(gameObject);
-		skeleton.AnimationState.SetAnimation(0, "hit", false).Complete += EnemyBlackSpot_Complete;
+		skeleton.AnimationState.SetAnimation(0, "hit", false).Complete += EnemyDrunk_Complete;
 	}
 
-	private void EnemyBlackSpot_Complete(TrackEntry trackEntry)
+	private void EnemyDrunk_Complete(TrackEntry trackEntry)
 	{
-		trackEntry.Complete -= EnemyBlackSpot_Complete;
+		trackEntry.Complete -= EnemyDrunk_Complete;
 		Push();
 	}
 }

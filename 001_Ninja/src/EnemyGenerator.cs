@@ -271,7 +271,7 @@ public class EnemyGenerator : MonoBehaviourEx
                 Dictionary<EnemyTypes, float> enemyProbs = CurWaveInfo.EnemyProbs;
                 // Weighted pick: probabilities are subtracted in enum order until the roll hits
                 // zero, e.g. roll 55 with weights 50 and 30 picks the second type.
-                float value = Randomizer.GetRandValue(0.01f, 100);
+                float roll = Randomizer.GetRandValue(0.01f, 100);
                 for (int i = 0; i < enemyTypes.Count; i++)
                 {
                     EnemyTypes type = enemyTypes[i];
@@ -279,9 +279,9 @@ public class EnemyGenerator : MonoBehaviourEx
                     {
                         continue;
                     }
-                    float defValue = enemyProbs[type];
-                    value -= defValue;
-                    if (value <= 0)
+                    float weight = enemyProbs[type];
+                    roll -= weight;
+                    if (roll <= 0)
                     {
                         enemyType = type;
                         break;

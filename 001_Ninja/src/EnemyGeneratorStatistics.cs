@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class EnemyGeneratorStatistics
 {
-    EnemyGenerator eg;
+    EnemyGenerator generator;
 
     Dictionary<EnemyComponents, int> generatedEnemy;
     Dictionary<EnemyComponents, int> deadEnemy;
@@ -16,13 +16,13 @@ public class EnemyGeneratorStatistics
 
     }
 
-    public void Init(EnemyGenerator eg)
+    public void Init(EnemyGenerator generator)
     {
-        this.eg = eg;
+        this.generator = generator;
         this.generatedEnemy = new Dictionary<EnemyComponents, int>();
         this.deadEnemy = new Dictionary<EnemyComponents, int>();
-        eg.OnRunNewEnemy -= OnNewEnemy;
-        eg.OnRunNewEnemy += OnNewEnemy;
+        generator.OnRunNewEnemy -= OnNewEnemy;
+        generator.OnRunNewEnemy += OnNewEnemy;
     }
 
     void OnNewEnemy(Enemy enemy)

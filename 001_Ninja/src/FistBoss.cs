@@ -246,10 +246,10 @@ public class FistBoss : BossEnemy
     {
         State = EnemyState.PushingOut;
         // Knockback eases back over the shared push-out settings, then Run resumes the climb.
-        float t = PlayerController.Instance.EnemySettings.EnemyPushOutTime;
+        float pushOutTime = PlayerController.Instance.EnemySettings.EnemyPushOutTime;
 
         LeanTween.cancel(gameObject);
-        LeanTween.moveLocalY(gameObject, transform.localPosition.y - PlayerController.Instance.EnemySettings.EnemyPushOutDistance, t).
+        LeanTween.moveLocalY(gameObject, transform.localPosition.y - PlayerController.Instance.EnemySettings.EnemyPushOutDistance, pushOutTime).
             setEase(LeanTweenType.easeInOutQuad).setOnComplete(Run);
     }
 

@@ -230,8 +230,8 @@ public class FrogBoss : BossEnemy
     private RegularEnemy GenerateEnemy()
     {
         // Minion heads toward the opposite side from where the boss surfaced.
-        Direction randDirection = skeleton.transform.localPosition.x > 0 ? Direction.Left : Direction.Right;
-        RegularEnemy enemy = SceneLayerHelper.GameController(SceneLayer).enemyGenerator.GenerateEnemy(randDirection, 0, EnemyTypes.None, null);
+        Direction minionDirection = skeleton.transform.localPosition.x > 0 ? Direction.Left : Direction.Right;
+        RegularEnemy enemy = SceneLayerHelper.GameController(SceneLayer).enemyGenerator.GenerateEnemy(minionDirection, 0, EnemyTypes.None, null);
 
         if (enemy != null)
         {
