@@ -133,8 +133,8 @@ public class CurrenciesInfoWidget : MonoBehaviourEx
 
         // For example, 10 units gives 4 coins and 600 units gives 200 coins, which is then cut
         // back to 100.
-        int coinCount = (int)Math.Ceiling(1f * count / 3);
-        var coeff = coinCount / 100f;
+        int coinCount = (int)Math.Ceiling(1f * count / FlightCoin.minGoldValue);
+        var coeff = coinCount / (float)FlightCoin.maxCoinCount;
 
         if (coeff > 1f)
         {
@@ -153,7 +153,7 @@ public class CurrenciesInfoWidget : MonoBehaviourEx
 
             // When the coin count was capped, each coin carries coeff*3 units; for 600 units coeff
             // is 2, so each coin carries 6.
-            float calcGold = coeff > 1f ? coeff * 3 : 3;
+            float calcGold = coeff > 1f ? coeff * FlightCoin.minGoldValue : FlightCoin.minGoldValue;
             var fract = calcGold % 1;
             if (fract > 0)
             {
