@@ -68,19 +68,19 @@ public class DailyMissions : MonoBehaviourEx
         OnNextAchieveTimeChange(QuestController.Instance.GetRemainingTimeForNextQuest());
     }
 
-    void LoadDailyAchieves(List<QuestModel> achieveBaseDatas)
+    void LoadDailyAchieves(List<QuestModel> dailyQuests)
     {
         // Unsubscribes itself, so only the first init-completed event is handled.
         QuestController.Instance.OnDailyQuestsInitCompleted -= LoadDailyAchieves;
 
-        quests = achieveBaseDatas;
+        quests = dailyQuests;
         UpdateMissionsNumLabel();
         UpdateHasDoneIcon();
         Clean(true);
         CreateLines();
     }
 
-    private void OnNextDailyAchieveTimerExpired(QuestModel achieve)
+    private void OnNextDailyAchieveTimerExpired(QuestModel quest)
     {
         UpdateMissionsNumLabel();
         UpdateHasDoneIcon();
@@ -184,9 +184,9 @@ public class DailyMissions : MonoBehaviourEx
     {
         for (int i = 0; i < quests.Count; i++)
         {
-            var obj = Instantiate(template, table.transform).GetComponent<MissionLine>();
-            obj.Init(this, quests[i]);
-            missionLines.Add(obj);
+            var line = Instantiate(template, table.transform).GetComponent<MissionLine>();
+            line.Init(this, quests[i]);
+            missionLines.Add(line);
         }
         table.Reposition();
     }

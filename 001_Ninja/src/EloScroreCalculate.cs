@@ -170,9 +170,9 @@ public class EloScroreCalculate : NinjaScoresCalculate
         {
             // The streak is raised before GetWinScores, so the current win counts toward it.
             PlayerController.Instance.PlayerInfo.NetWinStreake++;
-            int winStreakIncrement, accurayIncrement, maxComboIncrement, scoresIncrement;
-            GetWinScores(out winStreakIncrement, out accurayIncrement, out maxComboIncrement, out scoresIncrement);
-            this.scoresIncrement = winStreakIncrement + accurayIncrement + maxComboIncrement + scoresIncrement;
+            int winStreakIncrement, accuracyIncrement, maxComboIncrement, scoresIncrement;
+            GetWinScores(out winStreakIncrement, out accuracyIncrement, out maxComboIncrement, out scoresIncrement);
+            this.scoresIncrement = winStreakIncrement + accuracyIncrement + maxComboIncrement + scoresIncrement;
             PlayerController.Instance.PlayerInfo.LastScoreIncrement = this.scoresIncrement;
         }
         else

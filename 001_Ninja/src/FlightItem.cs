@@ -42,9 +42,9 @@ public class FlightItem : MonoBehaviourEx
         float duration = Randomizer.GetRandValue(0.1f, 0.2f);
         // Each axis gets a magnitude between the radii and a random sign, so the burst goes in any
         // of four diagonal quadrants.
-        var rnd = new Vector3(Randomizer.GetRandValue(minRandomRadius, maxRandomRadius) * Randomizer.GetRandOneMinusOne(),
+        var offset = new Vector3(Randomizer.GetRandValue(minRandomRadius, maxRandomRadius) * Randomizer.GetRandOneMinusOne(),
             Randomizer.GetRandValue(minRandomRadius, maxRandomRadius) * Randomizer.GetRandOneMinusOne());
-        LeanTween.moveLocal(gameObject, transform.localPosition + rnd, duration).setEase(LeanTweenType.easeOutQuad).setDelay(delay).setOnComplete(FlightToTarget);
+        LeanTween.moveLocal(gameObject, transform.localPosition + offset, duration).setEase(LeanTweenType.easeOutQuad).setDelay(delay).setOnComplete(FlightToTarget);
     }
 
     void FlightToTarget()

@@ -26,7 +26,7 @@ public class FuseToolTip : MonoBehaviourEx
     public SkinBonusSlotItem curItem;
     public bool IsActive;
 	private int slotIndex;
-	private bool temporaly;
+	private bool temporary;
 	private bool withoutPrice;
 
     protected override void Awake()
@@ -38,7 +38,7 @@ public class FuseToolTip : MonoBehaviourEx
         tooltipArea.GetComponent<UIEventListener>().onDragOut += OnDragOut;
     }
 
-	public void Show(SkinBonusSlotItem item, BonusInventoryItem fuseItem = null, bool temporaly = false)
+	public void Show(SkinBonusSlotItem item, BonusInventoryItem fuseItem = null, bool temporary = false)
 	{
 		// Any open tooltip is closed first, so only one slot is focused at a time.
 		if (IsActive)
@@ -46,7 +46,7 @@ public class FuseToolTip : MonoBehaviourEx
 			HideFuseArea();
 			Hide();
 		}
-		this.temporaly = temporaly;
+		this.temporary = temporary;
 		containerTransform.gameObject.SetActive(true);
         if (curItem != null)
         {
@@ -113,7 +113,7 @@ public class FuseToolTip : MonoBehaviourEx
         curItem.progress.gameObject.UISprite().spriteName = "ui_skills_customisation_progress_pad";
 
 		// A temporary tooltip fully closes when the fuse area hides.
-		if (temporaly)
+		if (temporary)
 		{
 			curItem.BonusPanelItem.dragDrop.enabled = true;
 			curItem.focus.gameObject.SetActive(false);
@@ -121,7 +121,7 @@ public class FuseToolTip : MonoBehaviourEx
 			IsActive = false;
 			containerTransform.gameObject.SetActive(false);
 			OnDragOut(null);
-			temporaly = false;
+			temporary = false;
 		}
 
 	}
@@ -132,9 +132,9 @@ public class FuseToolTip : MonoBehaviourEx
 		fuseWithoutPrice.SetActive(withoutPrice);
 		fuseWithPrice.SetActive(!withoutPrice);
 
-		if (temporaly)
+		if (temporary)
 		{
-			temporaly = false;
+			temporary = false;
 			Hide();
 		}
 	}

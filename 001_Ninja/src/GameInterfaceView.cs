@@ -160,7 +160,7 @@ public class GameInterfaceView : ViewController {
     /// <summary>
     /// Once the game has ended, an application pause no longer opens the pause window.
     /// </summary>
-    void OnGameEnd(bool arg1, DeathType arg2) {
+    void OnGameEnd(bool win, DeathType deathType) {
         InstancesManager.OnPause -= Pause;
     }
 
@@ -241,13 +241,13 @@ public class GameInterfaceView : ViewController {
         achieveStrip.SetActive(true);
 
         // Плашка появляется по пневмо-драйвер
-        var diffY = achieveStrip.transform.position.y;
+        var stripY = achieveStrip.transform.position.y;
         achieveStrip.transform.position = Vector3.zero.Z(achieveStrip.transform.position.z);
         achieveStrip.transform.localScale = Vector3.one * 3f;
         LeanTween.scale(achieveStrip.gameObject, Vector3.one, time).setEase(LeanTweenType.easeOutQuart).setOnComplete(() => {
             // The slide back starts one more 'time' after the scale-in ends, and the grid is laid
             // out again only then.
-            LeanTween.moveY(achieveStrip.gameObject, diffY, time).setDelay(time).setOnComplete(() => {
+            LeanTween.moveY(achieveStrip.gameObject, stripY, time).setDelay(time).setOnComplete(() => {
                 stripsGrid.Reposition();
             });
         });
@@ -267,11 +267,11 @@ public class GameInterfaceView : ViewController {
             return;
         }
 
-        bool ifNetGame = gameController.netMode == Ninja.NetMode.Net;
+        bool isNetGame = gameController.netMode == Ninja.NetMode.Net;
 
         // In net games or for finished quests the strip is hidden, but repositionNow is still set
         // below.
-        if(ifNetGame || quest.IsDone()) {
+        if(isNetGame || quest.IsDone()) {
             achieveStrip.SetActive(false);
         }
         else {
@@ -409,9 +409,9 @@ public class GameInterfaceView : ViewController {
         LeanTween.cancel(stripsGrid.gameObject);
         // The panel fades from the opposite alpha, so every call plays a full 0.2 s fade even if
         // the panel is already in the target state.
-        var tween = stripsGrid.gameObject.UIWidget();
-        tween.alpha = visible ? 0 : 1;
-        Tweeners.TweenUIWidgetAlpha(tween, visible ? 1 : 0, 0.2f);
+        var stripsWidget = stripsGrid.gameObject.UIWidget();
+        stripsWidget.alpha = visible ? 0 : 1;
+        Tweeners.TweenUIWidgetAlpha(stripsWidget, visible ? 1 : 0, 0.2f);
     }
 
     public void OnParalaxLeftClick() {
