@@ -14,7 +14,7 @@ public class ChooseSkinView : ViewController, ICoverScreenWindow
 
 	public GameObject BackButton;
 
-	protected string currenrSkinID = string.Empty;
+	protected string currentSkinID = string.Empty;
 
 	protected PlayerInfoModel playerInfo;
 
@@ -76,7 +76,7 @@ public class ChooseSkinView : ViewController, ICoverScreenWindow
 			string name = this.skinShopPanel.name;
 			if (PlayerController.Instance.Inventory.IsSkinOpened(name))
 			{
-				this.currenrSkinID = name;
+				this.currentSkinID = name;
 			}
 		}
 	}
@@ -95,9 +95,9 @@ public class ChooseSkinView : ViewController, ICoverScreenWindow
 		this.skinShopPanel.OnItemCentered -= SkinShopPanel_OnItemCentered;
 		// The chosen skin is applied only on close, and only if an opened skin was centered at
 		// least once.
-		if (this.currenrSkinID != string.Empty)
+		if (this.currentSkinID != string.Empty)
 		{
-			PlayerController.Instance.PlayerInfo.CurrentSkinID = this.currenrSkinID;
+			PlayerController.Instance.PlayerInfo.CurrentSkinID = this.currentSkinID;
 		}
 		InstancesManager.SceneLayersManager.SceneCamera.gameObject.SetActive(true);
 	}

@@ -35,7 +35,7 @@ public class Tower : MonoBehaviourEx
     protected TowerPosition position;
 
     protected Vector3 orgPos;
-    protected float impuseDelta;
+    protected float impulseDelta;
     protected float impulseSpeed;
     protected bool isFalling;
     protected readonly static float moveDY = 100;
@@ -64,7 +64,7 @@ public class Tower : MonoBehaviourEx
         orgPos = transform.localPosition;
 
         var towerSettings = CurrentGameState.Instance.GetModel<TowerSettingsModel>(TowerSettingsModel.Path);
-        impuseDelta = towerSettings.TowerImpuseDelta;
+        impulseDelta = towerSettings.TowerImpuseDelta;
         impulseSpeed = towerSettings.TowerImpuseSpeed;
         towerOriginalDelta = towerSettings.TowerOriginalDelta;           
     }
@@ -219,7 +219,7 @@ public class Tower : MonoBehaviourEx
 
         var oldY = transform.localPosition.y;
         // Going up is capped at orgPos.y. Going down is not capped.
-        var newY = Mathf.Min(oldY + impuseDelta * (up ? +1 : -1), orgPos.y);
+        var newY = Mathf.Min(oldY + impulseDelta * (up ? +1 : -1), orgPos.y);
 
         // Already at the cap, so no lift happens and falling just goes on.
         if (up && oldY >= newY)

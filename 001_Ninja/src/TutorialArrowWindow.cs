@@ -67,7 +67,7 @@ public class TutorialArrowWindow : ViewController
     /// </summary>
     public static event Action<int> OnBlockerUsed;
 
-    public event Action OnMissclick;
+    public event Action OnMissClick;
     public event Action OnArrowShown;
 
     protected float holeAlpha;
@@ -492,9 +492,9 @@ public class TutorialArrowWindow : ViewController
                 LeanTween.scale(Hole.gameObject, holeLocalScale, arrowProxy.showTime * 1.5f).setEaseOutCubic().setIgnoreTimeScale(ignoreTimeScale);            
             }
         }
-        if (OnMissclick != null)
+        if (OnMissClick != null)
         {
-            OnMissclick();
+            OnMissClick();
         }
     }
 

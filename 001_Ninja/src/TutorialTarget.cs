@@ -9,7 +9,7 @@ using UnityEngine;
 public class TutorialTarget : MonoBehaviour
 {
     // Run-time links only (not serialized): the arrow window shown and the object it points at.
-    protected GameObject ArrowAttentedObject;
+    protected GameObject ArrowTargetObject;
     protected TutorialArrowWindow tutorialArrowWindow;
 
     /// <summary>

@@ -133,10 +133,10 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
             .CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera)
             .Z(gameController.GameInterface.transform.position.z);
 
-        ArrowAttentedObject = dummyGO;
+        ArrowTargetObject = dummyGO;
         // Input is blocked while the arrow appears and restored in OnArrowDeathLineShown.
         InputHelper.SwitchOFF();
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
             ArrowForDeathLineMessageID, 180, true, true, false, 1.6f);
         tutorialArrowWindow.OnArrowShown += OnArrowDeathLineShown;
 
@@ -204,8 +204,8 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
             .CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera)
             .Z(gameController.GameInterface.transform.position.z);
 
-        ArrowAttentedObject = dummyGO;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToLeft,
+        ArrowTargetObject = dummyGO;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToLeft,
             ArrowForTowerFallMessageID, 160, true, true, false, 1.6f);
         tutorialArrowWindow.OnArrowShown += OnArrowTowerFallShown;
     }
@@ -230,11 +230,11 @@ public class TutorialTarget01_BeforeFirstGame : TutorialTarget {
     void Update() {
         if (Active && tutorialArrowWindow != null && tutorialArrowWindow.Arrow.gameObject.activeSelf
             && gameController.tower.IsFalling) {
-            ArrowAttentedObject.transform.position = deathLine.transform.position
+            ArrowTargetObject.transform.position = deathLine.transform.position
                 .CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera)
                 .Z(gameController.GameInterface.transform.position.z);
                 
-            tutorialArrowWindow.UpdatePosition(ArrowAttentedObject);
+            tutorialArrowWindow.UpdatePosition(ArrowTargetObject);
         }
     }
 

@@ -54,11 +54,11 @@ public class TutorialTarget02_GetFirstAchieveReward : TutorialTarget {
         missionLine = dailyMissions.MissionLines[dailyMissions.MissionLines.Count - 1];
         missionLine.OnGetRewardClick += RewardGot;
 
-        ArrowAttentedObject = missionLine.GetRewardButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        ArrowTargetObject = missionLine.GetRewardButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
             string.Empty, 180, false, false, true, 1.75f);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        tutorialArrowWindow.OnMissClick += OnMissClick;
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
     }
 
     void OnMissClick() {
@@ -69,7 +69,7 @@ public class TutorialTarget02_GetFirstAchieveReward : TutorialTarget {
         missionLine.OnGetRewardClick -= RewardGot;
 
         if (tutorialArrowWindow != null) {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();

@@ -34,11 +34,11 @@ public class TutorialTarget03_StartGame : TutorialTarget {
     }
 
     void ShowArrowForStartGame() {
-        ArrowAttentedObject = gameController.MainMenuView.StartNewGameButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToBottom,
+        ArrowTargetObject = gameController.MainMenuView.StartNewGameButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToBottom,
             null, 180, false, false, true, 1.6f);
-        tutorialArrowWindow.OnMissclick += ShowMessage;
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        tutorialArrowWindow.OnMissClick += ShowMessage;
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
     }
 
     /// <summary>
@@ -47,14 +47,14 @@ public class TutorialTarget03_StartGame : TutorialTarget {
     /// </summary>
     void ShowMessage() {
         if (tutorialArrowWindow != null) {
-            tutorialArrowWindow.OnMissclick -= ShowMessage;
+            tutorialArrowWindow.OnMissClick -= ShowMessage;
         }
 
-        ArrowAttentedObject = gameController.MainMenuView.StartNewGameButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToLeft,
+        ArrowTargetObject = gameController.MainMenuView.StartNewGameButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToLeft,
             MessageID, 150, true, false, true, 1.6f);
         tutorialArrowWindow.OnClick();
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
 
         gameController.OnStart += OnGameStart;
     }
@@ -116,11 +116,11 @@ public class TutorialTarget03_StartGame : TutorialTarget {
         missionLine = dailyMissions.MissionLines[dailyMissions.MissionLines.Count - 1];
         missionLine.OnGetRewardClick += RewardGot;
 
-        ArrowAttentedObject = missionLine.GetRewardButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        ArrowTargetObject = missionLine.GetRewardButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
             null, 180, false, false, true, 1.75f);
 
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
     }
 
     public void RewardGot() {
@@ -153,7 +153,7 @@ public class TutorialTarget03_StartGame : TutorialTarget {
         gameController.MainMenuView.OnWindowWasShown -= OnMainMenuShown;
 
         if (tutorialArrowWindow != null) {
-            tutorialArrowWindow.OnMissclick -= ShowMessage;
+            tutorialArrowWindow.OnMissClick -= ShowMessage;
             tutorialArrowWindow.OnArrowShown -= InputHelper.SwitchON;
         }
 

@@ -32,13 +32,13 @@ public class TutorialTarget04_ShopBuyChest : TutorialTarget {
     }
 
     void ShowArrowForShop() {
-        ArrowAttentedObject = gameController.MainMenuView.currenciesInfoWidget.plusButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = gameController.MainMenuView.currenciesInfoWidget.plusButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             ShopButtonMessageID, 180, true, false, true, 2f);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
+        tutorialArrowWindow.OnMissClick += OnMissClick;
         tutorialArrowWindow.OnClick();
 
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
 
         // The button's first NGUI onClick entry is redirected to OnPlusButtonClick by method name,
         // so that method must keep this exact name. The original target and method are stored to
@@ -56,7 +56,7 @@ public class TutorialTarget04_ShopBuyChest : TutorialTarget {
 
     void OnPlusButtonClick() {
         if (tutorialArrowWindow != null) {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         // Restored before the shop opens so later taps on the plus button behave as usual.
@@ -93,12 +93,12 @@ public class TutorialTarget04_ShopBuyChest : TutorialTarget {
 
     void ShowArrowForBuyChest() {
         shopItemWidget = shopWindow.shopPanel.CurrentItemObj.GetComponent<ShopItemWidget>();
-        ArrowAttentedObject = shopItemWidget.BuyButton.gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = shopItemWidget.BuyButton.gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             BuyChestMessageID, 180, true, false, true, 2f);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
+        tutorialArrowWindow.OnMissClick += OnMissClick;
 
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
 
         // The shop was created to close when a chest is bought, so its closing is treated as the
         // purchase.
@@ -109,7 +109,7 @@ public class TutorialTarget04_ShopBuyChest : TutorialTarget {
         shopWindow.OnWindowClosed -= OnItemBought;
 
         if (tutorialArrowWindow != null) {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();

@@ -43,10 +43,10 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
 
     void ShowArrowForIncubatorSlot()
     {
-        ArrowAttentedObject = chestsWidget.ChestIncubators[0].BordersForArrow;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chestsWidget.ChestIncubators[0].BordersForArrow;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             IncubatorSlotMessageID, 140, true, false, true, 1.6f, .5f, 50);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
+        tutorialArrowWindow.OnMissClick += OnMissClick;
         // Fires the arrow window's click once at once, so the tutorial message advances without a
         // player tap.
         tutorialArrowWindow.OnClick();
@@ -65,7 +65,7 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
     {
         if (tutorialArrowWindow != null)
         {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         // Restore the slot's own handler before opening the chooser, so later taps on the slot
@@ -94,13 +94,13 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
     {
         InputHelper.SwitchON();
 
-        ArrowAttentedObject = chooseChestWindow.chestsPanel.OkButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chooseChestWindow.chestsPanel.OkButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             PutChestMessageID, 200, true, false, true, 1.6f, .5f, 50);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
+        tutorialArrowWindow.OnMissClick += OnMissClick;
         tutorialArrowWindow.OnClick();
 
-        buttonPulseTweenId = Tweeners.PulseOn(ArrowAttentedObject, 1.1f, 0.5f);
+        buttonPulseTweenId = Tweeners.PulseOn(ArrowTargetObject, 1.1f, 0.5f);
 
         // Closing the chooser is taken as the chest having been placed, which moves on to the
         // speed-up.
@@ -111,7 +111,7 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
     {
         if (tutorialArrowWindow != null)
         {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         TutorialArrow.HideObject();
@@ -126,10 +126,10 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
         data.MoveTime(7195);
         chestsWidget.ChestIncubators[0].UpdateView();
 
-        ArrowAttentedObject = chestsWidget.ChestIncubators[0].gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToLeft,
+        ArrowTargetObject = chestsWidget.ChestIncubators[0].gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToLeft,
             WaitMessageID, 200, true, false, true, 1.6f, .5f, 50);
-        tutorialArrowWindow.OnMissclick += OnMissClick;
+        tutorialArrowWindow.OnMissClick += OnMissClick;
         tutorialArrowWindow.OnClick();
 
         // The slot collider stays off while waiting, so the chest cannot be tapped until
@@ -146,7 +146,7 @@ public class TutorialTarget05_ChestIncubator : TutorialTarget
 
         if (tutorialArrowWindow != null)
         {
-            tutorialArrowWindow.OnMissclick -= OnMissClick;
+            tutorialArrowWindow.OnMissClick -= OnMissClick;
         }
 
         TutorialArrow.HideObject();

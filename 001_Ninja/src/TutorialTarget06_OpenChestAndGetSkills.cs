@@ -31,8 +31,8 @@ public class TutorialTarget06_OpenChestAndGetSkills : TutorialTarget
     void ShowArrowToOpenChest()
     {
         chestsWidget = gameController.MainMenuView.chestsWidget;
-        ArrowAttentedObject = chestsWidget.ChestIncubators[0].BordersForArrow;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chestsWidget.ChestIncubators[0].BordersForArrow;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             ReadyChestMessageID, 150, true, false, true, 1.6f, .5f, 50);
         // Triggers the arrow window's click once at once, as in the chest incubator step.
         tutorialArrowWindow.OnClick();

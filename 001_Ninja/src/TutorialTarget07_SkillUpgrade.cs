@@ -42,8 +42,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
 
     void ShowArrowForChar()
     {
-        ArrowAttentedObject = gameController.MainMenuView.chooseSkinButton.gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        ArrowTargetObject = gameController.MainMenuView.chooseSkinButton.gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
                 CustomizeMessageID, 150, true, false, true, 2.35f, .5f, 50);
         tutorialArrowWindow.OnClick();
 
@@ -96,8 +96,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
     void ShowDraggingHandForSkill1()
     {
         tutorialDraggingHandWindow = TutorialDraggingHand.Show(new TutorialDraggingHand.Options(Skill1Bezier, 2, true, 0));
-        ArrowAttentedObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        ArrowTargetObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
             null, 180, false, false, false, 1.6f, .5f, 50);
 
         dragDropItem = chooseSkinView.bonusShopPanel.CurrentItemObj.GetComponent<UIDragDropItemWithEvents>();
@@ -134,8 +134,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         dragDropItem.OnNotReparentAfterDrag -= OnFailFinishDraggingSkill1;
         dragDropItem.OnReparentAfterDrag -= OnSuccessFinishDraggingSkill1;
 
-        ArrowAttentedObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight,
+        ArrowTargetObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight,
             null, 180, false, false, false, 1.6f, .5f, 50);
         dragDropItem = chooseSkinView.bonusShopPanel.CurrentItemObj.GetComponent<UIDragDropItemWithEvents>();
         dragDropItem.OnCloneItem += OnStartDraggingSkill1;
@@ -172,8 +172,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
 
     void ShowArrowForSkill1InSlot()
     {
-        ArrowAttentedObject = chooseSkinView.bonusShopPanel.FuseToolTip.bonusSlots.bonusSlotsGrid.GetChild(0).gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chooseSkinView.bonusShopPanel.FuseToolTip.bonusSlots.bonusSlotsGrid.GetChild(0).gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             UpgradeSkillMessageID, 240, true, false, false, 1.6f, .5f, 50);
         tutorialArrowWindow.OnClick();
 
@@ -210,11 +210,11 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
     void ShowDraggingHandForSkill2()
     {
         tutorialDraggingHandWindow = TutorialDraggingHand.Show(new TutorialDraggingHand.Options(Skill2Bezier, 2, true, 0));
-        ArrowAttentedObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chooseSkinView.bonusShopPanel.CurrentItemObj;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             null, 180, false, false, false, 1.6f, .5f, 50);
         tutorialArrowWindow.OnClick();
-        skill2ItemObj = ArrowAttentedObject;
+        skill2ItemObj = ArrowTargetObject;
         // Skill 2 is tracked through the panel's clone event, since each drag creates a fresh
         // clone.
         chooseSkinView.bonusShopPanel.OnItemCloned += OnSkill2Click;
@@ -231,8 +231,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         bonusItem.OnItemDropped += OnSuccessFinishDraggingSkill2;
         TutorialArrow.HideObject();
 
-        ArrowAttentedObject = chooseSkinView.bonusShopPanel.FuseToolTip.tooltipArea.gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chooseSkinView.bonusShopPanel.FuseToolTip.tooltipArea.gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             null, 180, false, false, false, 1.6f, .5f, 50);
         tutorialArrowWindow.OnClick();
     }
@@ -242,8 +242,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
         dragDropItem.OnNotReparentAfterDrag -= OnFailFinishDraggingSkill2;
         bonusItem.OnItemDropped -= OnSuccessFinishDraggingSkill2;
 
-        ArrowAttentedObject = skill2ItemObj;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = skill2ItemObj;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             null, 180, false, false, false, 1.6f, .5f, 50);
         tutorialArrowWindow.OnClick();
         chooseSkinView.bonusShopPanel.OnItemCloned += OnSkill2Click;
@@ -293,8 +293,8 @@ public class TutorialTarget07_SkillUpgrade : TutorialTarget
     {
         InputHelper.SwitchON();
 
-        ArrowAttentedObject = chooseSkinView.BackButton;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToTop,
+        ArrowTargetObject = chooseSkinView.BackButton;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToTop,
             null, 180, false, false, true, 2f, 1f, 50);
         tutorialArrowWindow.OnClick();
 

@@ -93,8 +93,8 @@ public class TutorialTarget_3Miss : TutorialTarget
         // Converts the sprite position from its own scene camera to this UI's camera.
         dummyGO.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
 
-        ArrowAttentedObject = dummyGO;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
+        ArrowTargetObject = dummyGO;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
 
         arrowShowingNow = true;
         // Time slows while the hint shows; a delayed call hides it after 3 seconds.
@@ -128,10 +128,10 @@ public class TutorialTarget_3Miss : TutorialTarget
     void Update()
     {
         // Re-projected every frame so the dummy keeps following the death line across cameras.
-        if (Active && arrowShowingNow && tutorialArrowWindow != null && ArrowAttentedObject != null)
+        if (Active && arrowShowingNow && tutorialArrowWindow != null && ArrowTargetObject != null)
         {
-            ArrowAttentedObject.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
-            tutorialArrowWindow.UpdatePosition(ArrowAttentedObject);
+            ArrowTargetObject.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
+            tutorialArrowWindow.UpdatePosition(ArrowTargetObject);
         }
     }
 

@@ -104,9 +104,9 @@ public class TutorialTarget_Blackspot : TutorialTarget
     System.DateTime showArrowStartTime;
     void ShowArrowForEnemyWithBlackspot()
     {
-        ArrowAttentedObject = enemyWithBlackspot.skeleton.gameObject;
+        ArrowTargetObject = enemyWithBlackspot.skeleton.gameObject;
         // The arrow points left when the enemy is right of x = 0, and right otherwise.
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, ArrowAttentedObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, ArrowTargetObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
         GameTimeManager.SlowStart(7, 0.1f);
         // The start time lets HideMessage tell an early kill or shield drop from one after
         // MinShowTime.
@@ -121,7 +121,7 @@ public class TutorialTarget_Blackspot : TutorialTarget
     {
         if (Active && enemyWithBlackspot != null && enemyWithBlackspot.State.IsActiveState() && tutorialArrowWindow != null)
         {
-            tutorialArrowWindow.UpdatePosition(ArrowAttentedObject);
+            tutorialArrowWindow.UpdatePosition(ArrowTargetObject);
         }
     }
 

@@ -94,8 +94,8 @@ public class TutorialTarget_Bomb : TutorialTarget
     System.DateTime showBombArrowStartTime;
     void ShowArrowForEnemyWithBomb()
     {
-        ArrowAttentedObject = enemyWithBomb.skeleton.gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, ArrowAttentedObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 180);
+        ArrowTargetObject = enemyWithBomb.skeleton.gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, ArrowTargetObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 180);
         GameTimeManager.SlowStart(7, 0.1f);
         // The start time lets HideMessage tell an early kill or shield drop from one after
         // MinShowTime.
@@ -113,7 +113,7 @@ public class TutorialTarget_Bomb : TutorialTarget
     {
         if (Active && enemyWithBomb != null && enemyWithBomb.State.IsActiveState() && tutorialArrowWindow != null)
         {
-            tutorialArrowWindow.UpdatePosition(ArrowAttentedObject);
+            tutorialArrowWindow.UpdatePosition(ArrowTargetObject);
         }
     }
 
@@ -161,7 +161,7 @@ public class TutorialTarget_Bomb : TutorialTarget
     void OnJumpEnded_Update(RegularEnemy regularEnemy)
     {
         TutorialArrow.HideObject();
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, ArrowAttentedObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, ArrowTargetObject.transform.position.x > 0 ? TutorialArrow.TypeOfDirection.ToLeft : TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
     }
 
     float uiRootScale;

@@ -39,8 +39,8 @@ public class TutorialTarget_Poison : TutorialTarget
         gameController.OnGameEnd -= OnGameEnd;
         gameController.hero.OnEndDrunk += OnEndDrunk;
 
-        ArrowAttentedObject = gameController.hero.drunkEffect.gameObject;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToBottom, MessageID, 180);
+        ArrowTargetObject = gameController.hero.drunkEffect.gameObject;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToBottom, MessageID, 180);
         GameTimeManager.SlowStart(4, 0.1f);
         Finish(Tutorial);
     }

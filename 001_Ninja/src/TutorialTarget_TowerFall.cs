@@ -41,8 +41,8 @@ public class TutorialTarget_TowerFall : TutorialTarget
 
         dummyGO.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
 
-        ArrowAttentedObject = dummyGO;
-        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowAttentedObject, TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
+        ArrowTargetObject = dummyGO;
+        tutorialArrowWindow = TutorialArrow.ShowObject(ArrowTargetObject, TutorialArrow.TypeOfDirection.ToRight, MessageID, 150);
         // Time slows only once the arrow has actually been shown, not when it is requested.
         tutorialArrowWindow.OnArrowShown += SlowTime;
 
@@ -95,8 +95,8 @@ public class TutorialTarget_TowerFall : TutorialTarget
             // The arrow follows the death line only while it is active.
             if (tutorialArrowWindow != null && tutorialArrowWindow.Arrow.gameObject.activeSelf)
             {
-                ArrowAttentedObject.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
-                tutorialArrowWindow.UpdatePosition(ArrowAttentedObject);
+                ArrowTargetObject.transform.position = deathLine.transform.position.CamToCam_ConvertPosition(deathLine.gameObject.SceneLayer().mainCamera, gameObject.SceneLayer().mainCamera, 1f);
+                tutorialArrowWindow.UpdatePosition(ArrowTargetObject);
             }
         }
     }
