@@ -86,17 +86,17 @@ public class PlayfabController : MonoBehaviourEx
 
     private void Update()
     {
-        for (int num = requests.Count - 1; num >= 0; num--)
+        for (int i = requests.Count - 1; i >= 0; i--)
         {
             DateTime now = DateTime.Now;
-            if (requests[num].Time + requests[num].Timeout < now)
+            if (requests[i].Time + requests[i].Timeout < now)
             {
-                requests[num].OnError();
+                requests[i].OnError();
                 if (OnNetOperationFail != null)
                 {
                     OnNetOperationFail();
                 }
-                requests.RemoveAt(num);
+                requests.RemoveAt(i);
                 if (IsConnecting)
                 {
                     IsConnecting = false;
@@ -118,7 +118,7 @@ public class PlayfabController : MonoBehaviourEx
     private void OnNetSettingsLoad(NetSettings netSettings)
     {
         NetSettings = netSettings;
-        PlayerController.Instance.PlayerInfo.OnEloChanged += new Action<int, int>(OnEloChanged);
+        PlayerController.Instance.PlayerInfo.OnEloChanged += OnEloChanged;
         if (PlayerController.Instance.PlayerInfo.NeverOnline)
         {
             OnEloChanged(PlayerController.Instance.PlayerInfo.EloScore, PlayerController.Instance.PlayerInfo.EloScore);
@@ -139,10 +139,10 @@ public class PlayfabController : MonoBehaviourEx
 
     private void OnEloChanged(int oldElo, int newElo)
     {
-        int num = Math.Max(PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason, (newElo - NetSettings.StartElo) / NetSettings.EloStep);
-        int num2 = PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason + NetSettings.StartElo / NetSettings.EloStep;
-        PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason = num;
-        int num3 = num + NetSettings.StartElo / NetSettings.EloStep;
+        int bestLeague = Math.Max(PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason, (newElo - NetSettings.StartElo) / NetSettings.EloStep);
+        int oldLeagueStatistic = PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason + NetSettings.StartElo / NetSettings.EloStep;
+        PlayerController.Instance.PlayerInfo.BestLeagueInThisSeason = bestLeague;
+        int newLeagueStatistic = bestLeague + NetSettings.StartElo / NetSettings.EloStep;
         PlayFab.ClientModels.UpdatePlayerStatisticsRequest updatePlayerStatisticsRequest = new PlayFab.ClientModels.UpdatePlayerStatisticsRequest
         {
             Statistics = new List<StatisticUpdate>
@@ -165,7 +165,7 @@ public class PlayfabController : MonoBehaviourEx
             Statistics = new List<StatisticUpdate>
             {
                 new StatisticUpdate {
-                    StatisticName = "Elo" + num3.ToString(),
+                    StatisticName = "Elo" + newLeagueStatistic.ToString(),
                     Value = newElo
                 }
             }
@@ -177,14 +177,14 @@ public class PlayfabController : MonoBehaviourEx
         {
             Debug.LogError(error.GenerateErrorReport());
         }, null, null);
-        if (num2 != num3)
+        if (oldLeagueStatistic != newLeagueStatistic)
         {
             updatePlayerStatisticsRequest = new PlayFab.ClientModels.UpdatePlayerStatisticsRequest
             {
                 Statistics = new List<StatisticUpdate>
                 {
                     new StatisticUpdate {
-                        StatisticName = "Elo" + num2.ToString(),
+                        StatisticName = "Elo" + oldLeagueStatistic.ToString(),
                         Value = 0
                     }
                 }
@@ -211,7 +211,7 @@ public class PlayfabController : MonoBehaviourEx
         }
         if (StandaloneInstance.IsGameEnded)
         {
-            LeanTween.delayedCall(new Action(InstancesManager.WindowsManager.CreateWindow(new FailNetworkStarter(null), null).View.Show), 1);
+            LeanTween.delayedCall(InstancesManager.WindowsManager.CreateWindow(new FailNetworkStarter(null), null).View.Show, 1);
         }
     }
 
@@ -252,24 +252,24 @@ public class PlayfabController : MonoBehaviourEx
         onLeaderboardLoad(list);
     }
 
-    private Action<T> ResultRequest<T>(int curID, Action<T> onLeaderboardLoad)
+    private Action<T> ResultRequest<T>(int requestID, Action<T> onResult)
     {
         return delegate (T e)
         {
-            PlayfabRequest playfabRequest = requests.Find((PlayfabRequest x) => x.ID == curID);
+            PlayfabRequest playfabRequest = requests.Find((PlayfabRequest x) => x.ID == requestID);
             if (playfabRequest != null)
             {
                 requests.Remove(playfabRequest);
-                onLeaderboardLoad(e);
+                onResult(e);
             }
         };
     }
 
-    private Action<PlayFab.PlayFabError> ErrorRequest(int curID, Action onError)
+    private Action<PlayFab.PlayFabError> ErrorRequest(int requestID, Action onError)
     {
         return delegate (PlayFab.PlayFabError e)
         {
-            PlayfabRequest playfabRequest = requests.Find((PlayfabRequest x) => x.ID == curID);
+            PlayfabRequest playfabRequest = requests.Find((PlayfabRequest x) => x.ID == requestID);
             if (playfabRequest != null)
             {
                 requests.Remove(playfabRequest);
@@ -281,17 +281,17 @@ public class PlayfabController : MonoBehaviourEx
 
     private void OnApiCallError(PlayFab.PlayFabError error)
     {
-        string str = string.Format("HTTP:{0}", error.HttpCode);
-        string str2 = string.Format("ERROR:{0} -- {1}", error.Error, error.ErrorMessage);
-        string arg = string.Empty;
+        string httpCode = string.Format("HTTP:{0}", error.HttpCode);
+        string errorText = string.Format("ERROR:{0} -- {1}", error.Error, error.ErrorMessage);
+        string details = string.Empty;
         if (error.ErrorDetails != null)
         {
             foreach (KeyValuePair<string, List<string>> errorDetail in error.ErrorDetails)
             {
-                arg += string.Format("{0} \n", errorDetail.ToString());
+                details += string.Format("{0} \n", errorDetail.ToString());
             }
         }
-        Debug.LogError(string.Format("{0}\n {1}\n {2}\n", str, str2, arg));
+        Debug.LogError(string.Format("{0}\n {1}\n {2}\n", httpCode, errorText, details));
     }
 
     public void GetNetSettings(Action<NetSettings> onNetSettingsLoad, Action onError, int timeout = 30)
@@ -314,19 +314,19 @@ public class PlayfabController : MonoBehaviourEx
     {
         NetSettings netSettings = new NetSettings
         {
-            WeeklyPvPRewardResetDayOfTime = Convert.ToDateTime((string)res.Data["WeeklyPvPRewardResetDayOfTime"]).ToUniversalTime(),
+            WeeklyPvPRewardResetDayOfTime = Convert.ToDateTime(res.Data["WeeklyPvPRewardResetDayOfTime"]).ToUniversalTime(),
             SubLeagueCount = Convert.ToInt32(res.Data["SubLeagueCount"]),
             StartElo = Convert.ToInt32(res.Data["startElo"]),
             EloStep = Convert.ToInt32(res.Data["eloStep"]),
             LeaguePlayers = Convert.ToInt32(res.Data["LeaguePlayers"]),
-            Leagues = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NetSettingsModel.League>>((string)res.Data["Leagues"]),
+            Leagues = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NetSettingsModel.League>>(res.Data["Leagues"]),
             HoursInc = Convert.ToInt32(res.Data["HoursInc"])
         };
-        List<string> list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>((string)res.Data["PreviousResets"]);
+        List<string> previousResets = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(res.Data["PreviousResets"]);
         netSettings.PreviousResets = new List<DateTime>();
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < previousResets.Count; i++)
         {
-            netSettings.PreviousResets.Add(Convert.ToDateTime(list[i]));
+            netSettings.PreviousResets.Add(Convert.ToDateTime(previousResets[i]));
         }
         onNetSettingsLoad(netSettings);
     }
