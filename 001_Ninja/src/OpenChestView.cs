@@ -48,7 +48,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	private OpenChestItem currentPrize;
 	private List<OpenChestItem> prizes;
 	private OpenChestItem adsPrize;
-	private bool usePrepairedItems;
+	private bool usePreparedItems;
 	/// <summary>
 	/// Counts prizes still in the chest; prizes come out from the end of Items, so this is also the
 	/// index of the next one.
@@ -57,7 +57,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	private int tweenShowGetButton = -1;
 	private string soundName;
 	
-	private int dublicatesNum;
+	private int duplicatesNum;
 	#endregion
 	
 	#region ViewController implementation
@@ -66,7 +66,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	{
 		base.Init ();
 		
-		dublicatesNum = 0;
+		duplicatesNum = 0;
 		
 		if (BlurController.IsEnabled)
 		{
@@ -84,7 +84,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		}
 		else
 		{
-			usePrepairedItems = true;
+			usePreparedItems = true;
 		}
 		prizesCountLeft = Items.Count;
 		
@@ -196,7 +196,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		InventoryModel.Item newItem;
 		// With a prepared list the ad item is its last entry; it is moved to the end again so the
 		// analytics list ends with it.
-		if (usePrepairedItems)
+		if (usePreparedItems)
 		{
 			newItem = Items[Items.Count-1];
 			Items.RemoveAt(Items.Count-1);
@@ -208,18 +208,18 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		
 		Items.Add(newItem);
 		
-		OpenChestItem oci = currentPrize;
+		OpenChestItem lockedPrize = currentPrize;
 		// The image is moved under the fade panel before Init so the locked look does not stay
 		// over the revealed item.
-		oci.Image.transform.parent = oci.FadePanel.transform;
-		oci.IsLocked = false;
+		lockedPrize.Image.transform.parent = lockedPrize.FadePanel.transform;
+		lockedPrize.IsLocked = false;
 			
-		oci.Init(this,newItem,true);
-		oci.CheckItemIsDuplicate();
+		lockedPrize.Init(this,newItem,true);
+		lockedPrize.CheckItemIsDuplicate();
 		
 		DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();
 		
-		parameters.AddParam("Duplicates",dublicatesNum);
+		parameters.AddParam("Duplicates",duplicatesNum);
 		parameters.AddParam("ChestType",ChestType.ToString());
 		
 		for (int i = 0; i < Items.Count ; i++)
@@ -291,13 +291,13 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	
 	private GameObject InstantiatePrize()
 	{
-		GameObject p = Instantiate<GameObject>(PrizeItemTemplate,PrizezGrid.transform);
+		GameObject prize = Instantiate<GameObject>(PrizeItemTemplate,PrizezGrid.transform);
 		
-		p.transform.localScale = Vector3.zero;
-		p.transform.position = PrizeItemTemplate.transform.position;
-		p.SetActive(true);
+		prize.transform.localScale = Vector3.zero;
+		prize.transform.position = PrizeItemTemplate.transform.position;
+		prize.SetActive(true);
 		
-		return p;
+		return prize;
 	}
 	
 	private void DeactivateCurrentPrize()
@@ -352,7 +352,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	/// </summary>
 	private void PopulateGrid()
 	{
-		if (InstancesManager.AdsManager.IsVideoAdsAvailable && !usePrepairedItems)
+		if (InstancesManager.AdsManager.IsVideoAdsAvailable && !usePreparedItems)
 		{
 			adsPrize = AddLockedPrize();
 		}
@@ -360,8 +360,8 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		PrizezGrid.Reposition();
 		PrizezGrid.GetComponent<OpenChestGrid>().RestyleGrid();
 		
-		float t = 0f;
-		float d = 0.2f;
+		float delay = 0f;
+		float popTime = 0.2f;
 		for (int i = 0; i < prizes.Count; i++)
 		{
 			if (!prizes[i].IsLocked)
@@ -372,11 +372,11 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 			prizes[i].gameObject.SetActive(true);
 			// Prizes pop in one after another, 0.2 s apart, so 4 prizes take 0.8 s, and duplicate
 			// removal waits that long.
-			LeanTween.scale(prizes[i].gameObject,Vector3.one,d).setDelay(t);
-			t+=d;
+			LeanTween.scale(prizes[i].gameObject,Vector3.one,popTime).setDelay(delay);
+			delay+=popTime;
 		}
 		
-		LeanTween.delayedCall(t,() => GetOutDuplicates(false));
+		LeanTween.delayedCall(delay,() => GetOutDuplicates(false));
 	}
 	
 	/// <summary>
@@ -384,7 +384,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 	/// </summary>
 	public void GetOutDuplicates(bool fromLastItem = false)
 	{
-		List<InventoryModel.Item> addictionalItems = new List<InventoryModel.Item>();
+		List<InventoryModel.Item> additionalItems = new List<InventoryModel.Item>();
 		
 		float hideTime = 1.5f;
 		
@@ -408,7 +408,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 				// The duplicate leaves Items, so the analytics list below holds only what is kept;
 				// its slot stays in prizes and pays out coins on Close.
 				Items.Remove(prizes[i].Item);
-				dublicatesNum++;
+				duplicatesNum++;
 			}
 			// The delay also grows for prizes that are not duplicates, so hide timing follows grid
 			// position, 0.4 s per slot.
@@ -427,7 +427,7 @@ public class OpenChestView : ViewController, ICoverScreenWindow
 		
 		DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();
 		
-		parameters.AddParam("Duplicates",dublicatesNum);
+		parameters.AddParam("Duplicates",duplicatesNum);
 		parameters.AddParam("ChestType",ChestType.ToString());
 		
 		for (int i = 0; i < Items.Count ; i++)

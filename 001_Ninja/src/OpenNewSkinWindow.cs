@@ -152,9 +152,9 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		magicCatSound = InstancesManager.AudioManager.PlaySoundInGroup("Sounds","magic_cat");
 	}
 	
-	private void OpenNewSkinView_OnActualSizeInit (ViewController obj)
+	private void OpenNewSkinView_OnActualSizeInit (ViewController view)
 	{
-		obj.OnActualSizeInit -= OpenNewSkinView_OnActualSizeInit;
+		view.OnActualSizeInit -= OpenNewSkinView_OnActualSizeInit;
 		
 		if (skinToOpen == string.Empty)
 		{
@@ -296,25 +296,25 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		// each, and rand runs over 0..100.
 		float prob = 0f;
 		int typesCount;
-		Dictionary<ItemQualityTypes,float> probabilites = new Dictionary<ItemQualityTypes, float>();
+		Dictionary<ItemQualityTypes,float> probabilities = new Dictionary<ItemQualityTypes, float>();
 		
-		foreach (ItemQualityTypes t in settings.Probabilities.Keys)
+		foreach (ItemQualityTypes quality in settings.Probabilities.Keys)
 		{
-			if (settings.Probabilities[t] > 0)
+			if (settings.Probabilities[quality] > 0)
 			{
-				typesCount = GetTypeCount(t);
+				typesCount = GetTypeCount(quality);
 				if (typesCount > 0)
 				{
-					float frac = settings.Probabilities[t];
+					float frac = settings.Probabilities[quality];
 					prob += frac;
-					probabilites[t] = frac / typesCount;
+					probabilities[quality] = frac / typesCount;
 				}
 			}
 		}
 		typesCount = GetTypeCount(ItemQualityTypes.Normal);
 		if (typesCount > 0)
 		{
-			probabilites[ItemQualityTypes.Normal] = (100.0f-prob) / typesCount;
+			probabilities[ItemQualityTypes.Normal] = (100.0f-prob) / typesCount;
 			// With no Normal skins the range stays the sum of the other percents, so nothing is
 			// weighted for Normal.
 			prob = 100.0f;
@@ -324,13 +324,13 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		
 		for (int i = 0; i < skins.Count; i++)
 		{
-			if (!probabilites.ContainsKey(skins[i].QualityType))
+			if (!probabilities.ContainsKey(skins[i].QualityType))
 			{
 				continue;
 			}
 			if (isAvailableToChoose(skins[i]))
 			{
-				rand -= probabilites[skins[i].QualityType];
+				rand -= probabilities[skins[i].QualityType];
 				if (rand <= 0)
 				{
 					return skins[i];
@@ -349,10 +349,10 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		return skins.FindAll(s => s.QualityType == type && isAvailableToChoose(s)).Count;
 	}
 	
-	private bool isAvailableToChoose(SkinModel sm)
+	private bool isAvailableToChoose(SkinModel skin)
 	{
-		bool notOpenCheck = !notOpen || !PlayerController.Instance.Inventory.IsSkinOpened(sm.Name);
-		bool adsCheck = cachedIsVideoAdsAvailable || !PlayerController.Instance.PlayerInfo.IsSkinDoubleOpenedWithoutAd(sm.Name);
+		bool notOpenCheck = !notOpen || !PlayerController.Instance.Inventory.IsSkinOpened(skin.Name);
+		bool adsCheck = cachedIsVideoAdsAvailable || !PlayerController.Instance.PlayerInfo.IsSkinDoubleOpenedWithoutAd(skin.Name);
 		return notOpenCheck && adsCheck;
 	}
 	
