@@ -66,11 +66,11 @@ public class NinjaSettings : CoreEngine.Settings
             PlayersManager.OnSaveWasLoaded += CurrentPlayer_OnSaveWasLoaded;
         }
 
-        GameObject s = LoadableResources.Load<GameObject>(LoadableResources.DevToDevSettings);
-        if (s != null)
+        GameObject devToDevPrefab = LoadableResources.Load<GameObject>(LoadableResources.DevToDevSettings);
+        if (devToDevPrefab != null)
         {
-            GameObject devtodev = GameObject.Instantiate(s);
-            devtodev.name = s.name;
+            GameObject devtodev = GameObject.Instantiate(devToDevPrefab);
+            devtodev.name = devToDevPrefab.name;
         }
 
         InstancesManager.PlayersManager.Load();

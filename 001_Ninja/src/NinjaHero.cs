@@ -117,9 +117,9 @@ public class NinjaHero : MonoBehaviourEx {
 			if (lastShootTime > 0) {
 				// Elapsed real time is scaled by SkinSpeedCoeff. At 4 shots per second a
 				// coefficient of 2 cuts the wait from 0.25 s to 0.125 s.
-				var floatTime = (Time.unscaledTime - lastShootTime) * GameController.HeroModifiers.SkinSpeedCoeff;
+				var elapsed = (Time.unscaledTime - lastShootTime) * GameController.HeroModifiers.SkinSpeedCoeff;
 
-				if (floatTime < 1 / Skin.ShootsPerSecond) {
+				if (elapsed < 1 / Skin.ShootsPerSecond) {
 					return;
 				}
 			}
@@ -176,12 +176,12 @@ public class NinjaHero : MonoBehaviourEx {
 		string timerName = "DrunkTimer";
 		float drunkTime = 3;
 
-		Timer t = BaseGameController.Instance.GetTimer(timerName);
+		Timer drunkTimer = BaseGameController.Instance.GetTimer(timerName);
 
 		// If the hero is already drunk, the running timer is replaced below, restarting the 3 s
 		// without restarting the sway.
-		if (t != null) {
-			t.Stop();
+		if (drunkTimer != null) {
+			drunkTimer.Stop();
 		} else {
 			LeanTween.cancel(drunkEffect.gameObject);
 			Tweeners.TweenSpriteAlpha(drunkEffect, 1, 0.1f);
@@ -198,9 +198,9 @@ public class NinjaHero : MonoBehaviourEx {
 
 		inverted = true;
 
-		t = new Timer(timerName, drunkTime) { DontSave = true };
-		t.OnTimerFinished += DrunkTimer_OnTimerFinished;
-		t.Start();
+		drunkTimer = new Timer(timerName, drunkTime) { DontSave = true };
+		drunkTimer.OnTimerFinished += DrunkTimer_OnTimerFinished;
+		drunkTimer.Start();
 	}
 
 	public void DeathFromBlackspot() {

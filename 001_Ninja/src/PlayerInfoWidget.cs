@@ -23,7 +23,7 @@ public class PlayerInfoWidget : MonoBehaviourEx {
 		UpdateExperience();
 	}
 
-	void PlayerInfo_OnLevelChanged(int levelsCount)
+	void PlayerInfo_OnLevelChanged(int levelsGained)
 	{
 		UpdateExperience();
 	}
@@ -35,7 +35,7 @@ public class PlayerInfoWidget : MonoBehaviourEx {
 	void UpdateExperience() {
 		var playerInfo = PlayerController.Instance.PlayerInfo;
 		if(levelLabel != null)
-			levelLabel.text = ((int)(playerInfo.Level - levelsCount + 1)).ToString();
+			levelLabel.text = (playerInfo.Level - levelsCount + 1).ToString();
 
 		if(xpSlider != null) {
 			// This is the progress inside the current level. With thresholds of 100 and 300 and

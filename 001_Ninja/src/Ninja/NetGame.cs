@@ -98,18 +98,18 @@ namespace Ninja
 				tower.OnPositionChanged += tower_OnPositionChanged;
 				hero.OnEnemyArrived += hero_OnEnemyArrived;
 
-                var list = CurrentGameState.Instance.GetAllModelsInGroup<BotPresetModel>(BotPresetModel.Path);
+                var botPresets = CurrentGameState.Instance.GetAllModelsInGroup<BotPresetModel>(BotPresetModel.Path);
 
                 // The bot named by the network manager wins; otherwise a preset is picked at
                 // random among those whose Elo range contains the player's rating.
-                botSettings = list.Find(e => e.Name == NinjaNetworkManager.Instance.BotName);
+                botSettings = botPresets.Find(e => e.Name == NinjaNetworkManager.Instance.BotName);
 
                 if (botSettings == null)
                 {
                     List<int> botIndexes = new List<int>();
-                    for (int i = 0; i< list.Count; i++)
+                    for (int i = 0; i< botPresets.Count; i++)
                     {
-                        if (list[i].MinElo <= PlayerController.Instance.PlayerInfo.EloScore && list[i].MaxElo >= PlayerController.Instance.PlayerInfo.EloScore)
+                        if (botPresets[i].MinElo <= PlayerController.Instance.PlayerInfo.EloScore && botPresets[i].MaxElo >= PlayerController.Instance.PlayerInfo.EloScore)
                         {
                             botIndexes.Add(i);
                         }
@@ -117,7 +117,7 @@ namespace Ninja
 
                     // If no preset covers the rating, botIndexes is empty and the pick relies on
                     // what GetRandomElement does with an empty list.
-                    botSettings = list[Randomizer.GetRandomElement(botIndexes)];
+                    botSettings = botPresets[Randomizer.GetRandomElement(botIndexes)];
                 }
 
                 isInited = true;
