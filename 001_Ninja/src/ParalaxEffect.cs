@@ -35,12 +35,12 @@ public class ParalaxEffect : MonoBehaviourEx {
 
 		// With maxEffVal 4 and base 1.5, one shot gives 6 degrees, two give 10, three about 12.7,
 		// and the total tends to 18.
-		var eff = getPowSeriesSum(maxEffVal, Mathf.Abs(strength), 1.5f) * Mathf.Sign(strength);
+		var angle = getPowSeriesSum(maxEffVal, Mathf.Abs(strength), 1.5f) * Mathf.Sign(strength);
 
 		LeanTween.cancel(cameraAxis);
 
 		// Once the swing finishes, the chain resets and the camera eases back to 0.
-		LeanTween.rotateY(cameraAxis, eff, effUpTime).setEase(LeanTweenType.easeOutCirc).setOnComplete(() => {
+		LeanTween.rotateY(cameraAxis, angle, effUpTime).setEase(LeanTweenType.easeOutCirc).setOnComplete(() => {
 			strength = 0;
 
 			LeanTween.rotateY(cameraAxis, 0, effDownTime).setEase(LeanTweenType.easeOutCirc);
