@@ -97,8 +97,8 @@ public class PlayerSettingsModel : DataNode
 	#region Functions
 	/// <summary>
 	/// Starts at 0 for level 1; each following level replaces the running value with its simple
-	/// value minus the previous result. With the defaults: level 2 gives 190, level 3 gives 500 −
-	/// 190 = 310.
+	/// value minus the previous result. With the defaults: level 2 gives 140, level 3 gives 440 −
+	/// 140 = 300.
 	/// </summary>
 	public int GetXPForLevel(int level)
 	{
