@@ -137,9 +137,9 @@ public class ContinuePlayView : ViewController
 	/// A finished ad continues play; a skipped or failed ad resumes the countdown from where it
 	/// stopped.
 	/// </summary>
-	void OnAddCompleted (bool res)
+	void OnAdCompleted (bool res)
 	{
-		AdsManager.OnInterstitialAdEnded -= OnAddCompleted;
+		AdsManager.OnInterstitialAdEnded -= OnAdCompleted;
 		var eventParams = new CustomEventParams ();
 		eventParams.AddParam ("Wave", ControllersContainer.Instance.Game.WavesController.CurrentWave);
 		eventParams.AddParam ("Action", "AdComplete");
@@ -163,11 +163,11 @@ public class ContinuePlayView : ViewController
 		eventParams.AddParam ("Action", "AdsClick");
 		Analytics.CustomEvent ("Continue", eventParams);
 		if (InstancesManager.AdsManager.IsVideoAdsAvailable) {
-			AdsManager.OnInterstitialAdEnded += OnAddCompleted;
+			AdsManager.OnInterstitialAdEnded += OnAdCompleted;
 			InstancesManager.AdsManager.ShowAvailableVideoAd (true, string.Empty);
 		} else {
 			// With no ad available, play continues as if an ad had completed.
-			OnAddCompleted(true);
+			OnAdCompleted(true);
 		}
 	}
 

@@ -374,7 +374,7 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		notOpen = true;
 		if (InstancesManager.AdsManager.IsVideoAdsAvailable)
 		{
-			AdsManager.OnInterstitialAdEnded += OnAddCompleted;
+			AdsManager.OnInterstitialAdEnded += OnAdCompleted;
 			InstancesManager.AdsManager.ShowAvailableVideoAd(true, string.Empty);
 			
 			DevToDev.CustomEventParams parameters = new DevToDev.CustomEventParams();
@@ -385,13 +385,13 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		else
 		{
 			// Without an ad the retry is still given as if the ad succeeded.
-			OnAddCompleted(true);
+			OnAdCompleted(true);
 		}
 	}
 	
-	private void OnAddCompleted(bool res)
+	private void OnAdCompleted(bool res)
 	{
-		AdsManager.OnInterstitialAdEnded -= OnAddCompleted;
+		AdsManager.OnInterstitialAdEnded -= OnAdCompleted;
 		if (res)
 		{
 			ShowOpenSkinAgain();
@@ -434,6 +434,6 @@ public class OpenNewSkinView : ViewController, ICoverScreenWindow
 		base.DeInit (fromDestroy);
 		
 		// Removed here too in case the window goes away before the ad ends.
-		AdsManager.OnInterstitialAdEnded -= OnAddCompleted;
+		AdsManager.OnInterstitialAdEnded -= OnAdCompleted;
 	}
 }
