@@ -45,15 +45,15 @@ public class Shell : Weapon
         OnPushCallBack = onPushCallBack;
         GetComponent<Collider2D>().enabled = true;
 
-        base.gameObject.transform.position = base.gameObject.transform.position.Z(target.z);
+        gameObject.transform.position = gameObject.transform.position.Z(target.z);
 
-        float Yold = transform.position.y;
+        float startY = transform.position.y;
         if (slowMode)
         {
             LeanTween.moveX(gameObject, target.x, startFlyTime * startFlyTimeSlowModeMultiCoeff).setEase(LeanTweenType.easeOutCubic).setIgnoreTimeScale(true);
             // In slow mode the shell drops by its horizontal distance while moving sideways, and
             // only then flies to target.y at speed. Example: dx 200 gives a 200 drop first.
-            LeanTween.moveY(gameObject, Yold - Mathf.Abs(target.x - transform.position.x), startFlyTime * startFlyTimeSlowModeMultiCoeff).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
+            LeanTween.moveY(gameObject, startY - Mathf.Abs(target.x - transform.position.x), startFlyTime * startFlyTimeSlowModeMultiCoeff).setEase(LeanTweenType.easeInCubic).setOnComplete(() =>
             {
                 // Time is distance over speed, so speed must not be 0. A target above the height
                 // after the drop gives a negative time.
@@ -62,8 +62,8 @@ public class Shell : Weapon
         }
         else
         {   
-            LeanTween.moveX(gameObject, target.x, 0.2f).setEase(LeanTweenType.easeOutCubic).setIgnoreTimeScale(true);
-            LeanTween.moveY(gameObject, target.y, (Yold - target.y) / speed).setOnComplete(OnShootComplete).setIgnoreTimeScale(true);
+            LeanTween.moveX(gameObject, target.x, startFlyTime).setEase(LeanTweenType.easeOutCubic).setIgnoreTimeScale(true);
+            LeanTween.moveY(gameObject, target.y, (startY - target.y) / speed).setOnComplete(OnShootComplete).setIgnoreTimeScale(true);
         }
 
         sprite.transform.localRotation = Quaternion.identity;
@@ -115,7 +115,7 @@ public class Shell : Weapon
     /// A bomb enemy counts +1 and a boss counts -1. The first one with the highest weight wins. The
     /// list must not be empty.
     /// </summary>
-    private Enemy FindMostDungerousEnemy(List<Enemy> possibleEnemies)
+    private Enemy FindMostDangerousEnemy(List<Enemy> possibleEnemies)
     {
         int[] weights = new int[possibleEnemies.Count];
         for (int i = 0; i < possibleEnemies.Count; ++i)
@@ -128,17 +128,17 @@ public class Shell : Weapon
                 --weights[i];
         }
 
-        int maxWeightIndex = -1, realMaxWeightIndex = 0;
+        int maxWeight = -1, maxWeightIndex = 0;
         for (int i = 0; i < weights.Length; ++i)
         {
-            if (weights[i] > maxWeightIndex)
+            if (weights[i] > maxWeight)
             {
-                maxWeightIndex = weights[i];
-                realMaxWeightIndex = i;
+                maxWeight = weights[i];
+                maxWeightIndex = i;
             }
         }
         
-        return possibleEnemies[realMaxWeightIndex];
+        return possibleEnemies[maxWeightIndex];
     }
 
     private void OnGamePaused()
@@ -250,9 +250,9 @@ public class Shell : Weapon
 
     public override void Destroy()
     {
-        if (base.gameObject != null)
+        if (gameObject != null)
         {
-            Destroy(base.gameObject);
+            Destroy(gameObject);
         }
     }
 }
