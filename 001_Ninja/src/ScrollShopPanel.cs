@@ -174,7 +174,7 @@ public abstract class ScrollShopPanel<ItemType> : MonoBehaviourEx
 
     protected virtual GameObject InstantiateItem(ItemType itemModel, string modelPresentation)
     {
-        var obj = (GameObject)GameObject.Instantiate(itemTemplate);
+        var obj = GameObject.Instantiate(itemTemplate);
         obj.SetActive(true);
         obj.transform.parent = scrollGrid.transform;
         obj.transform.localScale = Vector3.one;
@@ -211,10 +211,9 @@ public abstract class ScrollShopPanel<ItemType> : MonoBehaviourEx
         // sounds.
         if (specificItemCall)
             return;
-        List<Transform> objs = null;
-        objs = scrollGrid.GetChildList();
+        List<Transform> objs = scrollGrid.GetChildList();
 
-        bool hasFocusObject = true;
+        bool noFocusObject = true;
         for (int i = 0, im = objs.Count; i < im; ++i)
         {
             var curObj = objs[i];
@@ -246,9 +245,8 @@ public abstract class ScrollShopPanel<ItemType> : MonoBehaviourEx
 
             if (distanceToCenter < cellWidth / 2f)
             {
-                // Despite its name, this flag is true when nothing is centred, which then clears
-                // the focus.
-                hasFocusObject = false;
+                // The flag stays true only when nothing is centred, which then clears the focus.
+                noFocusObject = false;
                 if (lastSwipeTransform != curObj)
                 {
                     // No swipe sound for the first focus after a reset, when lastSwipeTransform is
@@ -259,7 +257,7 @@ public abstract class ScrollShopPanel<ItemType> : MonoBehaviourEx
                 }
             }
         }
-        if (hasFocusObject)
+        if (noFocusObject)
         {
             UpdateFocus(null);
         }

@@ -65,11 +65,11 @@ public class ShopPanel : ScrollShopPanel<ProductShopModel.Item>
         ConditionToClose = closeCondition;
         CategoriesWidget.Init(PlayerController.Instance.ProductsShop);
 
-        // The index m is global across categories, which lets a category's indexes point straight
+        // itemIndex is global across categories, which lets a category's indexes point straight
         // into models and items.
         models = new List<ProductShopModel.Item>();
-        int q = 0; 
-        int m = 0;
+        int categoryIndex = 0; 
+        int itemIndex = 0;
         for (int i = 0; i < PlayerController.Instance.ProductsShop.Categories.Count; i++)
         {
             List<int> indexes = new List<int>();
@@ -83,12 +83,12 @@ public class ShopPanel : ScrollShopPanel<ProductShopModel.Item>
                         continue;
                     }
                     models.Add(PlayerController.Instance.ProductsShop.Categories[i].Items[j]);
-                    indexes.Add(m);
-                    m++;
+                    indexes.Add(itemIndex);
+                    itemIndex++;
                 }
             }
-            categories.Add(q, indexes);
-            q++;
+            categories.Add(categoryIndex, indexes);
+            categoryIndex++;
         }
 
         itemTemplate.SetActive(false);
@@ -132,7 +132,7 @@ public class ShopPanel : ScrollShopPanel<ProductShopModel.Item>
                             }
                             break;
                         case FocusOnItem.WithPremiumCoins:
-                            bool noGems = false;
+                            bool gemsFound = false;
                             // The loop reads shopModel Items[j] while the key comes from
                             // categories[i][j]. These line up only when nothing in this category
                             // was skipped as an owned consumable.
@@ -141,11 +141,11 @@ public class ShopPanel : ScrollShopPanel<ProductShopModel.Item>
                                 if (shopModel.Categories[i].Items[j].Type == ProductShopModel.ProductTypes.Crystals)
                                 {
                                     newSelectedItemKey = categories[i][j].ToString();
-                                    noGems = true;
+                                    gemsFound = true;
                                     break;
                                 }
                             }
-                            if (!noGems)
+                            if (!gemsFound)
                             {
                                 newSelectedItemKey = categories[i][0].ToString();
                             }

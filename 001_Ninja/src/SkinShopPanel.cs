@@ -43,8 +43,8 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
 
         for (int i = 0; i < models.Count; i++)
         {
-            string buff = GetModelPresentation(models[i], i);
-            if (buff == startSkin)
+            string presentation = GetModelPresentation(models[i], i);
+            if (presentation == startSkin)
             {
                 // For example, index 3 with a cellWidth of 200 moves the scroll by -600.
                 itemsScroll.MoveRelative(new Vector3(-i * scrollGrid.cellWidth, 0, 0));
@@ -60,9 +60,7 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
 
     private void UpdateScalesOnOpen(int numModel)
     {
-        List<Transform> childList = null;
-
-        childList = scrollGrid.GetChildList();
+        List<Transform> childList = scrollGrid.GetChildList();
 
         for (int i = 0, length = childList.Count; i < length; i++)
         {
@@ -72,21 +70,21 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
             if (!child.gameObject.activeInHierarchy)
                 continue;
 
-            SkinShopItem hah = child.gameObject.GetComponent<SkinShopItem>();
+            SkinShopItem skinItem = child.gameObject.GetComponent<SkinShopItem>();
 
-            LeanTween.cancel(hah.GetScaleObject());
-            hah.spineWidget.gameObject.SetActive(true);
+            LeanTween.cancel(skinItem.GetScaleObject());
+            skinItem.spineWidget.gameObject.SetActive(true);
             if (numModel == i)
             {
-                hah.GetScaleObject().transform.localScale = Vector3.one * maxScale;
-                hah.GetScaleObject().transform.localPosition = hah.GetScaleObject().transform.localPosition.Y(startYPos + yFocusPos);
-                hah.SetFocused();
+                skinItem.GetScaleObject().transform.localScale = Vector3.one * maxScale;
+                skinItem.GetScaleObject().transform.localPosition = skinItem.GetScaleObject().transform.localPosition.Y(startYPos + yFocusPos);
+                skinItem.SetFocused();
             }
             else
             {
-                hah.GetScaleObject().transform.localScale = Vector3.one * baseScale;
-                hah.GetScaleObject().transform.localPosition = hah.GetScaleObject().transform.localPosition.Y(startYPos);
-                hah.SetUnfocused();
+                skinItem.GetScaleObject().transform.localScale = Vector3.one * baseScale;
+                skinItem.GetScaleObject().transform.localPosition = skinItem.GetScaleObject().transform.localPosition.Y(startYPos);
+                skinItem.SetUnfocused();
             }
         }
     }
@@ -115,8 +113,8 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
 
         if (currentModelIndex != -1 && currentModel != null)
         {
-            var so = InstancesManager.AudioManager.PlaySoundInGroup("Sounds", currentModel.GetSkinSound());
-            if (so != null && so.IsAlive && !so.Reference.Sound.singleton)
+            var sound = InstancesManager.AudioManager.PlaySoundInGroup("Sounds", currentModel.GetSkinSound());
+            if (sound != null && sound.IsAlive && !sound.Reference.Sound.singleton)
             {
                 Debug.LogWarningFormat("Sound <{0}> for skin <{1}> should be singleton", currentModel.GetSkinSound(), currentModel.Name);
             }
@@ -138,13 +136,12 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
         if (CurrentModelIndex == -1 || currentModel == null)
             return;
 
-        // Despite its name, "locked" is true when the skin is opened; only an opened skin becomes
-        // the current skin.
-        bool locked = PlayerController.Instance.Inventory.IsSkinOpened(currentModel.Name);
+        // Only an opened skin becomes the current skin.
+        bool opened = PlayerController.Instance.Inventory.IsSkinOpened(currentModel.Name);
 
         skinInfo.InitCurrentModel(currentModel);
 
-        if (locked)
+        if (opened)
         {
             PlayerController.Instance.PlayerInfo.CurrentSkinID = currentModel.Name;
         }
@@ -245,10 +242,10 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
             eventParams.AddParam("Action", "SkinClick");
             eventParams.AddParam("Skin", currentModel.Name);
             DevToDev.Analytics.CustomEvent("UI", eventParams);
-            var wndMod = InstancesManager.WindowsManager.CreateWindow(wnd, new ChooseSkinModificationsStarter(currentModel)).View;
-            wndMod.Show();
+            var modificationsView = InstancesManager.WindowsManager.CreateWindow(wnd, new ChooseSkinModificationsStarter(currentModel)).View;
+            modificationsView.Show();
 
-            wndMod.OnWindowClosed += (viewController) =>
+            modificationsView.OnWindowClosed += (viewController) =>
             {
                 this.gameObject.SetActive(true);
             };
