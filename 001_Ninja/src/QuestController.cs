@@ -133,9 +133,9 @@ public class QuestController {
 		return quest;
 	}
 
-	private void OnNextQuestTimerFinished(Timer obj) {
-		if (obj != null) {
-			obj.OnTimerFinished -= OnNextQuestTimerFinished;
+	private void OnNextQuestTimerFinished(Timer timer) {
+		if (timer != null) {
+			timer.OnTimerFinished -= OnNextQuestTimerFinished;
 			dayQuest.DateStarted = DateTime.Now;
 		}
 
@@ -152,7 +152,7 @@ public class QuestController {
 		InitNextQuestTimer();
 	}
 
-	private void OnNextQuestTimerTick(Timer obj) {
+	private void OnNextQuestTimerTick(Timer timer) {
 		if (OnNextQuestTimeChange != null) {
 			OnNextQuestTimeChange(GetRemainingTimeForNextQuest());
 		}

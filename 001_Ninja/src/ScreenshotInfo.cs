@@ -28,9 +28,9 @@ public class ScreenshotInfo : MonoBehaviourEx
 
         obj.transform.Reset(gameController.gameObject.transform);
 
-        ScreenshotInfo scri = obj.GetComponent<ScreenshotInfo>();
+        ScreenshotInfo screenshotInfo = obj.GetComponent<ScreenshotInfo>();
 
-        scri.Init(gameController);
+        screenshotInfo.Init(gameController);
         
         return obj;
     }

@@ -79,11 +79,11 @@ public class ScreenshotMaker : MonoBehaviourEx
     {
         Texture2D screenShot = new Texture2D(width, height, TextureFormat.ARGB32, false, true);
 
-        RenderTexture old_rt = RenderTexture.active;
+        RenderTexture previousActive = RenderTexture.active;
         RenderTexture.active = screenshotCamera.targetTexture;
         
         screenShot.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
-        RenderTexture.active = old_rt;
+        RenderTexture.active = previousActive;
         
         screenShot.Apply();
 
@@ -111,9 +111,7 @@ public class ScreenshotMaker : MonoBehaviourEx
 
     Texture2D LoadPNG()
     {     
-        byte[] fileData;
-        
-        fileData = File.ReadAllBytes(Path);
+        byte[] fileData = File.ReadAllBytes(Path);
         
         Texture2D texture = new Texture2D(width, height, TextureFormat.ARGB32, false, true);
         

@@ -23,9 +23,9 @@ public class ShellSkiner : Skiner
             if (!string.IsNullOrEmpty(path))
                 return path;
 
-            string p = SkinModel.Path + "." + PathElement;
+            string skinPath = SkinModel.Path + "." + PathElement;
 
-            SkinModel skin = CurrentGameState.Instance.GetModel<SkinModel>(p);
+            SkinModel skin = CurrentGameState.Instance.GetModel<SkinModel>(skinPath);
 
             return skin.ShellPrefab;
         }
@@ -55,8 +55,6 @@ public class ShellSkiner : Skiner
 
     public Shell GetShell()
     {
-        Shell shell = ElementsFactory.Instance.poolManager.PopOrCreate<Shell>(ShellPrefab);
-
-        return shell;
+        return ElementsFactory.Instance.poolManager.PopOrCreate<Shell>(ShellPrefab);
     }
 }

@@ -188,7 +188,7 @@ public class SkinBonusSlotItem : MonoBehaviourEx
         // focus or the fuse tooltip.
         if (dragged == null || dragged.GetComponent<BonusPanelItem>() == null || dragged.GetComponent<BonusPanelItem>().PrevState == BonusPanelItem.State.BonusSlot) return;
         focus.gameObject.SetActive(true);
-        draggeditem = dragged.GetComponent<BonusPanelItem>().BonusItem;
+        draggedItem = dragged.GetComponent<BonusPanelItem>().BonusItem;
 
         if (BonusPanelItem != null)
         {
@@ -214,11 +214,11 @@ public class SkinBonusSlotItem : MonoBehaviourEx
         controller.HighlightBonusSlot(this);
         if (!BlockTooltip)
         {
-            BonusPanelItem.panel.FuseToolTip.Show(this, draggeditem, true);
+            BonusPanelItem.panel.FuseToolTip.Show(this, draggedItem, true);
         }
     }
 
-    BonusInventoryItem draggeditem;
+    BonusInventoryItem draggedItem;
     public void OnDragOut(GameObject dragged)
     {
         if (dragged == null || dragged.GetComponent<BonusPanelItem>() == null || dragged.GetComponent<BonusPanelItem>().PrevState == BonusPanelItem.State.BonusSlot) return;

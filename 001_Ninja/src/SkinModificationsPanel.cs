@@ -34,8 +34,8 @@ public class SkinModificationsPanel : ScrollShopPanel<SkinModificationModel>
 		});
 		// Owned pieces are appended after the defaults, so their indices shift if the default set
 		// changes.
-		List<InventoryModel.Item> ownSkins = PlayerController.Instance.Inventory.GetSkinModifications(skinModel.GetFullPath ());
-		ownSkins.ForEach ((e) => {
+		List<InventoryModel.Item> ownedModifications = PlayerController.Instance.Inventory.GetSkinModifications(skinModel.GetFullPath ());
+		ownedModifications.ForEach ((e) => {
 			this.models.Add(e.Model as SkinModificationModel);
 		});
 		UpdateItemsImages (this.models [0].SpriteName);
