@@ -286,7 +286,7 @@ public class ShopItemWidget : MonoBehaviourEx, IScrollShopPanelItem<ProductShopM
     /// </summary>
     private GameObject ShowFlightItem() 
     {
-        GameObject flightItem = Instantiate(panel.currenciesInfoWidget.FlightItemTemplate) as GameObject;
+        GameObject flightItem = Instantiate(panel.currenciesInfoWidget.FlightItemTemplate);
         flightItem.transform.parent = panel.currenciesInfoWidget.Panel.transform;
         flightItem.transform.position = transform.position;
         flightItem.transform.localScale = Vector3.one;
@@ -309,8 +309,7 @@ public class ShopItemWidget : MonoBehaviourEx, IScrollShopPanelItem<ProductShopM
         // Each quality's chance is the mean over all prizes: for example, Rare values of 0.2 and
         // 0.4 display as 0.3. An empty prize list divides 0 by 0 and gives NaN.
         List<ChestSettingsModel.ChestPrizeItem> prizes = (item.AssignedItemModel.Model as ChestSettingsModel).Prizes;
-        Dictionary<ItemQualityTypes, float> probabilities;
-        probabilities = new Dictionary<ItemQualityTypes, float>() { { ItemQualityTypes.Normal, 0f }, { ItemQualityTypes.Rare, 0f }, { ItemQualityTypes.Legendary, 0f } };
+        Dictionary<ItemQualityTypes, float> probabilities = new Dictionary<ItemQualityTypes, float>() { { ItemQualityTypes.Normal, 0f }, { ItemQualityTypes.Rare, 0f }, { ItemQualityTypes.Legendary, 0f } };
         for (int i = 0; i < prizes.Count; i++)
         {
             probabilities[ItemQualityTypes.Normal] += prizes[i].QualityPossibilities[ItemQualityTypes.Normal];

@@ -35,7 +35,7 @@ public class ShowTapsView : ViewController
         bool isNetMode = gameController.netMode == Ninja.NetMode.Net;
         NetTapSprite.gameObject.SetActive(isNetMode);
 
-        float aspectRatio = ((float)Screen.height) / ((float)Screen.width);
+        float aspectRatio = (float)Screen.height / Screen.width;
 
         //Dividing by Game Display Area Width by Grid Contents Amount (2 leftright , 3 leftout & nonet)
         //Rounding it because of Pixel Perfect laws.

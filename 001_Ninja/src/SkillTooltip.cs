@@ -47,7 +47,7 @@ public class SkillTooltip : MonoBehaviourEx
 		Vector2 pos = gameObject.transform.parent.InverseTransformPoint(go.transform.position);
 		float x = pos.x;
 		// Places the tooltip below the item by the border height.
-		float y = pos.y - border.localSize.y; ;
+		float y = pos.y - border.localSize.y;
         
 		x = Mathf.Clamp(x,-widthWidget.width/2+GetComponent<UIWidget>().width/2, widthWidget.width/2-GetComponent<UIWidget>().width/2);
 

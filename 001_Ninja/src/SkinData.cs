@@ -33,8 +33,7 @@ public class SkinData : IModelLinksProvider
 
     public bool IsBonusOn(BonusTypes type)
     {
-        InventoryModel.Item item = GetBonusModel(type);
-        return item != null;
+        return GetBonusModel(type) != null;
     }
 
     public InventoryModel.Item GetBonusModel(BonusTypes type)

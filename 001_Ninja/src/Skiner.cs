@@ -90,9 +90,7 @@ public abstract class Skiner : MonoBehaviourEx
     /// </summary>
     public GameObject GetPrefab()
     {
-        GameObject obj = Resources.Load(PathGroup + "/" + Path) as GameObject;
-
-        return obj;
+        return Resources.Load(PathGroup + "/" + Path) as GameObject;
     }
 
     protected override void OnDestroy()
