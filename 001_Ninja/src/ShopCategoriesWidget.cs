@@ -9,9 +9,9 @@ public class ShopCategoriesWidget : MonoBehaviourEx
     private ProductShopModel productShopModel;
     public List<ShopCategory> Categories = new List<ShopCategory>();
 
-    public void Init(ProductShopModel psm)
+    public void Init(ProductShopModel shopModel)
     {
-        productShopModel = psm;
+        productShopModel = shopModel;
         InstantiateCategories();
         // The template is hidden after cloning, so the copies come out active.
         CategoryTemplate.gameObject.SetActive(false);

@@ -58,7 +58,7 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
         UpdateScalesOnOpen(focusOnStart);
     }
 
-    private void UpdateScalesOnOpen(int numModel)
+    private void UpdateScalesOnOpen(int focusIndex)
     {
         List<Transform> childList = scrollGrid.GetChildList();
 
@@ -74,7 +74,7 @@ public class SkinShopPanel : ScrollShopPanel<SkinModel>
 
             LeanTween.cancel(skinItem.GetScaleObject());
             skinItem.spineWidget.gameObject.SetActive(true);
-            if (numModel == i)
+            if (focusIndex == i)
             {
                 skinItem.GetScaleObject().transform.localScale = Vector3.one * maxScale;
                 skinItem.GetScaleObject().transform.localPosition = skinItem.GetScaleObject().transform.localPosition.Y(startYPos + yFocusPos);
