@@ -32,11 +32,11 @@ public class SkinShopItem : MonoBehaviourEx, IScrollShopPanelItem<SkinModel>
         var locked = IsSkinLocked(item);
         if (locked)
         {
-            Color clr;
+            Color silhouetteColor;
             // Locked skins are drawn as a dark silhouette.
-            ColorUtility.TryParseHtmlString("#101622FF", out clr);
+            ColorUtility.TryParseHtmlString("#101622FF", out silhouetteColor);
 
-            spineWidget.color = clr;
+            spineWidget.color = silhouetteColor;
         }
         else
         {
