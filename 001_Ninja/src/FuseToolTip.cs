@@ -195,7 +195,7 @@ public class FuseToolTip : MonoBehaviourEx
 	{
         if (curItem != null)
         {
-            curItem.HidePreviw();
+            curItem.HidePreview();
         }
 		focus.SetActive(false);
 	}

@@ -51,14 +51,14 @@ public class ShopWindowView : ViewController, ICoverScreenWindow
         // Currency counters and flying icons draw one layer above the shop panel.
         currenciesInfoWidget.UIPanel.depth = shopPanel.UIPanel.depth + 1;
 
-        OnActualSizeInit += ChooseChestToSlotView_OnActualSizeInit;
+        OnActualSizeInit += ShopWindowView_OnActualSizeInit;
     }
 
-    void ChooseChestToSlotView_OnActualSizeInit(ViewController wnd)
+    void ShopWindowView_OnActualSizeInit(ViewController wnd)
     {
         // This handler runs only once. It waits until the window has its real size before the
         // panel lays itself out.
-        OnActualSizeInit -= ChooseChestToSlotView_OnActualSizeInit;
+        OnActualSizeInit -= ShopWindowView_OnActualSizeInit;
         shopPanel.OnActualSizeInit();
     }
 

@@ -94,7 +94,7 @@ public class SkinBonusSlotItem : MonoBehaviourEx
     }
 
     /// <summary>
-    /// Previews the merge without changing Item; HidePreviw restores the real value. Requires Item
+    /// Previews the merge without changing Item; HidePreview restores the real value. Requires Item
     /// to be non-null.
     /// </summary>
     public void ShowPreview(BonusPanelItem bonusPanelItem)
@@ -117,7 +117,7 @@ public class SkinBonusSlotItem : MonoBehaviourEx
         levelLabel.text = String.Format("LVL {0}", previewLevel);
     }
 
-    public void HidePreviw()
+    public void HidePreview()
     {
         UpdateView(controller, this.SlotIndex);
     }
