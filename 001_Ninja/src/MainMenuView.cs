@@ -192,7 +192,7 @@ public class MainMenuView : ViewController {
 	/// slider to 1, for example 150 of 100 gives 1.
 	/// </summary>
 	public void UpdateMasterComboSliderValue(float valAdd = 0) {
-		var val = (float)masterComboAchieve.GetValue() + valAdd;
+		var val = masterComboAchieve.GetValue() + valAdd;
 		masterComboValue.text = Mathf.RoundToInt(val).ToString();
 		var maxVal = masterComboAchieve.GetSettingsValue();
 		masterComboSlider.value = val > maxVal ? 1 : val / maxVal;

@@ -41,10 +41,10 @@ public partial class NetPlayer : NetworkBehaviour
         if (isLocalPlayer)
         {
             var settings = CurrentGameState.Instance.GetModel<SkinsSettingsModel>("Settings.SkinsSettings");
-            var skinModel = (SkinModel)PlayerController.Instance.GetCurrentSkinModel();
+            var skinModel = PlayerController.Instance.GetCurrentSkinModel();
             var skinData = skinModel.GetData();
 
-            var pi = new NetPlayerInfo()
+            var playerInfo = new NetPlayerInfo()
             {
                 SkinId = PlayerController.Instance.PlayerInfo.CurrentSkinID,
                 UsedSkinModifications = skinData.UsedSkinModifications.ToArray(),
@@ -54,7 +54,7 @@ public partial class NetPlayer : NetworkBehaviour
                 BackgroundPrefabName = settings.CurrentBackgroundPrefab.PrefabName
             };
 
-            Cmd_SetPlayerInfo(pi);
+            Cmd_SetPlayerInfo(playerInfo);
         }
     }
 

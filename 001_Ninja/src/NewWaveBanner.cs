@@ -110,7 +110,7 @@ public class NewWaveBanner : MonoBehaviourEx
             for (int i = 0; i < surikens.Count; i++)
             {
                 LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
         if (this.OnShow != null)
@@ -160,7 +160,7 @@ public class NewWaveBanner : MonoBehaviourEx
             for (int i = 0; i < surikens.Count; i++)
             {
                 LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
         if (this.OnShow != null)
@@ -191,7 +191,7 @@ public class NewWaveBanner : MonoBehaviourEx
             for (int i = 0; i < surikens.Count; i++)
             {
                 LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp().setIgnoreTimeScale(true);
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime).setIgnoreTimeScale(true);
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime).setIgnoreTimeScale(true);
             }
         }
         LeanTween.delayedCall(showTime + curPauseTime, delegate
