@@ -17,9 +17,7 @@ public class HeroSkiner : Skiner
         {
             string path = SkinModel.Path + "." + PathElement;
 
-            SkinModel skin = CurrentGameState.Instance.GetModel<SkinModel>(path);
-
-            return skin;
+            return CurrentGameState.Instance.GetModel<SkinModel>(path);
         }
     }
 

@@ -43,12 +43,12 @@ public class InGameCurrency : ICloneable
     /// </summary>
     public override bool Equals(object obj)
     {
-        InGameCurrency y = obj as InGameCurrency;
+        InGameCurrency other = obj as InGameCurrency;
 
-        if (y == null)
+        if (other == null)
             return false;
 
-        return currency == y.currency;
+        return currency == other.currency;
     }
 
     public override int GetHashCode()

@@ -121,8 +121,7 @@ public class InventoryModel : DataNode
 	{
 		get
 		{
-			Item slotAny = ChestIncubators.Find(e => e.Model.Name.Equals("SlotAny"));
-			return slotAny;
+			return ChestIncubators.Find(e => e.Model.Name.Equals("SlotAny"));
 		}
 	}
 
@@ -331,9 +330,9 @@ public class InventoryModel : DataNode
 
 	public int GetIncubatorCountBySlot(int slotIndex)
 	{
-		Item itemByIndex = GetIncubatorItemBySlot(slotIndex);
-		if (itemByIndex != null)
-			return itemByIndex.Count;
+		Item incubatorItem = GetIncubatorItemBySlot(slotIndex);
+		if (incubatorItem != null)
+			return incubatorItem.Count;
 
 		return 0;
 	}

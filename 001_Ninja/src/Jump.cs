@@ -78,11 +78,11 @@ public class Jump : EnemyComponent
         LeanTween.cancel(enemy.gameObject);
         // Mirrors the enemy across the tower's centre: from local x 20 the offset is -40, landing
         // at x -20, while rising 100 units.
-        Vector3 d = new Vector3(-enemy.transform.localPosition.x * 2, jumpYDistance, 0);
+        Vector3 offset = new Vector3(-enemy.transform.localPosition.x * 2, jumpYDistance, 0);
         // The jump takes a third of the time the enemy needs to run 100 units, e.g. speed 50 gives
         // 100/50/3 ≈ 0.67 s.
         float time = jumpYDistance / enemy.Speed / 3;
-        LeanTween.moveLocal(enemy.gameObject, enemy.transform.localPosition + d, time).setOnComplete(enemy.JumpEnded);
+        LeanTween.moveLocal(enemy.gameObject, enemy.transform.localPosition + offset, time).setOnComplete(enemy.JumpEnded);
         // Ping-pong grows the skeleton to 1.5x and back over the whole jump, each half taking
         // time/2.
         LeanTween.scale(enemy.skeleton.gameObject, enemy.transform.localScale * jumpScale, time / 2).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong(1);

@@ -51,7 +51,7 @@ public class MainMenuScoreInfo : MonoBehaviourEx
         shareAndroidImage.SetActive(true);
     }
 
-    private void OnEloChanged(int arg1, int arg2)
+    private void OnEloChanged(int oldElo, int newElo)
     {
         netScoreValueLabel.text = PlayerController.Instance.PlayerInfo.EloScore.ToString();
     }

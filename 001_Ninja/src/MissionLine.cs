@@ -89,9 +89,7 @@ public class MissionLine : MonoBehaviourEx
         // hide tween starts.
         LeanTween.cancel(gameObject);
 
-        UIWidget uiWidget = this.UIWidget;
-
-        Tweeners.TweenUIWidgetAlpha(uiWidget, 1, 0, time);
+        Tweeners.TweenUIWidgetAlpha(this.UIWidget, 1, 0, time);
         LeanTween.scale(gameObject, Vector3.one * 0.3f, time).setOnComplete(() =>
         {
             GetReward();
