@@ -90,9 +90,9 @@ public class NetGameController : NetController
         if (netGame.GameInProcess && netGame.netGameMode == Ninja.NetGame.NetGameMode.Net)
         {
 
-            ViewController hurryView = InstancesManager.WindowsManager.CreateWindow(new FailNetworkStarter(standaloneGame), null).View;
+            ViewController failNetworkView = InstancesManager.WindowsManager.CreateWindow(new FailNetworkStarter(standaloneGame), null).View;
 
-            hurryView.Show();
+            failNetworkView.Show();
 
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
@@ -142,13 +142,13 @@ public class NetGameController : NetController
     /// Only the host gathers readiness; the start command is sent once both the host and the client
     /// flags are set.
     /// </summary>
-    public void StartGame(bool isLocalPlayer)
+    public void StartGame(bool fromServer)
     {
         if (!NetworkServer.active)
         {
             return;
         }
-        if (isLocalPlayer)
+        if (fromServer)
         {
             isServerReady = true;
         } else
@@ -182,7 +182,7 @@ public class NetGameController : NetController
         NetController.RegisterHandler(NetMessagesTypes.BonusExecute, this.BonusExecute);
         NetController.RegisterHandler(NetMessagesTypes.ChangeBackground, this.ChangeBackground);
 
-        standaloneGame.enemyGenerator.OnRunNewEnemy += OnStanaloneRunNewEnemy;
+        standaloneGame.enemyGenerator.OnRunNewEnemy += OnStandaloneRunNewEnemy;
         standaloneGame.gun.OnShoot += OnStandaloneGameShoot;
         standaloneGame.OnChangeBackground += OnChangeBackgroundEvent;
         netGame.OnStandaloneTowerImpulse += NetGame_OnStandaloneTowerImpulse;
@@ -207,7 +207,7 @@ public class NetGameController : NetController
         NetController.UnregisterHandler(NetMessagesTypes.BonusExecute);
         NetController.UnregisterHandler(NetMessagesTypes.ChangeBackground);
 
-        standaloneGame.enemyGenerator.OnRunNewEnemy -= OnStanaloneRunNewEnemy;
+        standaloneGame.enemyGenerator.OnRunNewEnemy -= OnStandaloneRunNewEnemy;
         standaloneGame.gun.OnShoot -= OnStandaloneGameShoot;
         standaloneGame.OnChangeBackground -= OnChangeBackgroundEvent;
         netGame.OnStandaloneTowerImpulse -= NetGame_OnStandaloneTowerImpulse;
@@ -257,9 +257,9 @@ public class NetGameController : NetController
         NetController.SendNetMsg(msg);
     }
 
-    void OnStanaloneRunNewEnemy(Enemy enemy_)
+    void OnStandaloneRunNewEnemy(Enemy enemy)
     {
-        RegularEnemy zombie = enemy_ as RegularEnemy;
+        RegularEnemy zombie = enemy as RegularEnemy;
         if (zombie == null)
         {
             return;
@@ -319,9 +319,9 @@ public class NetGameController : NetController
         NetController.SendNetMsg(new ZombieJumpNetMsg(enemy));
     }
 
-    void OnChangeBackgroundEvent(SkinsSettingsModel.BackgroundSkin backgroundPrefabName)
+    void OnChangeBackgroundEvent(SkinsSettingsModel.BackgroundSkin background)
     {
-        NetController.SendNetMsg(new ChangeBackgroundNetMsg(backgroundPrefabName.PrefabName));
+        NetController.SendNetMsg(new ChangeBackgroundNetMsg(background.PrefabName));
     }
 
     void Shoot(NetworkMessage netMsg)
