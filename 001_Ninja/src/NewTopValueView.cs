@@ -61,7 +61,7 @@ public class NewTopValueView : ViewController
 		accuracyValueLabel.text = string.Empty;
 		// Running start time for the next reveal; each shown bonus pushes it on by tweenTime so
 		// the reveals play in sequence.
-		float canvasTime = tweenTime;
+		float revealTime = tweenTime;
 		LeanTween.value(gameObject, acc =>
 		{
 			accuracyValueLabel.text = "+" + ((int)acc).ToString();
@@ -72,7 +72,7 @@ public class NewTopValueView : ViewController
 		lastScore.Combo = scoreCalculate.MaxCombo;
 		lastScore.ComboValue = comboBonus;
 		comboValueLabel.text = string.Empty;
-		LeanTween.delayedCall(gameObject, canvasTime, () =>
+		LeanTween.delayedCall(gameObject, revealTime, () =>
 		{
 			LeanTween.value(gameObject, comb =>
 			{
@@ -83,7 +83,7 @@ public class NewTopValueView : ViewController
 		// the same time.
 		if (comboBonus != 0)
 		{
-			canvasTime += tweenTime;
+			revealTime += tweenTime;
 		}
 
 		bossLabel.gameObject.SetActive(scoreCalculate.BossCount != 0);
@@ -94,7 +94,7 @@ public class NewTopValueView : ViewController
 		if (scoreCalculate.BossCount != 0)
 		{
 			bossValueLabel.text = string.Empty;
-			LeanTween.delayedCall(gameObject, canvasTime, () =>
+			LeanTween.delayedCall(gameObject, revealTime, () =>
 			{
 				LeanTween.value(gameObject, bb =>
 				{
@@ -102,11 +102,11 @@ public class NewTopValueView : ViewController
 				}, 0, bossBonus, tweenTime);
 			});
 
-			canvasTime += tweenTime;
+			revealTime += tweenTime;
 		}
 		NewTopImage.gameObject.SetActive(false);
 
-		LeanTween.delayedCall(gameObject, canvasTime, () =>
+		LeanTween.delayedCall(gameObject, revealTime, () =>
 		{
 			NewTopImage.gameObject.SetActive(scoreCalculate.IsNewRecord);
 		});
@@ -123,7 +123,7 @@ public class NewTopValueView : ViewController
 		LeanTween.value(gameObject, sc =>
 		{
 			scoreValueLabel.text = ((int)sc).ToString();
-		}, scoreCalculate.Score, scoreValue, canvasTime);
+		}, scoreCalculate.Score, scoreValue, revealTime);
 
 		int xpToAdd = scoreValue / 10;
 		lastScore.XpValue = xpToAdd;
@@ -131,15 +131,15 @@ public class NewTopValueView : ViewController
 		goldValueLabel.text = scoreCalculate.GoldCollected.ToString();
 		lastScore.GoldValue = scoreCalculate.GoldCollected;
 
-		var bonusType = ControllersContainer.Instance.Game.GetBonus(BonusTypes.DoubleCombo);
-		bool skillDoubleComboActive = bonusType != null && bonusType.IsActive;
+		var doubleComboBonus = ControllersContainer.Instance.Game.GetBonus(BonusTypes.DoubleCombo);
+		bool skillDoubleComboActive = doubleComboBonus != null && doubleComboBonus.IsActive;
 		lastScore.SkillDoubleCombo = skillDoubleComboActive;
 		skillDoubleComboGO.SetActive(skillDoubleComboActive);
 		if (skillDoubleComboActive)
 		{
 			// Only the extra part beyond the base is kept; with power 2 and base 107 the bonus is
 			// 107.
-			int xpBonusValue = (int)(xpToAdd * (bonusType as BonusDoubleCombo).GetPower(bonusType.Lvl)) - xpToAdd;
+			int xpBonusValue = (int)(xpToAdd * (doubleComboBonus as BonusDoubleCombo).GetPower(doubleComboBonus.Lvl)) - xpToAdd;
 			xpToAdd += xpBonusValue;
 			xpBonusValueLabel.text = "+" + xpBonusValue.ToString();
 			lastScore.XpBonusValue = xpBonusValue;
@@ -153,7 +153,7 @@ public class NewTopValueView : ViewController
 
 		// Start and end are read when the delay ends, not now, so the end is the experience at
 		// that moment plus xpAdd.
-		LeanTween.delayedCall(gameObject, canvasTime, () =>
+		LeanTween.delayedCall(gameObject, revealTime, () =>
 		{
 			LeanTween.value(gameObject, x =>
 			{
@@ -161,14 +161,14 @@ public class NewTopValueView : ViewController
 			}, PlayerController.Instance.PlayerInfo.Experience, PlayerController.Instance.PlayerInfo.Experience + scoreCalculate.xpAdd, tweenTime);
 		});
 
-		LeanTween.delayedCall(gameObject, canvasTime, () =>
+		LeanTween.delayedCall(gameObject, revealTime, () =>
 		{
 			coinsShowed = true;
 			currenciesInfoWidget.ShowCoins(goldImage, scoreCalculate.GoldCollected);
 		});
 
 		// Marks the end one step after the last reveal, when the experience tween is done.
-		LeanTween.delayedCall(gameObject, canvasTime + tweenTime, () =>
+		LeanTween.delayedCall(gameObject, revealTime + tweenTime, () =>
 		{
 			animEnd = true;
 		});

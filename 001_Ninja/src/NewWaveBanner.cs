@@ -83,11 +83,10 @@ public class NewWaveBanner : MonoBehaviourEx
             descriptionLabel.text = InstancesManager.LocalizationManager.GetLocalizedStringUseID("ID_Text_WaveNumber_Description", true);
             descriptionLabel.gameObject.SetActive(true);
         }
-        float x = back.scale.x;
-        Vector3 vector = Vector2.left * x * 2f;
-        back.transform.localPosition = backOrgPos + vector;
-        levelLabel.transform.localPosition = levelLabelOrgPos + vector;
-        descriptionLabel.transform.localPosition = descriptionLabelOrgPos + vector;
+        Vector3 offscreenOffset = Vector2.left * back.scale.x * 2f;
+        back.transform.localPosition = backOrgPos + offscreenOffset;
+        levelLabel.transform.localPosition = levelLabelOrgPos + offscreenOffset;
+        descriptionLabel.transform.localPosition = descriptionLabelOrgPos + offscreenOffset;
         for (int i = 0; i < surikens.Count; i++)
         {
             surikens[i].Reset();
