@@ -19,20 +19,20 @@ public class GroundEnemyGenerator : MonoBehaviourEx
 
     void Init()
     {
-        var c = ground.GetComponent<BoxCollider2D>();
+        var groundCollider = ground.GetComponent<BoxCollider2D>();
 
         for (int i = 0; i < enemiesCount; i++)
         {
-            var e = Instantiate(enemyPrefab).GetComponent<GroundEnemy>();
-            SceneLayer.AddNewGameObject(e.gameObject);
-            e.transform.parent = ground;
+            var enemy = Instantiate(enemyPrefab).GetComponent<GroundEnemy>();
+            SceneLayer.AddNewGameObject(enemy.gameObject);
+            enemy.transform.parent = ground;
             // Spawns on the top edge of the collider, a quarter to half its width left or right of
             // centre, never in the middle.
-            e.transform.position = (Vector2)ground.position + c.offset + new Vector2(Randomizer.GetRandValue(c.size.x / 4, c.size.x / 2) * Randomizer.GetRandOneMinusOne(), c.size.y / 2);
+            enemy.transform.position = (Vector2)ground.position + groundCollider.offset + new Vector2(Randomizer.GetRandValue(groundCollider.size.x / 4, groundCollider.size.x / 2) * Randomizer.GetRandOneMinusOne(), groundCollider.size.y / 2);
             // Local z goes to 0 here; GroundEnemy.Init then sets the depth from its y.
-            e.transform.localPosition = e.transform.localPosition.Z(0);
+            enemy.transform.localPosition = enemy.transform.localPosition.Z(0);
 
-            e.Init();
+            enemy.Init();
         }
     }
 }

@@ -187,15 +187,15 @@ public class LobbyBoard : MonoBehaviourEx
 
         for (int i = 0; i < leaderboardPositionInfos.Count; i++)
         {
-            var b = leaderboardPositionInfos[i];
-            if (b == null)
+            var info = leaderboardPositionInfos[i];
+            if (info == null)
                 break;
 
             // The loop stops at the first null or known position and skips the rest of the page.
-            if (LobbyPlayerDataSortedDict.ContainsKey(b.Pos))
+            if (LobbyPlayerDataSortedDict.ContainsKey(info.Pos))
                 break;
 
-            LobbyPlayerDataSortedDict.Add(b.Pos, b);
+            LobbyPlayerDataSortedDict.Add(info.Pos, info);
         }
 
         InputHelper.HideActivityView();
@@ -211,14 +211,14 @@ public class LobbyBoard : MonoBehaviourEx
     {
         for (int i = 0; i < leaderboardPositionInfos.Count; i++)
         {
-            var b = leaderboardPositionInfos[i];
-            if (b == null)
+            var info = leaderboardPositionInfos[i];
+            if (info == null)
                 break;
 
-            if (LobbyPlayerDataSortedDict.ContainsKey(b.Pos))
+            if (LobbyPlayerDataSortedDict.ContainsKey(info.Pos))
                 break;
 
-            LobbyPlayerDataSortedDict.Add(b.Pos, b);
+            LobbyPlayerDataSortedDict.Add(info.Pos, info);
         }
 
         InputHelper.HideActivityView();

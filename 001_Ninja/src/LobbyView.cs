@@ -40,9 +40,9 @@ public class LobbyView : ViewController
 	public override void Init()
 	{
 		base.Init();
-		var e = new DevToDev.CustomEventParams();
-		e.AddParam("SingleBattles", PlayerController.SingleBattlesNum);
-		DevToDev.Analytics.CustomEvent("PVP_Lobby", e);
+		var eventParams = new DevToDev.CustomEventParams();
+		eventParams.AddParam("SingleBattles", PlayerController.SingleBattlesNum);
+		DevToDev.Analytics.CustomEvent("PVP_Lobby", eventParams);
 		
 		PlayerInfoWidget.Init(1);
 
@@ -155,27 +155,27 @@ public class LobbyView : ViewController
 
 			Close();
 
-			var e = new DevToDev.CustomEventParams();
+			var eventParams = new DevToDev.CustomEventParams();
 
-			e.AddParam("Skin", PlayerController.Instance.PlayerInfo.CurrentSkinID);
-			var Bonuses = GameController.Bonuses;
-			int j = 1;
+			eventParams.AddParam("Skin", PlayerController.Instance.PlayerInfo.CurrentSkinID);
+			var bonuses = GameController.Bonuses;
+			int skillNumber = 1;
 			// Active skills are numbered Skill1, Skill2 and so on in dictionary order, skipping
 			// null or inactive bonuses, so numbers have no gaps.
-			foreach (BonusTypes type in Bonuses.Keys)
+			foreach (BonusTypes type in bonuses.Keys)
 			{
-				if (Bonuses[type] != null && Bonuses[type].IsActive)
+				if (bonuses[type] != null && bonuses[type].IsActive)
 				{
-					e.AddParam("Skill" + j++, Bonuses[type].Type.ToString());
+					eventParams.AddParam("Skill" + skillNumber++, bonuses[type].Type.ToString());
 				}
 			}
-			e.AddParam("SingleBattles", PlayerController.SingleBattlesNum);
-			e.AddParam("PvPBattles", PlayerController.PvpBattlesNum);
-			e.AddParam("Coins", PlayerController.Instance.PlayerInfo.Gold);
-			e.AddParam("XP", PlayerController.Instance.PlayerInfo.Experience);
-			e.AddParam("PvPRate", PlayerController.Instance.PlayerInfo.EloScore);
+			eventParams.AddParam("SingleBattles", PlayerController.SingleBattlesNum);
+			eventParams.AddParam("PvPBattles", PlayerController.PvpBattlesNum);
+			eventParams.AddParam("Coins", PlayerController.Instance.PlayerInfo.Gold);
+			eventParams.AddParam("XP", PlayerController.Instance.PlayerInfo.Experience);
+			eventParams.AddParam("PvPRate", PlayerController.Instance.PlayerInfo.EloScore);
 			
-			DevToDev.Analytics.CustomEvent("PVP_Init", e);
+			DevToDev.Analytics.CustomEvent("PVP_Init", eventParams);
 		}
 	}
 

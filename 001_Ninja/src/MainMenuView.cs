@@ -151,15 +151,15 @@ public class MainMenuView : ViewController {
 	void ShowComboSumMoveComplete() {
 		comboSumValue.transform.parent = comboSumValueOrgParent;
 		comboSumValue.transform.localPosition = comboSumValueOrgPos;
-		var so = InstancesManager.AudioManager.PlaySoundInGroup("Sounds", "combo_point_count_plus_1");
+		var countSound = InstancesManager.AudioManager.PlaySoundInGroup("Sounds", "combo_point_count_plus_1");
 		LeanTween.rotate(comboRotateAxis.gameObject, Vector3.forward * -179, 0.5f).setOnComplete(() => {
 			comboWidget.SetActive(false);
 		});
 		// The tween adds 0..comboSum on top of the stored value. The stored value is only
 		// increased in ShowComboSumSliderComplete, so nothing is counted twice.
 		LeanTween.value(masterComboSlider.gameObject, UpdateMasterComboSliderValue, 0, comboSum, 0.5f).setOnComplete(() => {
-			if(so.IsAlive)
-				so.Reference.Stop();
+			if(countSound.IsAlive)
+				countSound.Reference.Stop();
 
 			ShowComboSumSliderComplete();
 		});
@@ -174,8 +174,8 @@ public class MainMenuView : ViewController {
 	}
 
 	public void OnGetMasterComboRewardClick() {
-		var val = masterComboAchieve.GetCurrentReward();
-		currenciesInfoWidget.ShowCoins(masterComboButton.transform, val, masterComboAchieve.Settings.IsCrystals);
+		var reward = masterComboAchieve.GetCurrentReward();
+		currenciesInfoWidget.ShowCoins(masterComboButton.transform, reward, masterComboAchieve.Settings.IsCrystals);
 		// Resets progress after the reward is paid, so the button stays hidden until the goal is
 		// reached again.
 		masterComboAchieve.InitValue();
@@ -334,10 +334,10 @@ public class MainMenuView : ViewController {
 		wnd.OnHideWindow += ChooseSkin_OnHideWindow;
 		wnd.OnWindowClosed += ReOpen;
 		wnd.Show();
-		DevToDev.CustomEventParams cp = new DevToDev.CustomEventParams();
-		cp.AddParam("Name", "SkinWindow");
-		cp.AddParam("Platinum", PlayerController.Instance.PlayerInfo.Crystals);
-		DevToDev.Analytics.CustomEvent("UI_Open", cp);
+		DevToDev.CustomEventParams eventParams = new DevToDev.CustomEventParams();
+		eventParams.AddParam("Name", "SkinWindow");
+		eventParams.AddParam("Platinum", PlayerController.Instance.PlayerInfo.Crystals);
+		DevToDev.Analytics.CustomEvent("UI_Open", eventParams);
 	}
 
 	void ReOpen(ViewController vc) {
