@@ -22,12 +22,12 @@ public class GroundEnemy : PoolMonoBehaviourEx
         transform.localPosition += Vector3.down * y + Vector3.back*y*0.001f;
         // Ping-pong runs to the mirrored x, 10% further out; the facing is refreshed after each
         // leg.
-        LeanTween.moveLocalX(gameObject, -transform.localPosition.x*1.1f, moveTime).setLoopPingPong().setOnComplete(UpdateGroundedEnemy).setOnCompleteOnRepeat(true).setIgnoreTimeScale(true);
+        LeanTween.moveLocalX(gameObject, -transform.localPosition.x*1.1f, moveTime).setLoopPingPong().setOnComplete(UpdateFacing).setOnCompleteOnRepeat(true).setIgnoreTimeScale(true);
 
-        UpdateGroundedEnemy();
+        UpdateFacing();
     }
 
-    private void UpdateGroundedEnemy()
+    private void UpdateFacing()
     {
         skeleton.Skeleton.FlipX = transform.localPosition.x < 0;
     }

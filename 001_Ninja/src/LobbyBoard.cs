@@ -257,10 +257,10 @@ public class LobbyBoard : MonoBehaviourEx
             BoardLineTemplate.SetActive(true);
 
 			// столько строк, чтобы заполнить всю высоту панели
-			int cellsToBlend = Mathf.CeilToInt(ScrollView.panel.height / BoardLineTemplate.UIWidget().height) + 1;
+			int linesToFill = Mathf.CeilToInt(ScrollView.panel.height / BoardLineTemplate.UIWidget().height) + 1;
 			
 			// создаём строки один раз и переиспользуем их (Wrap content)
-			for (int i = 0; i < cellsToBlend; ++i)
+			for (int i = 0; i < linesToFill; ++i)
 			{
 				var boardline = Instantiate(BoardLineTemplate, Grid.transform).GetComponent<LobbyBoardLine>();
 				boardline.transform.localPosition = Vector3.zero;
