@@ -108,7 +108,7 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp();
                 LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
@@ -158,7 +158,7 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp();
                 LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
@@ -189,7 +189,7 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp().setIgnoreTimeScale(true);
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp().setIgnoreTimeScale(true);
                 LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime).setIgnoreTimeScale(true);
             }
         }
