@@ -187,15 +187,15 @@ public class LobbyBoard : MonoBehaviourEx
 
         for (int i = 0; i < leaderboardPositionInfos.Count; i++)
         {
-            var b = leaderboardPositionInfos[i];
-            if (b == null)
+            var info = leaderboardPositionInfos[i];
+            if (info == null)
                 break;
 
             // The loop stops at the first null or known position and skips the rest of the page.
-            if (LobbyPlayerDataSortedDict.ContainsKey(b.Pos))
+            if (LobbyPlayerDataSortedDict.ContainsKey(info.Pos))
                 break;
 
-            LobbyPlayerDataSortedDict.Add(b.Pos, b);
+            LobbyPlayerDataSortedDict.Add(info.Pos, info);
         }
 
         InputHelper.HideActivityView();
@@ -211,14 +211,14 @@ public class LobbyBoard : MonoBehaviourEx
     {
         for (int i = 0; i < leaderboardPositionInfos.Count; i++)
         {
-            var b = leaderboardPositionInfos[i];
-            if (b == null)
+            var info = leaderboardPositionInfos[i];
+            if (info == null)
                 break;
 
-            if (LobbyPlayerDataSortedDict.ContainsKey(b.Pos))
+            if (LobbyPlayerDataSortedDict.ContainsKey(info.Pos))
                 break;
 
-            LobbyPlayerDataSortedDict.Add(b.Pos, b);
+            LobbyPlayerDataSortedDict.Add(info.Pos, info);
         }
 
         InputHelper.HideActivityView();
@@ -257,10 +257,10 @@ public class LobbyBoard : MonoBehaviourEx
             BoardLineTemplate.SetActive(true);
 
 			// столько строк, чтобы заполнить всю высоту панели
-			int cellsToBlend = Mathf.CeilToInt(ScrollView.panel.height / BoardLineTemplate.UIWidget().height) + 1;
+			int linesToFill = Mathf.CeilToInt(ScrollView.panel.height / BoardLineTemplate.UIWidget().height) + 1;
 			
 			// создаём строки один раз и переиспользуем их (Wrap content)
-			for (int i = 0; i < cellsToBlend; ++i)
+			for (int i = 0; i < linesToFill; ++i)
 			{
 				var boardline = Instantiate(BoardLineTemplate, Grid.transform).GetComponent<LobbyBoardLine>();
 				boardline.transform.localPosition = Vector3.zero;

@@ -83,11 +83,10 @@ public class NewWaveBanner : MonoBehaviourEx
             descriptionLabel.text = InstancesManager.LocalizationManager.GetLocalizedStringUseID("ID_Text_WaveNumber_Description", true);
             descriptionLabel.gameObject.SetActive(true);
         }
-        float x = back.scale.x;
-        Vector3 vector = Vector2.left * x * 2f;
-        back.transform.localPosition = backOrgPos + vector;
-        levelLabel.transform.localPosition = levelLabelOrgPos + vector;
-        descriptionLabel.transform.localPosition = descriptionLabelOrgPos + vector;
+        Vector3 offscreenOffset = Vector2.left * back.scale.x * 2f;
+        back.transform.localPosition = backOrgPos + offscreenOffset;
+        levelLabel.transform.localPosition = levelLabelOrgPos + offscreenOffset;
+        descriptionLabel.transform.localPosition = descriptionLabelOrgPos + offscreenOffset;
         for (int i = 0; i < surikens.Count; i++)
         {
             surikens[i].Reset();
@@ -109,8 +108,8 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp();
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
         if (this.OnShow != null)
@@ -159,8 +158,8 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp();
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp();
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime);
             }
         }
         if (this.OnShow != null)
@@ -190,8 +189,8 @@ public class NewWaveBanner : MonoBehaviourEx
         {
             for (int i = 0; i < surikens.Count; i++)
             {
-                LeanTween.rotateAroundLocal(surikens[i].shuriken, new Vector3(0f, 0f, 1f), 360f, surikens[i].rotation).setLoopClamp().setIgnoreTimeScale(true);
-                LeanTween.moveLocalX(surikens[i].shuriken, 0f - surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime).setIgnoreTimeScale(true);
+                LeanTween.rotateAroundLocal(surikens[i].shuriken, Vector3.forward, 360f, surikens[i].rotation).setLoopClamp().setIgnoreTimeScale(true);
+                LeanTween.moveLocalX(surikens[i].shuriken, -surikens[i].shuriken.transform.localPosition.x, showTime + curPauseTime + hideTime).setIgnoreTimeScale(true);
             }
         }
         LeanTween.delayedCall(showTime + curPauseTime, delegate
