@@ -23,7 +23,7 @@ public class RecordScreenshotInfo : ScreenshotInfo
     public TextMesh xpLabel;
     public TextMesh xpValueLabel;
 
-    public TextMesh goldLabel;
+    public TextMesh golLabel;
     public TextMesh goldValueLabel;
 
     public TextMesh xpBonusLabel;
@@ -109,7 +109,7 @@ public class RecordScreenshotInfo : ScreenshotInfo
         }
 
         xpBonusLabel.text = LocalizationManager.GetLocalizedString("ID_Text_NewTopValueWindow_XPBonus", true);
-        goldLabel.text = LocalizationManager.GetLocalizedString("ID_Text_NewTopValueWindow_Gold", true);
+        golLabel.text = LocalizationManager.GetLocalizedString("ID_Text_NewTopValueWindow_Gold", true);
          
         goldValueLabel.text = recordScore.GoldValue.ToString();
 
