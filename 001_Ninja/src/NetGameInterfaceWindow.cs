@@ -54,7 +54,7 @@ public class NetGameInterfaceView : ViewController {
 	/// <summary>
 	/// This is null when the game is not a NetGame, and ShowArrow would then fail.
 	/// </summary>
-	protected Ninja.NetGame netGameController
+	protected Ninja.NetGame netGame
 	{
 		get {
 			return gameController as Ninja.NetGame; 
@@ -149,8 +149,8 @@ public class NetGameInterfaceView : ViewController {
 	public void ShowArrow(bool fromNetPlayer, bool up) {
 		// The arrow flies between the two games, from the sender's tower midpoint to the
 		// receiver's.
-		var from = GetTowerMiddlePoint(fromNetPlayer ? netGameController : netGameController.standaloneGame);
-		var to = GetTowerMiddlePoint(fromNetPlayer ? netGameController.standaloneGame : netGameController);
+		var from = GetTowerMiddlePoint(fromNetPlayer ? netGame : netGame.standaloneGame);
+		var to = GetTowerMiddlePoint(fromNetPlayer ? netGame.standaloneGame : netGame);
 		var arrow = poolManager.PopOrCreate<NetArrowItem>(up ? arrowUpPrefab : arrowDownPrefab, from, Quaternion.identity); 
 		arrow.transform.parent = transform;
 		// Z is set to zero so the arrow stays on the GUI plane after re-parenting.
