@@ -18,7 +18,7 @@ public class AntiEnemySequence
         float num = Randomizer.GetRandOneMinusOne();
         if (counter >= maxEnemySequence)
         {
-            num = 0f - lastSign;
+            num = -lastSign;
         }
         if (Mathf.Sign(num) != lastSign)
         {

@@ -24,7 +24,7 @@ public class BonusExecutorFireBall : BonusExecutor
 	{
 		// Fill moves in 20% steps, e.g. counter 7 of 10 gives 0.6. It becomes clickable at 1; the
 		// sprite clamps its fill, so a counter above the minimum also gives 1.
-		this.sprite.fillAmount = Mathf.Floor(((float)bonusFireball.Counter / (float)bonusFireball.CurMinCounter) / 0.2f)  * 0.2f;
+		this.sprite.fillAmount = Mathf.Floor(((float)bonusFireball.Counter / bonusFireball.CurMinCounter) / 0.2f)  * 0.2f;
 		blackSprite.fillAmount = 1 - this.sprite.fillAmount;
 		GetComponent<BoxCollider> ().enabled = this.sprite.fillAmount == 1;
 		this.sprite.alpha = this.sprite.fillAmount == 1 ? 1 : 0.5f;

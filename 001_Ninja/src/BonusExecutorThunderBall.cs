@@ -23,7 +23,7 @@ public class BonusExecutorThunderBall : BonusExecutor
 	protected virtual void Bonus_OnCounterChanged ()
 	{
 		// Fill moves in the same 20% steps as the fireball button; it is clickable only when full.
-		this.sprite.fillAmount = Mathf.Floor(((float)bonusThunderbolt.Counter / (float)bonusThunderbolt.CurMinCounter) / 0.2f)  * 0.2f;
+		this.sprite.fillAmount = Mathf.Floor(((float)bonusThunderbolt.Counter / bonusThunderbolt.CurMinCounter) / 0.2f)  * 0.2f;
 		this.blackSprite.fillAmount = 1 - this.sprite.fillAmount;
 		GetComponent<BoxCollider> ().enabled = this.sprite.fillAmount == 1;
 		this.sprite.alpha = this.sprite.fillAmount == 1 ? 1 : 0.5f;

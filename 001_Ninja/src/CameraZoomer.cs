@@ -222,9 +222,9 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         screenWidthShift = (int)(screenWidth / 2 + cachedCamera.rect.x * Screen.width);
         screenHeightShift = (int)(screenHeight / 2 + cachedCamera.rect.y * Screen.height);
 
-        SensitiveAreaRect.width = (float)screenWidth;
-        SensitiveAreaRect.height = (float)screenHeight;
-        SensitiveAreaRect.center = new Vector2((float)screenWidthShift, (float)screenHeightShift);
+        SensitiveAreaRect.width = screenWidth;
+        SensitiveAreaRect.height = screenHeight;
+        SensitiveAreaRect.center = new Vector2(screenWidthShift, screenHeightShift);
 
         if (currentOrientation != InstancesManager.WindowsManager.CurrentOrientation)
         {
@@ -253,7 +253,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
 
         cameraTransform.position = posOrg;
 
-        screenRatio = (float)screenHeight / (float)InstancesManager.Settings.gameReferenceResolution.height;
+        screenRatio = (float)screenHeight / InstancesManager.Settings.gameReferenceResolution.height;
 
         //  Отмасштабировать, чтобы контент с реф. величинами давал соответствие оригиналу как position = 1 и nativeSize = 1
         screenRatio *= InstancesManager.Settings.gameReferenceResolution.height / 2f / cameraSizeOrg;
@@ -264,7 +264,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         ContentAreaRect.height = curContentArea.y;
 
         // The content rect is centred on the viewport centre and shifted by the configured offset.
-        ContentAreaRect.center = new Vector2((float)screenWidthShift, (float)screenHeightShift) + curPositionOfContentArea;
+        ContentAreaRect.center = new Vector2(screenWidthShift, screenHeightShift) + curPositionOfContentArea;
 
         // The zoom resets to 100 directly, without calling Zoom or raising events.
         currentZoom = 100f;
@@ -333,7 +333,7 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         float screenCenter = screenHeight * 0.5f;               //  Центел экrана
 
         //  Zoom for Content Area and camera original size.
-        zoom = (float)screenWidth / curContentArea.x * (cachedCamera.orthographicSize / screenCenter);
+        zoom = screenWidth / curContentArea.x * (cachedCamera.orthographicSize / screenCenter);
 
         //  Compare content aspect with screen aspect.
 
