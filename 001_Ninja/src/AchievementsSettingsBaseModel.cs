@@ -117,8 +117,8 @@ public class AchievementsSettingsUnlockHeroModel : AchievementsSettingsCounterMo
 			return false;
 
 		var skinModels = CurrentGameState.Instance.GetAllModelsInGroup<SkinModel>(SkinModel.Path);
-		var notLocked = PlayerController.Instance.Inventory.Skins.Count >= skinModels.Count;
+		var allSkinsOwned = PlayerController.Instance.Inventory.Skins.Count >= skinModels.Count;
 
-		return !notLocked;
+		return !allSkinsOwned;
 	}
 }

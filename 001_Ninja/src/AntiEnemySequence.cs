@@ -15,17 +15,17 @@ public class AntiEnemySequence
 
     public float ControlSequence()
     {
-        float num = Randomizer.GetRandOneMinusOne();
+        float side = Randomizer.GetRandOneMinusOne();
         if (counter >= maxEnemySequence)
         {
-            num = -lastSign;
+            side = -lastSign;
         }
-        if (Mathf.Sign(num) != lastSign)
+        if (Mathf.Sign(side) != lastSign)
         {
             counter = 0;
-            lastSign = Mathf.Sign(num);
+            lastSign = Mathf.Sign(side);
         }
         counter++;
-        return num;
+        return side;
     }
 }

@@ -6,9 +6,9 @@ public class BonusExecutorFireBallMini : BonusExecutorFireBall {
     /// charge. With CurMinCounter 0 the float division gives infinity or NaN, not an exception.
     /// </summary>
     protected override void Bonus_OnCounterChanged() {
-        var startFraction = Mathf.Min(1, bonusFireball.Counter / (float)bonusFireball.CurMinCounter);
-        sprite.alpha = startFraction == 1 ? 1 : 0.5f;
-        blackSprite.fillAmount = startFraction;
-        blackSprite.gameObject.SetActive(startFraction != 1);
+        var chargeFraction = Mathf.Min(1, bonusFireball.Counter / (float)bonusFireball.CurMinCounter);
+        sprite.alpha = chargeFraction == 1 ? 1 : 0.5f;
+        blackSprite.fillAmount = chargeFraction;
+        blackSprite.gameObject.SetActive(chargeFraction != 1);
     }
 }

@@ -13,9 +13,9 @@ public class BonusExecutorIceBallMini : BonusExecutorIceBall {
 
     protected override void ExecuteDelayTimer_OnTick(Timer timer) {
         // Fill rises from 0 to 1 as the delay timer runs out. With a null timer the fraction is 0.
-        var startFraction = timer != null ? 1 - timer.RemainingTimeSec / bonusIceball.ExecuteDelay : 0;
-        sprite.alpha = startFraction == 1 ? 1 : 0.5f;
-        blackSprite.fillAmount = startFraction;
-        blackSprite.gameObject.SetActive(startFraction != 1);
+        var chargeFraction = timer != null ? 1 - timer.RemainingTimeSec / bonusIceball.ExecuteDelay : 0;
+        sprite.alpha = chargeFraction == 1 ? 1 : 0.5f;
+        blackSprite.fillAmount = chargeFraction;
+        blackSprite.gameObject.SetActive(chargeFraction != 1);
     }
 }

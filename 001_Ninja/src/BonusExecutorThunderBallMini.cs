@@ -6,9 +6,9 @@ public class BonusExecutorThunderBallMini : BonusExecutorThunderBall {
     /// alpha.
     /// </summary>
     protected override void Bonus_OnCounterChanged() {
-        var startFraction = Mathf.Min(1, bonusThunderbolt.Counter / (float)bonusThunderbolt.CurMinCounter);
-        sprite.alpha = startFraction == 1 ? 1 : 0.5f;
-        blackSprite.fillAmount = startFraction;
-        blackSprite.gameObject.SetActive(startFraction != 1);
+        var chargeFraction = Mathf.Min(1, bonusThunderbolt.Counter / (float)bonusThunderbolt.CurMinCounter);
+        sprite.alpha = chargeFraction == 1 ? 1 : 0.5f;
+        blackSprite.fillAmount = chargeFraction;
+        blackSprite.gameObject.SetActive(chargeFraction != 1);
     }
 }

@@ -26,11 +26,11 @@ public class BonusFireball : Bonus
             // goes from not ready to ready.
             if (counter != value)
             {
-                var prev = IsReady;
+                var wasReady = IsReady;
                 counter = value;
                 if (OnCounterChanged != null)
                     OnCounterChanged();
-                if (IsReady && !prev)
+                if (IsReady && !wasReady)
                     lastReadyTime = System.DateTime.Now;
             }
         }

@@ -49,10 +49,10 @@ public class BonusItemModel : ItemModel
 	public static float GetProgress(float value, Rare rareValue)
 	{
 		int level = GetLevel(value, rareValue);
-		float l1 = level > 1 ? (level - 1) * (level - 1) / 2f + 0.5f : 0;
-		float l2 = level * level / 2f + 0.5f;
+		float lowerBound = level > 1 ? (level - 1) * (level - 1) / 2f + 0.5f : 0;
+		float upperBound = level * level / 2f + 0.5f;
 
-		return (value - (int)rareValue - l1) / (l2 - l1);
+		return (value - (int)rareValue - lowerBound) / (upperBound - lowerBound);
 	}
 
 	public string GetPowerDescription(Dictionary<BonusTypes, Bonus> bonuses, BonusInventoryItem item)

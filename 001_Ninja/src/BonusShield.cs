@@ -54,9 +54,9 @@ public class BonusShield : Bonus {
         List<Enemy> enemies = gameController.enemyGenerator.Enemies;
         // The threshold sits Radius of the way from the hero toward the spawn point, plus a fixed
         // 150 more; enemies below it are skipped.
-        float ninjaPos = gameController.hero.transform.position.y - Radius* (gameController.hero.transform.position.y - gameController.enemyGenerator.spawnPoint.transform.position.y)-150;
+        float thresholdY = gameController.hero.transform.position.y - Radius* (gameController.hero.transform.position.y - gameController.enemyGenerator.spawnPoint.transform.position.y)-150;
         for (int i = 0; i < enemies.Count; i++) {
-            if(enemies[i].transform.position.y < ninjaPos)
+            if(enemies[i].transform.position.y < thresholdY)
             {
                 continue;
             }
