@@ -83,7 +83,7 @@ public class BonusIceball : Bonus {
         }
     }
 
-    void OnShoot_Unpause (Shell shell, Ninja.Direction direction, float arg3)
+    void OnShoot_Unpause (Shell shell, Ninja.Direction direction, float speed)
     {
         // Unsubscribes at once so only the first shot resumes the timers.
         gameController.gun.OnShoot -= OnShoot_Unpause;

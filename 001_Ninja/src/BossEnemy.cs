@@ -38,7 +38,7 @@ public abstract class BossEnemy : Enemy {
         }
     }
 
-    private void OnShoot(Shell arg1, Ninja.Direction arg2, float arg3) {
+    private void OnShoot(Shell shell, Ninja.Direction direction, float speed) {
         shots++;
     }
 

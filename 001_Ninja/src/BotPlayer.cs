@@ -102,15 +102,15 @@ public class BotPlayer : MonoBehaviourEx {
     /// End-of-game handler used when the bot does not shoot. It always unsubscribes and never
     /// restarts.
     /// </summary>
-    private void OnGameEndAbsolute(bool arg1, DeathType arg2) {
+    private void OnGameEndAbsolute(bool win, DeathType deathType) {
         gc.OnGameEnd -= OnGameEndAbsolute;
         gc.OnNewWave -= OnNewWave;
-        int curM = PlayerController.Instance.PlayerInfo.Gold - startMoney;
-        TimeSpan curT = DateTime.Now - startTime;
-        int cur = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies();
+        int goldCollected = PlayerController.Instance.PlayerInfo.Gold - startMoney;
+        TimeSpan elapsed = DateTime.Now - startTime;
+        int generatedGold = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies();
         // CurrentWave - 1 is logged because the wave counter has already moved past the last level
         // that was finished.
-        statistics += string.Format("Total: FinalLevel {5} GeneratedGold: {0} GoldCollected: {1} Score: {2} Time: {3}:{4}\n", cur, curM, gc.ScoreCalculate.Score, curT.Minutes, curT.Seconds, gc.WavesController.CurrentWave -1);
+        statistics += string.Format("Total: FinalLevel {5} GeneratedGold: {0} GoldCollected: {1} Score: {2} Time: {3}:{4}\n", generatedGold, goldCollected, gc.ScoreCalculate.Score, elapsed.Minutes, elapsed.Seconds, gc.WavesController.CurrentWave -1);
         
         Debug.Log(statistics);
     }
@@ -120,25 +120,25 @@ public class BotPlayer : MonoBehaviourEx {
     /// the next wave starts from here.
     /// </summary>
     private void OnNewWave() {
-        int curM = PlayerController.Instance.PlayerInfo.Gold - curMoney;
-        TimeSpan curT = DateTime.Now - curTime;
-        int cur = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies() - curGoldEnemies;
-        statistics += string.Format("Level: {0} GeneratedGold: {1} GoldCollected: {2} Score: {3} Time: {4}:{5}\n", gc.WavesController.CurrentWave-1, cur, curM, gc.ScoreCalculate.Score, curT.Minutes, curT.Seconds);
-        curMoney += curM;
-        curGoldEnemies += cur;
-        curTime += curT;
+        int goldCollected = PlayerController.Instance.PlayerInfo.Gold - curMoney;
+        TimeSpan elapsed = DateTime.Now - curTime;
+        int generatedGold = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies() - curGoldEnemies;
+        statistics += string.Format("Level: {0} GeneratedGold: {1} GoldCollected: {2} Score: {3} Time: {4}:{5}\n", gc.WavesController.CurrentWave-1, generatedGold, goldCollected, gc.ScoreCalculate.Score, elapsed.Minutes, elapsed.Seconds);
+        curMoney += goldCollected;
+        curGoldEnemies += generatedGold;
+        curTime += elapsed;
     }
 
-    private void OnGameEnd(bool arg1, DeathType arg2) {
+    private void OnGameEnd(bool win, DeathType deathType) {
         // Stats are finalised only when a continue is not possible. Otherwise the bot waits 1.5 s
         // for the continue window before acting.
         if (!gc.IsPossibleContinueAfterFail) {
             gc.OnGameEnd -= OnGameEnd;
             gc.OnNewWave -= OnNewWave;
-            int curM = PlayerController.Instance.PlayerInfo.Gold - startMoney;
-            TimeSpan curT = DateTime.Now - startTime;
-            int cur = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies();
-            statistics += string.Format("Total: FinalLevel {5} GeneratedGold: {0} GoldCollected: {1} Score: {2} Time: {3}:{4}\n", cur, curM, gc.ScoreCalculate.Score, curT.Minutes, curT.Seconds, gc.WavesController.CurrentWave -1);
+            int goldCollected = PlayerController.Instance.PlayerInfo.Gold - startMoney;
+            TimeSpan elapsed = DateTime.Now - startTime;
+            int generatedGold = gc.enemyGenerator.EnemyGeneratorStatistics.GoldEnemies();
+            statistics += string.Format("Total: FinalLevel {5} GeneratedGold: {0} GoldCollected: {1} Score: {2} Time: {3}:{4}\n", generatedGold, goldCollected, gc.ScoreCalculate.Score, elapsed.Minutes, elapsed.Seconds, gc.WavesController.CurrentWave -1);
             Debug.Log(statistics);
             StopShoot();
             return;
@@ -185,15 +185,15 @@ public class BotPlayer : MonoBehaviourEx {
         // than one 30 fps frame. Example: 2 shots/s, 0.2 s since the last shot, timing 0.5: (0.5 -
         // 0.2) * 1.5 = 0.45 s.
         float deltaTime = Mathf.Max(1f / 30f, (1f / shootsPerSecond - (Time.unscaledTime - lastShootTime)) * (1 + settings.shootingTiming));
-        bool bp = UpdateBullets();
+        bool hasUntargetedShell = UpdateBullets();
         // While a null-target shell is still in flight, the bot holds fire and polls again instead
         // of shooting.
-        if (bp && waitForEndOfSpam) {
+        if (hasUntargetedShell && waitForEndOfSpam) {
             Invoke("InvokeNextUpdate", deltaTime);
             return;
         }
 
-        if (!bp && waitForEndOfSpam) {
+        if (!hasUntargetedShell && waitForEndOfSpam) {
             waitForEndOfSpam = false;
         }
 
@@ -309,16 +309,16 @@ public class BotPlayer : MonoBehaviourEx {
             }
 
             Vector2 posRel = transform.parent.InverseTransformPoint(enemies[i].transform.position);
-            float hP = enemies[i].HP;
+            float hp = enemies[i].HP;
             if (enemies[i] is RegularEnemy && (enemies[i] as RegularEnemy).HasEnemyComponent(EnemyComponents.Bomb)) {
                 // For bomb carriers, the bomb's HP decides whether more shots are needed, not the
                 // enemy's own HP.
-                hP = ((enemies[i] as RegularEnemy).GetEnemyComponent(EnemyComponents.Bomb) as EnemyBomb).HP;
+                hp = ((enemies[i] as RegularEnemy).GetEnemyComponent(EnemyComponents.Bomb) as EnemyBomb).HP;
             }
 
             int targeted = shoots.Count(pair => pair.Value == enemies[i]);
             // Skips an enemy when the shells already aimed at it deal enough damage to kill it.
-            if (targeted * shootDamage >= hP) {
+            if (targeted * shootDamage >= hp) {
                 continue;
             }
 
