@@ -83,7 +83,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			curState = value;
 			// The drop container reparents to the current parent, so a drop on this item lands in
 			// its scroll grid or slot container.
-			dragDropContainer.reparentTarget = base.transform.parent;
+			dragDropContainer.reparentTarget = transform.parent;
 			switch (value)
 			{
 			case State.Scroll:
@@ -100,10 +100,10 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			case State.BonusSlot:
 				// The parent must carry a SkinBonusSlotContainer; the slot found here is what
 				// Remove and the fuse tooltip use later.
-				bonusSlot = base.transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot;
+				bonusSlot = transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot;
 				// OnDrag and drop handling match this exact name, so renaming the object breaks
 				// slot detection.
-				base.gameObject.name = "BonusSlotPanelItem";
+				gameObject.name = "BonusSlotPanelItem";
 				centerOnClick.enabled = false;
 				dragDropContainer.enabled = true;
 				backgroundInScroll.SetActive(false);
@@ -122,7 +122,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				// full size.
 				if (prevState == State.Scroll)
 				{
-					LeanTween.scale(base.gameObject, Vector3.one, 0.1f);
+					LeanTween.scale(gameObject, Vector3.one, 0.1f);
 				}
 				break;
 			case State.DraggingOriginal:
@@ -169,7 +169,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 
 	public GameObject GetScaleObject()
 	{
-		return base.gameObject;
+		return gameObject;
 	}
 
 	public void Init(ScrollShopPanel<BonusInventoryItem> panel, BonusInventoryItem item)
@@ -259,29 +259,29 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 	/// </summary>
 	private void OnStopDragDroping()
 	{
-		LeanTween.cancel(base.gameObject);
-		base.transform.localScale = Vector3.one;
-		base.GetComponent<UIDragDropItemWithEvents>().cloneOnDrag = true;
+		LeanTween.cancel(gameObject);
+		transform.localScale = Vector3.one;
+		GetComponent<UIDragDropItemWithEvents>().cloneOnDrag = true;
 		// The fuse tooltip is closed when its slot's item was dropped somewhere other than the
 		// drop container or its own slot.
-		if (panel.FuseToolTip.curItem == bonusSlot && ((base.transform.parent != dragDropContainerArea && base.transform.parent.name != "Container") || (base.transform.parent.name == "Container" && base.transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot != bonusSlot)))
+		if (panel.FuseToolTip.curItem == bonusSlot && ((transform.parent != dragDropContainerArea && transform.parent.name != "Container") || (transform.parent.name == "Container" && transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot != bonusSlot)))
 		{
 			panel.FuseToolTip.Hide();
 		}
-		if (base.transform.parent == sellArea)
+		if (transform.parent == sellArea)
 		{
 			panel.SellTooltip.Sell();
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 			// The bonus is sold from the clone, then the original is removed so its inventory
 			// entry or slot goes away.
 			Original.Remove();
 		}
-		if (base.transform.parent == scrollArea)
+		if (transform.parent == scrollArea)
 		{
 			if (PrevState == State.Scroll)
 			{
 				Original.CurState = State.Scroll;
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 			if (PrevState == State.BonusSlot)
 			{
@@ -289,7 +289,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				CurState = state;
 				// Grid index from the drop's x position, e.g. x = 250 with a cell width of 100
 				// rounds to 2. A negative index is clamped to 0 and one past the end becomes -1.
-				int num = (int)Math.Round(scrollArea.InverseTransformPoint(base.transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
+				int num = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
 				if (num < 0)
 				{
 					num = 0;
@@ -300,13 +300,13 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				}
 				// Moved to the drag root so the clone can fly over the list to the new cell's
 				// spot, which stays hidden until the tween ends.
-				base.transform.parent = UIDragDropRoot.root;
+				transform.parent = UIDragDropRoot.root;
 				GameObject go = panel.AddItem(BonusItem, num, true);
 				go.SetActive(false);
 				// The collider is turned off so the flying clone cannot be grabbed again during
 				// the tween.
 				GetComponent<BoxCollider>().enabled = false;
-				LeanTween.move(base.gameObject, go.transform.position, 0.3f).setOnComplete((Action)delegate
+				LeanTween.move(gameObject, go.transform.position, 0.3f).setOnComplete((Action)delegate
 				{
 					UnityEngine.Object.Destroy(this.gameObject);
 					go.SetActive(true);
@@ -315,7 +315,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				Original.Remove();
 			}
 		}
-		if (base.transform.parent == dragDropContainerArea)
+		if (transform.parent == dragDropContainerArea)
 		{
 			if (PrevState == State.BonusSlot)
 			{
@@ -324,13 +324,13 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				if (panel.FuseToolTip.IsActive)
 				{
 					Original.CurState = State.BonusSlot;
-					UnityEngine.Object.Destroy(base.gameObject);
+					UnityEngine.Object.Destroy(gameObject);
 				}
 				else
 				{
 					State state = (prevState = State.Scroll);
 					CurState = state;
-					int num2 = (int)Math.Round(scrollArea.InverseTransformPoint(base.transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
+					int num2 = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
 					if (num2 < 0)
 					{
 						num2 = 0;
@@ -339,11 +339,11 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 					{
 						num2 = -1;
 					}
-					base.transform.parent = UIDragDropRoot.root;
+					transform.parent = UIDragDropRoot.root;
 					GameObject go2 = panel.AddItem(BonusItem, num2, true);
 					go2.SetActive(false);
 					GetComponent<BoxCollider>().enabled = false;
-					LeanTween.move(base.gameObject, go2.transform.position, 0.1f).setOnComplete((Action)delegate
+					LeanTween.move(gameObject, go2.transform.position, 0.1f).setOnComplete((Action)delegate
 					{
 						UnityEngine.Object.Destroy(this.gameObject);
 						go2.SetActive(true);
@@ -355,10 +355,10 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			else
 			{
 				Original.CurState = PrevState;
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
-		if (base.transform.parent == fuseArea)
+		if (transform.parent == fuseArea)
 		{
 			// Only subscribed around the fuse attempt, so a gold shortfall is logged only for this
 			// drop.
@@ -367,13 +367,13 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			{
 				panel.FuseToolTip.Fuse(BonusItem);
 				panel.FuseToolTip.curItem.OnFuse();
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 				Original.Remove();
 			}
 			else
 			{
 				Original.CurState = Original.PrevState;
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 			PlayerController.Instance.PlayerInfo.OnNotEnoughGold -= OnNotEnoughGoldForFuse;
 			if (this.OnItemDropped != null)
@@ -383,20 +383,20 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		}
 		// A null parent means the clone was already handled or is not in a drop area, so the
 		// shared clean-up is skipped.
-		if (base.transform.parent == null)
+		if (transform.parent == null)
 		{
 			return;
 		}
-		if (base.transform.parent.name == "Container")
+		if (transform.parent.name == "Container")
 		{
 			if (PrevState == State.BonusSlot)
 			{
 				Original.CurState = State.BonusSlot;
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 			else if (PrevState == State.Scroll)
 			{
-				SkinBonusSlotItem skinBonusSlot = base.transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot;
+				SkinBonusSlotItem skinBonusSlot = transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot;
 				if (skinBonusSlot.BonusPanelItem != null)
 				{
 					// The target slot is taken, so the scroll list should not recenter on the last
@@ -444,12 +444,12 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		{
 			int num = bonusSlot.RemoveItem();
 			(ViewController as ChooseSkinView).skinShopPanel.RemoveBonus(num);
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 			return;
 		}
 		bool flag = false;
 		// When the last of several items is removed, the list recenters on the new last item.
-		if (shift && base.transform.GetSiblingIndex() == base.transform.parent.childCount - 1 && base.transform.parent.childCount > 1)
+		if (shift && transform.GetSiblingIndex() == transform.parent.childCount - 1 && transform.parent.childCount > 1)
 		{
 			flag = true;
 		}
@@ -526,8 +526,8 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		if (isPulsing)
 		{
 			isPulsing = false;
-			LeanTween.cancel(base.gameObject);
-			LeanTween.scale(base.gameObject, Vector3.one, 0.3f);
+			LeanTween.cancel(gameObject);
+			LeanTween.scale(gameObject, Vector3.one, 0.3f);
 		}
 	}
 
@@ -557,16 +557,16 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				isPulsing = flag;
 				if (!isPulsing)
 				{
-					LeanTween.cancel(base.gameObject);
-					LeanTween.scale(base.gameObject, Vector3.one, 0.3f);
+					LeanTween.cancel(gameObject);
+					LeanTween.scale(gameObject, Vector3.one, 0.3f);
 				}
 				else
 				{
-					LeanTween.cancel(base.gameObject);
+					LeanTween.cancel(gameObject);
 					// Shrinks to 0.85, then ping-pongs at 1.15 until cancelled.
-					LeanTween.scale(base.gameObject, 0.85f * Vector3.one, 0.15f).setEaseInSine().setOnComplete((Action)delegate
+					LeanTween.scale(gameObject, 0.85f * Vector3.one, 0.15f).setEaseInSine().setOnComplete((Action)delegate
 					{
-						LeanTween.scale(base.gameObject, 1.15f * Vector3.one, 0.3f).setEaseInSine().setLoopPingPong().setRepeat(-1);
+						LeanTween.scale(gameObject, 1.15f * Vector3.one, 0.3f).setEaseInSine().setLoopPingPong().setRepeat(-1);
 					});
 				}
 			}
