@@ -178,10 +178,10 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		bonusItem = item;
 		OnItemClicked = null;
 		BonusItemModel bonusItemModel = item.Model as BonusItemModel;
-		UIAtlas uIAtlas = bonusItemModel.SpriteCollection.UIAtlas();
-		if (uIAtlas != null)
+		UIAtlas atlas = bonusItemModel.SpriteCollection.UIAtlas();
+		if (atlas != null)
 		{
-			sprite.atlas = uIAtlas;
+			sprite.atlas = atlas;
 		}
 		sprite.spriteName = bonusItemModel.SpriteName;
 		sprite.MakePixelPerfect();
@@ -222,16 +222,16 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 	private void OnClone(GameObject cloneGO)
 	{
 		panel.SkillTooltip.Hide();
-		BonusPanelItem component = cloneGO.GetComponent<BonusPanelItem>();
-		component.bonusItem = bonusItem;
-		component.original = this;
+		BonusPanelItem clone = cloneGO.GetComponent<BonusPanelItem>();
+		clone.bonusItem = bonusItem;
+		clone.original = this;
 		// The clone itself must not spawn more clones while being dragged.
 		cloneGO.GetComponent<UIDragDropItemWithEvents>().cloneOnDrag = false;
-		component.Subscribe();
-		component.prevState = CurState;
-		component.CurState = State.Dragging;
+		clone.Subscribe();
+		clone.prevState = CurState;
+		clone.CurState = State.Dragging;
 		CurState = State.DraggingOriginal;
-		panel.HighlightBonusSlots(bonusSlot, component.prevState);
+		panel.HighlightBonusSlots(bonusSlot, clone.prevState);
 		panel.SellTooltip.Show(BonusItem);
 		if (panel.FuseToolTip.curItem != null)
 		{
@@ -285,23 +285,22 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			}
 			if (PrevState == State.BonusSlot)
 			{
-				State state = (prevState = State.Scroll);
-				CurState = state;
+				CurState = prevState = State.Scroll;
 				// Grid index from the drop's x position, e.g. x = 250 with a cell width of 100
 				// rounds to 2. A negative index is clamped to 0 and one past the end becomes -1.
-				int num = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
-				if (num < 0)
+				int gridIndex = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
+				if (gridIndex < 0)
 				{
-					num = 0;
+					gridIndex = 0;
 				}
-				if (num >= scrollArea.childCount)
+				if (gridIndex >= scrollArea.childCount)
 				{
-					num = -1;
+					gridIndex = -1;
 				}
 				// Moved to the drag root so the clone can fly over the list to the new cell's
 				// spot, which stays hidden until the tween ends.
 				transform.parent = UIDragDropRoot.root;
-				GameObject go = panel.AddItem(BonusItem, num, true);
+				GameObject go = panel.AddItem(BonusItem, gridIndex, true);
 				go.SetActive(false);
 				// The collider is turned off so the flying clone cannot be grabbed again during
 				// the tween.
@@ -328,25 +327,24 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				}
 				else
 				{
-					State state = (prevState = State.Scroll);
-					CurState = state;
-					int num2 = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
-					if (num2 < 0)
+					CurState = prevState = State.Scroll;
+					int gridIndex = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
+					if (gridIndex < 0)
 					{
-						num2 = 0;
+						gridIndex = 0;
 					}
-					if (num2 >= scrollArea.childCount)
+					if (gridIndex >= scrollArea.childCount)
 					{
-						num2 = -1;
+						gridIndex = -1;
 					}
 					transform.parent = UIDragDropRoot.root;
-					GameObject go2 = panel.AddItem(BonusItem, num2, true);
-					go2.SetActive(false);
+					GameObject go = panel.AddItem(BonusItem, gridIndex, true);
+					go.SetActive(false);
 					GetComponent<BoxCollider>().enabled = false;
-					LeanTween.move(gameObject, go2.transform.position, 0.1f).setOnComplete((Action)delegate
+					LeanTween.move(gameObject, go.transform.position, 0.1f).setOnComplete((Action)delegate
 					{
 						UnityEngine.Object.Destroy(this.gameObject);
-						go2.SetActive(true);
+						go.SetActive(true);
 						panel.OnScrollPositionChanged();
 					});
 					Original.Remove();
@@ -403,19 +401,18 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 					// item when this item's original is removed.
 					Original.shift = false;
 				}
-				bool flag = false;
+				bool reshowFuseTooltip = false;
 				// The fuse tooltip is closed before the slot changes and shown again after, so it
 				// shows the new contents.
 				if (panel.FuseToolTip.curItem == skinBonusSlot)
 				{
 					panel.FuseToolTip.Hide();
-					flag = true;
+					reshowFuseTooltip = true;
 				}
 				skinBonusSlot.AddItem(this);
-				State state2 = (prevState = State.BonusSlot);
-				CurState = state2;
+				CurState = prevState = State.BonusSlot;
 				Original.Remove();
-				if (flag)
+				if (reshowFuseTooltip)
 				{
 					panel.FuseToolTip.Show(bonusSlot);
 				}
@@ -442,21 +439,21 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		// scroll item's inventory entry is removed by its grid index instead.
 		if (PrevState == State.BonusSlot)
 		{
-			int num = bonusSlot.RemoveItem();
-			(ViewController as ChooseSkinView).skinShopPanel.RemoveBonus(num);
+			int slotIndex = bonusSlot.RemoveItem();
+			(ViewController as ChooseSkinView).skinShopPanel.RemoveBonus(slotIndex);
 			UnityEngine.Object.Destroy(gameObject);
 			return;
 		}
-		bool flag = false;
+		bool recenterOnLast = false;
 		// When the last of several items is removed, the list recenters on the new last item.
 		if (shift && transform.GetSiblingIndex() == transform.parent.childCount - 1 && transform.parent.childCount > 1)
 		{
-			flag = true;
+			recenterOnLast = true;
 		}
 		int index = panel.RemoveItem(this);
 		PlayerController.Instance.Inventory.RemoveInventoryItem(ItemModel.ItemType.Bonus, index);
 		panel.scrollGrid.Reposition();
-		if (flag)
+		if (recenterOnLast)
 		{
 			// This uses GetChild on the grid component itself, not on its transform.
 			panel.scrollGrid.GetComponent<UICenterOnChild>().CenterOn(panel.scrollGrid.GetChild(panel.scrollGrid.transform.childCount - 1));
@@ -491,7 +488,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		else if (CurState == State.Scroll && focused && !panel.FuseToolTip.IsActive && !BlockClick)
 		{
 			SkinBonusSlotItem freeBonusSlot = bonusSlotsParentArea.GetComponent<BonusSlots>().GetFreeBonusSlot();
-			if (!(freeBonusSlot == null))
+			if (freeBonusSlot != null)
 			{
 				(ViewController as ChooseSkinView).skinShopPanel.AddBonus(BonusItem, freeBonusSlot.SlotIndex);
 				Remove();
@@ -537,24 +534,24 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		{
 			return;
 		}
-		string text = UICamera.currentTouch.current.name;
-		if (!(UICamera.currentTouch.current.transform.parent == null))
+		string hoveredName = UICamera.currentTouch.current.name;
+		if (UICamera.currentTouch.current.transform.parent != null)
 		{
-			bool flag;
+			bool overDropTarget;
 			// The item pulses over valid drop targets: sell, fuse, scroll, another slot (a slot
 			// item only over its own slot), scroll grid items, and empty slot templates.
-			if (text == "SellArea" || text == "FuseArea" || text == "BonusScrollDrag1" || (text == "BonusSlotPanelItem" && (PrevState != State.BonusSlot || (UICamera.currentTouch.current.transform.parent.GetComponent<SkinBonusSlotContainer>() != null && bonusSlot == UICamera.currentTouch.current.transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot)) || (UICamera.currentTouch.current.GetComponent<BonusPanelItem>() != null && UICamera.currentTouch.current.transform.parent.name == "Grid") || (text == "BonusSlotTemplate(Clone)" && PrevState != State.BonusSlot)))
+			if (hoveredName == "SellArea" || hoveredName == "FuseArea" || hoveredName == "BonusScrollDrag1" || (hoveredName == "BonusSlotPanelItem" && (PrevState != State.BonusSlot || (UICamera.currentTouch.current.transform.parent.GetComponent<SkinBonusSlotContainer>() != null && bonusSlot == UICamera.currentTouch.current.transform.parent.GetComponent<SkinBonusSlotContainer>().SkinBonusSlot)) || (UICamera.currentTouch.current.GetComponent<BonusPanelItem>() != null && UICamera.currentTouch.current.transform.parent.name == "Grid") || (hoveredName == "BonusSlotTemplate(Clone)" && PrevState != State.BonusSlot)))
 			{
-				flag = true;
+				overDropTarget = true;
 			}
 			else
 			{
-				flag = false;
+				overDropTarget = false;
 			}
 			// The tween restarts only when the pulse state changes, not on every drag event.
-			if (flag != isPulsing)
+			if (overDropTarget != isPulsing)
 			{
-				isPulsing = flag;
+				isPulsing = overDropTarget;
 				if (!isPulsing)
 				{
 					LeanTween.cancel(gameObject);
