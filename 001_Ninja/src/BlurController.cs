@@ -43,7 +43,7 @@ public class BlurController : MonoBehaviourEx
         blur.enabled = false;
     }
 
-    private int showTween = -1;
+    private int fadeTween = -1;
 
     protected void Show(bool immediate)
     {
@@ -52,7 +52,7 @@ public class BlurController : MonoBehaviourEx
         {
             blur.enabled = true;
             // Cancels a running hide so it cannot disable the blur after this show.
-            LeanTween.cancel(showTween);
+            LeanTween.cancel(fadeTween);
             if (immediate)
             {
                 blur.interpolation = targetInterpolation;
@@ -61,7 +61,7 @@ public class BlurController : MonoBehaviourEx
             else
             {
                 blur.interpolation = 0;
-                showTween = LeanTween.value(gameObject, (v) =>
+                fadeTween = LeanTween.value(gameObject, (v) =>
                 {
                     blur.interpolation = v;
                 }, 0, targetInterpolation, 0.25f).setUseEstimatedTime(true).setOnComplete(
@@ -79,7 +79,7 @@ public class BlurController : MonoBehaviourEx
         --refCount;
         if (refCount <= 0 && blur.enabled)
         {
-            LeanTween.cancel(showTween);
+            LeanTween.cancel(fadeTween);
             if (immediate)
             {
                 // The immediate path sets interpolation to 1 and not to 0. The next Show resets it
@@ -89,7 +89,7 @@ public class BlurController : MonoBehaviourEx
             }
             else
             {
-                showTween = LeanTween.value(gameObject, (v) =>
+                fadeTween = LeanTween.value(gameObject, (v) =>
                 {
                     blur.interpolation = v;
                 }, blur.interpolation, 0, 0.25f).setUseEstimatedTime(true).setOnComplete(
@@ -102,12 +102,12 @@ public class BlurController : MonoBehaviourEx
 
     private void OnShowComplete()
     {
-        showTween = -1;
+        fadeTween = -1;
     }
 
     private void OnHideComplete()
     {
-        showTween = -1;
+        fadeTween = -1;
         // Disabling happens only when the fade ends, so the fade stays visible until then.
         blur.enabled = false;
     }

@@ -153,10 +153,10 @@ public class BonusShopPanel : ScrollShopPanel<BonusInventoryItem>
 		models.Remove(bonusPanelItem.BonusItem);
 		for (int i = 0; i < items.Count; i++)
 		{
-			int _itemNum = int.Parse(items[i].name);
-			if (_itemNum > bonusIndex)
+			int itemIndex = int.Parse(items[i].name);
+			if (itemIndex > bonusIndex)
 			{
-				items[i].name = (_itemNum - 1).ToString();
+				items[i].name = (itemIndex - 1).ToString();
 			}
 		}
 		// DestroyImmediate removes the object within this frame, so a grid reposition that follows
@@ -174,8 +174,8 @@ public class BonusShopPanel : ScrollShopPanel<BonusInventoryItem>
 	{
 		PlayerController.Instance.Inventory.AddInventoryItem(item);
 		models.Add(item);
-		int num = models.Count - 1;
-		GameObject newGO = UpdateItemImage(num, pos);
+		int index = models.Count - 1;
+		GameObject newGO = UpdateItemImage(index, pos);
 
 		if (withReposition)
 		{

@@ -189,9 +189,9 @@ public abstract partial class CameraZoomer : CameraSizeSaver
         // The first entry matching both the device type and the orientation wins. It returns null
         // when the array is empty or nothing matches.
         if (contentAreasOrientations != null)
-            for (int step1 = 0; step1 < contentAreasOrientations.Length; step1++)
-                if (contentAreasOrientations[step1].Mobile == Platformer.IsTablet && contentAreasOrientations[step1].Orientation == orientation)
-                    return contentAreasOrientations[step1];
+            for (int i = 0; i < contentAreasOrientations.Length; i++)
+                if (contentAreasOrientations[i].Mobile == Platformer.IsTablet && contentAreasOrientations[i].Orientation == orientation)
+                    return contentAreasOrientations[i];
 
         return null;
     }

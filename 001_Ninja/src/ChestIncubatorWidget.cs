@@ -176,8 +176,8 @@ public class ChestIncubatorWidget : MonoBehaviourEx
 	{
 		UpdateView();
 		int inUsedOnSlot = PlayerController.Instance.Inventory.GetIncubatorCountBySlot(slotNumber);
-		var tmpItem = PlayerController.Instance.Inventory.ChestSlotAny;
-		bool inStock = tmpItem != null && tmpItem.Count > 0;
+		var anySlotItem = PlayerController.Instance.Inventory.ChestSlotAny;
+		bool inStock = anySlotItem != null && anySlotItem.Count > 0;
 		int stockCount = PlayerController.Instance.Inventory.Chests.Count;
 		ViewController wnd = null;
 		var chestData = PlayerController.Instance.PlayerInfo.GetIncubatorDataBySlotNumber(slotNumber);
