@@ -31,8 +31,7 @@ public class BonusExecutorIceBall : BonusExecutor
 			LeanTween.cancel (counter.gameObject);
 			counter.alpha = 0f;
 		}
-		// The delay timer's events are subscribed on every start, and they are never unsubscribed
-		// in the code shown.
+		// The delay timer's events are subscribed on every start, and they are never unsubscribed.
 		if (bonusIceball.executeDelayTimer != null) {
 			bonusIceball.executeDelayTimer.OnTick += ExecuteDelayTimer_OnTick;
 			bonusIceball.executeDelayTimer.OnTimerFinished += ExecuteDelayTimer_OnTimerFinished;
