@@ -70,7 +70,7 @@ public class BonusFireball : Bonus
         Counter = 0;
         var fireball = ElementsFactory.Instance.poolManager.PopOrCreate(fireballPrefab);
         SceneLayer.AddNewGameObject(fireball.gameObject);
-        fireball.radiusCoeff = GetRadious(lvl);
+        fireball.radiusCoeff = GetRadius(lvl);
         fireball.transform.position = gameController.gun.transform.position;
         fireball.transform.localScale = Vector3.one * 1.7f;
         fireball.Shoot(fireballSpeed, 1.0f, gameController.gun.shellTarget.position);
@@ -87,10 +87,10 @@ public class BonusFireball : Bonus
     public override string GetPowerDescription(string descr, int lvl)
     {
         string descrLocalized = LocalizationManager.GetLocalizedString(descr);
-        return string.Format(descrLocalized, GetRadious(lvl));
+        return string.Format(descrLocalized, GetRadius(lvl));
     }
 
-    private float GetRadious(float lvl)
+    private float GetRadius(float lvl)
     {
         // For example, level 5 gives a radius coefficient of 1.5.
         return 1f + lvl * 0.1f;
