@@ -225,8 +225,8 @@ public class BonusShopPanel : ScrollShopPanel<BonusInventoryItem>
 
 	public void UnhighlightBonusSlots()
 	{
-        (ViewController as ChooseSkinView).skinShopPanel.skinInfo.bonusSlots.UnhighlitBonusSlot();
-        (ViewController as ChooseSkinView).skinShopPanel.skinInfo.bonusSlots.UnhighlitBonusSlots();
+        (ViewController as ChooseSkinView).skinShopPanel.skinInfo.bonusSlots.UnhighlightBonusSlot();
+        (ViewController as ChooseSkinView).skinShopPanel.skinInfo.bonusSlots.UnhighlightBonusSlots();
 
 		UnhighlightSkillGrid();
 	}

@@ -181,7 +181,7 @@ public class BonusSlots : MonoBehaviourEx
         }
 	}
 
-    public void DeactivateSloteColliders()
+    public void DeactivateSlotColliders()
     {
         for (int i = 0; i < bonusSlotsGrid.transform.childCount; i++)
         {
@@ -213,7 +213,7 @@ public class BonusSlots : MonoBehaviourEx
 		highlighted = true;
 	}
 
-	public void UnhighlitBonusSlots()
+	public void UnhighlightBonusSlots()
 	{
 		if (!highlighted)
 		{
@@ -235,7 +235,7 @@ public class BonusSlots : MonoBehaviourEx
 	}
 
 	/// <summary>
-	/// Only the first given slot is remembered. Later calls reuse it until UnhighlitBonusSlot
+	/// Only the first given slot is remembered. Later calls reuse it until UnhighlightBonusSlot
 	/// clears it.
 	/// </summary>
 	public void HighlightBonusSlot(SkinBonusSlotItem bonusSlot)
@@ -253,7 +253,7 @@ public class BonusSlots : MonoBehaviourEx
 		highlighted = true;
 	}
 
-	public void UnhighlitBonusSlot()
+	public void UnhighlightBonusSlot()
 	{
 		if (!highlighted || highlightedBonusSlot == null)
 		{

@@ -210,7 +210,7 @@ public class SkinBonusSlotItem : MonoBehaviourEx
         dragTimeTween = -1;
         Debug.Log("ShowFuse");
         fuseShowFromTween = true;
-        controller.UnhighlitBonusSlots();
+        controller.UnhighlightBonusSlots();
         controller.HighlightBonusSlot(this);
         if (!BlockTooltip)
         {
