@@ -40,7 +40,7 @@ public class PlayerInfoWidget : MonoBehaviourEx {
 		if(xpSlider != null) {
 			// This is the progress inside the current level. With thresholds of 100 and 300 and
 			// 160 XP, it gives (160-100)/(300-100) = 0.3.
-			xpSlider.value = ((float)(playerInfo.Experience - playerInfo.Settings.GetXPForLevel(playerInfo.Level))) / ((float)(playerInfo.Settings.GetXPForLevel(playerInfo.Level + 1) - playerInfo.Settings.GetXPForLevel(playerInfo.Level)));
+			xpSlider.value = (float)(playerInfo.Experience - playerInfo.Settings.GetXPForLevel(playerInfo.Level)) / (playerInfo.Settings.GetXPForLevel(playerInfo.Level + 1) - playerInfo.Settings.GetXPForLevel(playerInfo.Level));
 		}
 	}
 
