@@ -155,12 +155,22 @@ public class RoundJobsTests
         Assert.Equal(100 - Player.Settings.ContinuePlayCost, Player.Gold);
     }
 
-    [Fact]
-    public void ResultsCountTheRoundThenTheMenuAddsTheXpAndTheBestScoreIsSavedAndReported()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ResultsCountTheRoundThenTheMenuAddsTheXpAndTheBestScoreIsSavedAndReported(bool shellInFlight)
     {
         Boot();
         Play();
         Kill(5);
+        // Shoots at the other side while a zombie climbs its last 150 units to the hero, so shells are still flying when it arrives.
+        for (int i = 0; shellInFlight && i < 600 && !G.IsGameEnded; i++)
+        {
+            Enemy e = G.enemyGenerator.Enemies.Find(x => x is RegularEnemy && ((RegularEnemy)x).IsOverDeathPoint);
+            if (e != null && e.transform.position.y > G.hero.transform.position.y - 150)
+                Tap("GameInterfaceWindow/Taps/" + (e.transform.position.x < 0 ? "Right" : "Left"));
+            host.Wait(0.05f);
+        }
         Lose();
         FullNinjaScoresCalculate scores = Scores;
         int total = scores.Score + scores.AccBonus + scores.ComboBonus + scores.BossBonus;

@@ -732,6 +732,8 @@ namespace Ninja
             {
                 oldRate = PlayerController.Instance.PlayerInfo.EloScore;
             }            
+            // Shells still in flight count as failed shots before the best is taken, as in Win.
+            gun.DestroyAllShells();
             scoreCalculate.EndGame(false);
             if (IsClassicGame)
             {
