@@ -285,33 +285,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 			}
 			if (PrevState == State.BonusSlot)
 			{
-				CurState = prevState = State.Scroll;
-				// Grid index from the drop's x position, e.g. x = 250 with a cell width of 100
-				// rounds to 2. A negative index is clamped to 0 and one past the end becomes -1.
-				int gridIndex = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
-				if (gridIndex < 0)
-				{
-					gridIndex = 0;
-				}
-				if (gridIndex >= scrollArea.childCount)
-				{
-					gridIndex = -1;
-				}
-				// Moved to the drag root so the clone can fly over the list to the new cell's
-				// spot, which stays hidden until the tween ends.
-				transform.parent = UIDragDropRoot.root;
-				GameObject go = panel.AddItem(BonusItem, gridIndex, true);
-				go.SetActive(false);
-				// The collider is turned off so the flying clone cannot be grabbed again during
-				// the tween.
-				GetComponent<BoxCollider>().enabled = false;
-				LeanTween.move(gameObject, go.transform.position, 0.3f).setOnComplete((Action)delegate
-				{
-					UnityEngine.Object.Destroy(this.gameObject);
-					go.SetActive(true);
-					panel.OnScrollPositionChanged();
-				});
-				Original.Remove();
+				ReturnToScroll(0.3f);
 			}
 		}
 		if (transform.parent == dragDropContainerArea)
@@ -327,27 +301,7 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 				}
 				else
 				{
-					CurState = prevState = State.Scroll;
-					int gridIndex = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
-					if (gridIndex < 0)
-					{
-						gridIndex = 0;
-					}
-					if (gridIndex >= scrollArea.childCount)
-					{
-						gridIndex = -1;
-					}
-					transform.parent = UIDragDropRoot.root;
-					GameObject go = panel.AddItem(BonusItem, gridIndex, true);
-					go.SetActive(false);
-					GetComponent<BoxCollider>().enabled = false;
-					LeanTween.move(gameObject, go.transform.position, 0.1f).setOnComplete((Action)delegate
-					{
-						UnityEngine.Object.Destroy(this.gameObject);
-						go.SetActive(true);
-						panel.OnScrollPositionChanged();
-					});
-					Original.Remove();
+					ReturnToScroll(0.1f);
 				}
 			}
 			else
@@ -421,6 +375,40 @@ public class BonusPanelItem : MonoBehaviourEx, IScrollShopPanelItem<BonusInvento
 		panel.UnhighlightBonusSlots();
 		panel.SellTooltip.Hide();
 		panel.FuseToolTip.ResetFuseArea();
+	}
+
+	/// <summary>
+	/// Puts the dropped clone's bonus back into the scroll list and removes the original.
+	/// </summary>
+	private void ReturnToScroll(float moveTime)
+	{
+		CurState = prevState = State.Scroll;
+		// Grid index from the drop's x position, e.g. x = 250 with a cell width of 100
+		// rounds to 2. A negative index is clamped to 0 and one past the end becomes -1.
+		int gridIndex = (int)Math.Round(scrollArea.InverseTransformPoint(transform.position).x / scrollArea.GetComponent<UIGrid>().cellWidth);
+		if (gridIndex < 0)
+		{
+			gridIndex = 0;
+		}
+		if (gridIndex >= scrollArea.childCount)
+		{
+			gridIndex = -1;
+		}
+		// Moved to the drag root so the clone can fly over the list to the new cell's
+		// spot, which stays hidden until the tween ends.
+		transform.parent = UIDragDropRoot.root;
+		GameObject go = panel.AddItem(BonusItem, gridIndex, true);
+		go.SetActive(false);
+		// The collider is turned off so the flying clone cannot be grabbed again during
+		// the tween.
+		GetComponent<BoxCollider>().enabled = false;
+		LeanTween.move(gameObject, go.transform.position, moveTime).setOnComplete((Action)delegate
+		{
+			UnityEngine.Object.Destroy(this.gameObject);
+			go.SetActive(true);
+			panel.OnScrollPositionChanged();
+		});
+		Original.Remove();
 	}
 
 	private void OnNotEnoughGoldForFuse()
