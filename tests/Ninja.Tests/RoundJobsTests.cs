@@ -156,13 +156,23 @@ public class RoundJobsTests
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void ResultsCountTheRoundThenTheMenuAddsTheXpAndTheBestScoreIsSavedAndReported(bool shellInFlight)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void ResultsCountTheRoundThenTheMenuAddsTheXpAndTheBestScoreIsSavedAndReported(bool shellInFlight, bool bot)
     {
         Boot();
-        Play();
-        Kill(5);
+        // The menu's bot round (seed 1): after its continue it ends inside a physics step whose other hits come after the end.
+        if (bot)
+        {
+            Assert.True(Tap("MainMenuWindow/BotButton"));
+            WaitFor(() => Open("NewTopValueWindow"), 600);
+        }
+        else
+        {
+            Play();
+            Kill(5);
+        }
         // Shoots at the other side while a zombie climbs its last 150 units to the hero, so shells are still flying when it arrives.
         for (int i = 0; shellInFlight && i < 600 && !G.IsGameEnded; i++)
         {

@@ -90,6 +90,9 @@ namespace UnityEngine
             touching = now;
             for (int i = 0; i < enter.Count; i += 2)
             {
+                // A collider turned off by an earlier message of this step has left the world with its contacts.
+                if (enter[i] == null || enter[i + 1] == null || !enter[i].isActiveAndEnabled || !enter[i + 1].isActiveAndEnabled)
+                    continue;
                 Send(enter[i], enter[i + 1]);
                 Send(enter[i + 1], enter[i]);
             }
