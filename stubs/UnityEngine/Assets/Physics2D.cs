@@ -90,18 +90,16 @@ namespace UnityEngine
             touching = now;
             for (int i = 0; i < enter.Count; i += 2)
             {
-                // A collider turned off by an earlier message of this step has left the world with its contacts.
-                if (enter[i] == null || enter[i + 1] == null || !enter[i].isActiveAndEnabled || !enter[i + 1].isActiveAndEnabled)
-                    continue;
                 Send(enter[i], enter[i + 1]);
                 Send(enter[i + 1], enter[i]);
             }
         }
 
-        // Like Unity, disabled behaviours get the message too.
+        // Like Unity, disabled behaviours get the message too; a collider turned off by an earlier message of this step
+        // has left the world with its contacts, so a pair with such a side gets none.
         static void Send(Collider2D to, Collider2D other)
         {
-            if (to == null)
+            if (to == null || other == null || !to.isActiveAndEnabled || !other.isActiveAndEnabled)
                 return;
             foreach (MonoBehaviour b in to.GetComponents<MonoBehaviour>())
                 if (b != null)
